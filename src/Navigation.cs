@@ -170,7 +170,7 @@ public class Navigation : MonoBehaviour
             if (Input.GetMouseButtonDown(0) && !wasOverUi && !cam.lockRotationOn)//check if we clicked enough on screen
             {
                 // A stylus in stylus-only mode skips the raycast, so it always starts rotation.
-                if (isPhone && !NavMode && Preferences.stylusOnlyMode && Inputs.Touches[0].type == Inputs.TouchType.Stylus) { }
+                if (isPhone && !NavMode && Preferences.stylusOnlyMode && Inputs.Touches[0].type == Inputs.Touch.Type.stylus) { }
                 else
                
                     if (!NavMode)

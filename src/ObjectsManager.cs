@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using g3;
 using UnityEngine.SceneManagement;
 
@@ -82,7 +80,7 @@ public class ObjectsManager : MonoBehaviour
         dis = GetComponent<ObjectsManager>();
         showHide();
         
-        PrimitiveManager.loadPrims();
+        PrimitiveManager.loadPrims(0);
 
         if (SystemInfo.graphicsShaderLevel < 35)
         {

@@ -1,4 +1,3 @@
-using SimpleFileBrowser;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using geometry3Sharp;
 using System.IO;
 using System.Text;
 using UnityEngine;

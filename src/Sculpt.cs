@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.Rendering;
-using geometry3Sharp;
 using UnityEngine.UI;
-using UnityEngine.Purchasing.Security;
 using static Sculpter;
 using System.IO.Compression;
 

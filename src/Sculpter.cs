@@ -716,7 +716,7 @@ public class Sculpter : MonoBehaviour
 			}
 			// The original vertex positions are taken only at the first stroke of a displacing
 			// sculpt, because move and reset style strokes measure offsets from that snapshot.
-			if (strk.first && !smoothing && !moving && Mode.CurrentMode == Mode.modes.sculpt && !isMasking && (sculptToolsSelection.currentTool.firstVerts || strokeType.selctedIndex > 1))
+			if (strk.first && !smoothing && !moving && Mode.CurrentMode == Mode.modes.sculptmode && !isMasking && (sculptToolsSelection.currentTool.firstVerts || strokeType.selctedIndex > 1))
 			{
 				oldVerts = (Vector3[])vertices.Clone();
 				if (strokeType.selctedIndex < 2)
@@ -1202,7 +1202,7 @@ public class Sculpter : MonoBehaviour
 			{
 				Debug.Log("canceled input");
 				ObjectsManager.Objects objects = objectsManager.objects[objectsManager.currentSculpterIndex];
-				if (Mode.CurrentMode == Mode.modes.sculpt)
+				if (Mode.CurrentMode == Mode.modes.sculptmode)
 				{
 					objects.mesh.vertices = objects.dataTrack[objects.dataTrackIndex].verts;
 				}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// The sculpting tool in use. Tools 3, 4 and 9 work from the vertices found at the stroke's first hit.
+/// </summary>
+public class sculptToolsSelection : MonoBehaviour
+{
+    public class Tool
+    {
+        public bool firstVerts;
+    }
+
+    public static int selectedToolIndex;
+
+    public static Tool currentTool
+    {
+        get { return new Tool { firstVerts = selectedToolIndex == 3 || selectedToolIndex == 4 || selectedToolIndex == 9 }; }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public static class stringExtension  {
+
+	//"x,y,z" as Save_Load writes it
+	public static Vector3 StringToVector3 (this string text, char separator) {
+		string[] parts = text.Split (separator);
+		return new Vector3 (float.Parse (parts[0]), float.Parse (parts[1]), float.Parse (parts[2]));
+	}
+
+	//"r,g,b,a" as Save_Load writes it
+	public static Color StringToColor (this string text, char separator) {
+		string[] parts = text.Split (separator);
+		return new Color (float.Parse (parts[0]), float.Parse (parts[1]), float.Parse (parts[2]), float.Parse (parts[3]));
+	}
+
+}
