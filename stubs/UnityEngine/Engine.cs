@@ -87,6 +87,24 @@ namespace UnityEngine
         internal static int pendingScene = -1;
         internal static AsyncOperation pendingOperation;
 
+        /// <summary>Empties the world, for a host that starts again in the same process.</summary>
+        public static void Reset()
+        {
+            roots.Clear(); keep.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroy.Clear(); invokes.Clear();
+            awoken.Clear(); started.Clear(); pending.Clear(); stored.Clear(); scenes.Clear(); later.Clear();
+            deferring = 0; activeScene = pendingScene = -1; pendingOperation = null;
+            Input.Reset();
+        }
+
+        /// <summary>Takes an object out of the world, as a prefab asset that code instantiates.</summary>
+        public static void Store(GameObject g) { roots.Remove(g.transform); stored.Add(g.transform); }
+
+        /// <summary>Loads the scene asked for at once, as the player does at start.</summary>
+        public static void Boot(int scene) { pendingScene = scene; pendingOperation = null; LoadNow(); }
+
+        /// <summary>The root objects of the world.</summary>
+        public static List<GameObject> Roots() => roots.Where(InWorld).Select(t => t.gameObject).ToList();
+
         internal static bool InWorld(Transform root) => !stored.Contains(root);
         internal static void Walk(Transform t, Action<Transform> a) { a(t); foreach (Transform c in t.children.ToArray()) Walk(c, a); }
         internal static IEnumerable<GameObject> AllObjects()
@@ -120,6 +138,10 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
+
+        /// <summary>As the engine makes a component: its parameterless constructor, or none when it has none.</summary>
+        internal static Component Create(Type type) => (Component)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
 
         internal static void Added(Component c)
         {
@@ -276,7 +298,7 @@ namespace UnityEngine
             foreach (Component c in g.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                Component nc = (Component)Activator.CreateInstance(c.GetType());
+                Component nc = Create(c.GetType());
                 nc.gameObject = n;
                 n.components.Add(nc);
                 map[c] = nc;
@@ -312,7 +334,7 @@ namespace UnityEngine
         {
             if (v == null || v is string || v.GetType().IsValueType) return v;
             if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(v.GetType());
+            if (v is Events.UnityEventBase e) return e.CopyPersistent(x => Remap(x, map));
             if (v is Array a)
             {
                 Array n = (Array)a.Clone();

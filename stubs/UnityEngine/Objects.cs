@@ -92,7 +92,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform) && !(transform is RectTransform)) { Engine.MakeRect(this); return transform; }
-            Component c = (Component)Activator.CreateInstance(type);
+            Component c = Engine.Create(type);
             c.gameObject = this;
             components.Add(c);
             Engine.Added(c);
@@ -107,10 +107,16 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        /// <summary>This object's own components, then those of its children that are active themselves.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            List<T> r = new List<T>();
-            Engine.Walk(transform, t => { if (includeInactive || t.gameObject.activeInHierarchy) r.AddRange(t.gameObject.GetComponents<T>()); });
+            List<T> r = new List<T>(GetComponents<T>());
+            void Visit(Transform t)
+            {
+                foreach (Transform c in t.children)
+                    if (includeInactive || c.gameObject.active) { r.AddRange(c.gameObject.GetComponents<T>()); Visit(c); }
+            }
+            Visit(transform);
             return r.ToArray();
         }
         public T GetComponentInParent<T>()

@@ -70,6 +70,11 @@ namespace UnityEngine
             if (down && keys.Add(k)) keysDown.Add(k);
             if (!down && keys.Remove(k)) keysUp.Add(k);
         }
+        internal static void Reset()
+        {
+            buttons.Clear(); keys.Clear(); touches.Clear(); mousePosition = Vector3.zero;
+            EndFrame();
+        }
         internal static void EndFrame()
         {
             buttonsDown.Clear(); buttonsUp.Clear(); keysDown.Clear(); keysUp.Clear();
@@ -133,7 +138,7 @@ namespace UnityEngine
         }
         public static void LogException(Exception e)
         {
-            Console.WriteLine("Exception: " + e);
+            Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + (Environment.GetEnvironmentVariable("UNITY_TRACE") != null ? e.StackTrace : (e.StackTrace ?? "").Split('\n')[0].Trim()));
             Application.Log(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception);
         }
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
@@ -188,7 +193,7 @@ namespace UnityEngine
         public static void Register(string path, Object o)
         {
             items[path] = o;
-            if (o is GameObject g) { Engine.roots.Remove(g.transform); Engine.stored.Add(g.transform); }
+            if (o is GameObject g) Engine.Store(g);
         }
         public static Object Load(string path) => items.TryGetValue(path, out Object o) ? o : null;
         public static Object Load(string path, Type type) => Load(path) is Object o && type.IsInstanceOfType(o) ? o : null;

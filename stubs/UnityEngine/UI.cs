@@ -112,10 +112,26 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected List<Delegate> calls = new List<Delegate>();
+        List<(Object target, string method, object[] args)> persistent = new List<(Object, string, object[])>();
         public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => persistent.Count;
+        /// <summary>What the scene wires: a public method of target, with fixed arguments or the event's own.</summary>
+        public void AddPersistentListener(Object target, string method, params object[] args) => persistent.Add((target, method, args));
+        internal UnityEventBase CopyPersistent(Func<object, object> remap)
+        {
+            UnityEventBase e = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach ((Object t, string m, object[] a) in persistent) e.persistent.Add(((Object)remap(t), m, a));
+            return e;
+        }
         protected void Run(params object[] args)
         {
+            foreach ((Object t, string m, object[] a) in persistent.ToArray())
+            {
+                object[] use = a.Length > 0 ? a : args;
+                System.Reflection.MethodInfo mi = t.GetType().GetMethods().FirstOrDefault(x => x.Name == m && x.GetParameters().Length == use.Length);
+                try { mi.Invoke(t, use); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
             foreach (Delegate d in calls.ToArray())
                 try { d.DynamicInvoke(args); }
                 catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }

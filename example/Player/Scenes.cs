@@ -1,0 +1,260 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The two scenes and the prefabs, put together as the editor would have saved them: an object per
+/// component, the hand-made child structures that code reads by index or path, then Wiring for the
+/// rest.
+/// </summary>
+public static class Scenes
+{
+    public static string website = "";
+
+    public static void Register()
+    {
+        Engine.scenes.Add(("Loader", LoaderScene));
+        Engine.scenes.Add(("Main", MainScene));
+        Engine.Defer();
+        Resources.Register("Prefabs/UI/Message", MessagePrefab());
+        Resources.Register("Prefabs/UI/ColorPicker", ColorPickerPrefab());
+        for (int i = 0; i < 4; i++)
+            Resources.Register("Matcaps/matcap" + i, Placeholders.Texture("matcap" + i));
+        Engine.Release();
+    }
+
+    static GameObject Canvas()
+    {
+        GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler), typeof(uiCanvas));
+        new GameObject("EventSystem", typeof(EventSystem));
+        return canvas;
+    }
+
+    /// <summary>One object per component, under parent (on the canvas for UI).</summary>
+    static T Add<T>(Transform parent) where T : Component
+    {
+        GameObject g = new GameObject(typeof(T).Name, typeof(RectTransform));
+        g.transform.SetParent(parent, false);
+        return (T)Wiring.Add(g, typeof(T));
+    }
+
+    static Scenes()
+    {
+        foreach (string size in new[] { "Cam.colorEffectInputs 4", "Cam.quickNavButtons 4", "GizmosManager.toolButtons 3", "Input3.boxes 3", "Input3.valueText 3",
+            "ObjectsManager.showHideSprites 2", "ObjectsManager.showHideTex 2", "PrimitiveManager.mirrorButtons 3", "References.refs 3", "References.references 6",
+            "References.referencePlanes 6", "Sculpter.quickInvertSprites 2", "user.signuploginImgs 2" })
+            Wiring.sizes[size.Split(' ')[0]] = int.Parse(size.Split(' ')[1]);
+        Wiring.builders[typeof(myToggle)] = c =>
+        {
+            myToggle toggle = (myToggle)c;
+            toggle.thisRect = (RectTransform)c.transform;
+            toggle.thisRect.sizeDelta = new Vector2(80, 40);
+            toggle.handle = (RectTransform)UI.Build(c.transform, "Handle:Image").transform;
+        };
+    }
+
+    static void LoaderScene()
+    {
+        new GameObject("LocalPrefs").AddComponent<LocalPrefs>();
+        new GameObject("exceptionManager").AddComponent<exceptionManager>();
+        GameObject canvas = Canvas();
+        Add<Main>(canvas.transform).gameObject.name = "Main";
+        Add<AssetsLoader>(canvas.transform);
+        Add<Loader>(canvas.transform);
+        Wiring.Wire(Engine.Roots());
+    }
+
+    static void MainScene()
+    {
+        GameObject canvas = Canvas();
+        Transform c = canvas.transform;
+        MyPrefabs prefabs = Add<MyPrefabs>(c);
+        prefabs.Canvas = canvas;
+        prefabs.CanvasScaler = canvas.GetComponent<CanvasScaler>();
+
+        GameObject pivot = new GameObject("CamPivot");
+        GameObject camObject = new GameObject("Main Camera") { tag = "MainCamera" };
+        camObject.transform.SetParent(pivot.transform, false);
+        camObject.transform.localPosition = new Vector3(0, 0, -10);
+        Camera mainCam = camObject.AddComponent<Camera>();
+        camObject.AddComponent<Cam>();
+        camObject.AddComponent<Navigation>();
+        Camera renderCam = new GameObject("RenderCam").AddComponent<Camera>();
+        renderCam.enabled = false;
+
+        popMessage pop = Add<popMessage>(c);
+        pop.Canvas = canvas;
+        pop.popMessagePrefab = PopMessagePrefab();
+
+        Add<Preferences>(c);
+        Add<Inputs>(c);
+        Add<NativeNative>(c).gameObject.name = "NativeNative";
+        Add<Native>(c);
+        Add<Mode>(c);
+        Add<ModeSelection>(c);
+        Add<undoStack>(c);
+        Add<MatSelection>(c);
+        Add<GetColorPicker>(c);
+        Add<Mirror>(c);
+        Add<MeshManager>(c);
+        Add<References>(c);
+        Add<FileManager>(c);
+        Add<PrimitiveManager>(c);
+        Add<GizmosManager>(c);
+        Add<uiGizmos>(c);
+        Add<sculptToolsSelection>(c);
+        Add<brushSelection>(c);
+        Add<Falloffs>(c);
+        Add<Sculpter>(c);
+        Add<Save_Load>(c);
+        Add<ObjectsManager>(c);
+        Add<RenderEditing>(c);
+        Add<GifRecorder>(c);
+        Add<ImageViewer>(c);
+        Add<webData>(c).website = website;
+        Add<user>(c);
+        Add<RenderImagesManager>(c);
+        Add<LoadWork>(c);
+        Add<a_d>(c);
+        Add<banner>(c);
+        Add<Reward_ed>(c);
+        Add<Manager>(c);
+
+        Structures(c, camObject);
+        Cam cam = camObject.GetComponent<Cam>();
+        cam.cam = mainCam;
+        cam.RenderCam = renderCam;
+        foreach (GifRecorder gif in Object.FindObjectsOfType<GifRecorder>())
+        {
+            gif.mainCamera = mainCam;
+            gif.renderCamera = renderCam;
+        }
+        Wiring.Wire(Engine.Roots());
+    }
+
+    static T Of<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().First();
+    }
+
+    /// <summary>The child structures that code reads by index or path.</summary>
+    static void Structures(Transform c, GameObject camObject)
+    {
+        camObject.GetComponent<Navigation>().NavModeBtn = UI.Build(c, "NavModeBtn:Button+Image{On:Image}").GetComponent<Button>();
+
+        Mode mode = Of<Mode>();
+        UI.Build(mode.transform, "Label:Text");
+        UI.Build(mode.transform, "Icon:Image");
+        mode.container = UI.Build(c, "ModeList{Sculpt:Button+Image{Text:Text;Icon:Image};Paint:Button+Image{Text:Text;Icon:Image};Transform:Button+Image{Text:Text;Icon:Image}}");
+        string[] modes = { "Sculpt", "Vertex Paint", "Transform" };
+        for (int i = 0; i < 3; i++)
+            mode.container.transform.GetChild(i).GetChild(0).GetComponent<Text>().text = modes[i];
+
+        ModeSelection modeSelection = Of<ModeSelection>();
+        UI.Build(modeSelection.transform, "ModeTemplate:Image+EventTrigger{Text:Text;Icon:Image}");
+        modeSelection.modeNames = modes;
+        modeSelection.modeSprites = modes.Select(Placeholders.Sprite).ToArray();
+
+        Falloffs falloffs = Of<Falloffs>();
+        UI.Build(falloffs.transform, "FalloffTemplate:RawImage+Button");
+        falloffs.falloffsList = new[] { AnimationCurve.Linear(0, 0, 1, 1), new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)), new AnimationCurve(new Keyframe(0, 0, 2, 2), new Keyframe(1, 1)) };
+
+        FileManager files = Of<FileManager>();
+        files.container = UI.Build(c, "FileList{FileTemplate:Button+Image{Name:Text;Icon:Image}}");
+        files.favsContainer = UI.Build(c, "Favourites{FavTemplate:Button+Image{Name:Text}}");
+        files.warningText = UI.Build(c, "Warning{Text:Text}");
+        files.selectBtn = UI.Build(c, "SelectButton:Button+Image{Text:Text}");
+        files.imageDisplay = UI.Build(c, "ImageDisplay:Image{Image:RawImage}");
+
+        LoadWork work = Of<LoadWork>();
+        work.contentHolder = UI.Build(c, "Feed{PostTemplate:Image{Frame{Image:RawImage;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
+
+        Manager manager = Of<Manager>();
+        manager.menu = UI.Build(c, "Menu:Image{New:Button+Image;Open:Button+Image;Row{Save:Button+Image;Export:Button+Image}}");
+        string[] menus = { "Objects", "Mesh", "Materials", "Render", "Preferences" };
+        manager.MenusViewport = UI.Build(c, "MenusViewport:RectMask2D{" + string.Join(";", menus.Select(m => m + ":Image")) + "}");
+        manager.menuButtons = menus.Select(m => UI.Build(c, m + "MenuButton:Button+Image")).ToArray();
+
+        MatSelection mats = Of<MatSelection>();
+        mats.container = UI.Build(c, "Matcaps:GridLayoutGroup{MatTemplate{Button:Button+Image{Image:RawImage}}}");
+
+        MeshManager meshManager = Of<MeshManager>();
+        meshManager.contentHolder = UI.Build(c, "MeshMenuContent{SubTransform:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMirror:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMask:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
+        RenderEditing renderEditing = Of<RenderEditing>();
+        renderEditing.contentHolder = UI.Build(c, "RenderContent{SubEffects:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubLight:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
+
+        ObjectsManager objects = Of<ObjectsManager>();
+        objects.objectsListContainer = UI.Build(c, "ObjectsList{ObjectTemplate:Button+Image{Name:Text;ShowHide:Button+Image;Selected:Image;More:Button+Image}}");
+        objects.camAxes = new GameObject("CamAxes");
+        new GameObject("AxesCam").transform.SetParent(objects.camAxes.transform, false);
+
+        Preferences preferences = Of<Preferences>();
+        preferences.brushTracksHolder = UI.Build(c, "BrushTracks{Track0:RawImage+Shape;Track1:RawImage+Shape;Track2:RawImage+Shape}");
+        Sculpter sculpter = Of<Sculpter>();
+        sculpter.brushTracks = Enumerable.Range(0, 3).Select(i => preferences.brushTracksHolder.transform.GetChild(i).gameObject).ToArray();
+        sculpter.previewBrushTrack = UI.Build(c, "PreviewBrushTrack:Shape+RawImage{Image:RawImage}");
+        sculpter.smoothingBtn = UI.Build(c, "SmoothingButton:Button+Image{On:Image}").GetComponent<Button>();
+        sculpter.maskingBtn = UI.Build(c, "MaskingButton:Button+Image{On:Image}").GetComponent<Button>();
+
+        PrimitiveManager primitives = Of<PrimitiveManager>();
+        primitives.primsContainer = UI.Build(c, "Prims{PrimTemplate{Selected:Image;Button:Button+Image;Name{Text:Text}}}");
+        GameObject baseMesh = Prims.Cube.Create(Vector3.zero, 1, null, Color.white);
+        baseMesh.name = "Base";
+        Engine.Store(baseMesh);
+        primitives.prims = new[] { "Sphere", "Plane", "Cube", "Torus", "Base" }
+            .Select(n => new PrimitiveManager.prim { name = n, sprite = Placeholders.Sprite(n), meshFilter = n == "Base" ? baseMesh.GetComponent<MeshFilter>() : null }).ToArray();
+
+        RenderImagesManager renders = Of<RenderImagesManager>();
+        renders.rendersContainerUploads = UI.Build(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage};Title{Text:Text};Buttons{Delete:Button+Image}}}");
+
+        References references = Of<References>();
+        references.referencePlanes = Enumerable.Range(0, 6).Select(i =>
+        {
+            GameObject plane = Prims.Plane.Create(Vector3.zero, 1, 1, 2, 2, null, Color.white);
+            plane.name = "ReferencePlane" + i;
+            Object.Destroy(plane.GetComponent<MeshCollider>());
+            return plane;
+        }).ToArray();
+
+        references.refDisplay = UI.Build(c, "RefDisplay:Button+RawImage").GetComponent<Button>();
+        references.refDisplay2 = UI.Build(c, "RefDisplay2:Button+RawImage").GetComponent<Button>();
+
+        Save_Load saveLoad = Of<Save_Load>();
+        saveLoad.recentProjectsHolder = UI.Build(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
+        saveLoad.loadProjectsHolder = UI.Build(c, "LoadProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
+        saveLoad.SaveProjectMenu = UI.Build(c, "SaveProjectMenu{Menu{InputField:InputField+Image{Text:Text}}}");
+    }
+
+    static GameObject MessagePrefab()
+    {
+        GameObject msg = UI.Build(null, "Message:Message+Image{Bg:Image{icon{Image:Image};!Link:Button+Image{Text:Text};Title:Text;Body:Text};Buttons{Yes:Button+Image{Text:Text};No:Button+Image{Text:Text};Cancel:Button+Image{Text:Text}}}");
+        Message m = msg.GetComponent<Message>();
+        m.title = UI.At<Text>(msg, "Bg/Title");
+        m.message = UI.At<Text>(msg, "Bg/Body");
+        m.icons = Enumerable.Range(0, 4).Select(i => Placeholders.Sprite("icon" + i)).ToArray();
+        foreach (string b in new[] { "Yes", "No", "Cancel" })
+            UI.At<Button>(msg, "Buttons/" + b).onClick.AddPersistentListener(m, "close");
+        return msg;
+    }
+
+    static GameObject ColorPickerPrefab()
+    {
+        GameObject picker = UI.Build(null, "ColorPicker:CustomColorPicker{Header:Text;Preview:Image;R:Slider;G:Slider;B:Slider;Done:Button+Image{Text:Text}}");
+        CustomColorPicker p = picker.GetComponent<CustomColorPicker>();
+        p.headerText = UI.At<Text>(picker, "Header");
+        p.preview = UI.At<Image>(picker, "Preview");
+        p.channels = new[] { UI.At<Slider>(picker, "R"), UI.At<Slider>(picker, "G"), UI.At<Slider>(picker, "B") };
+        UI.At<Button>(picker, "Done").onClick.AddPersistentListener(p, "done");
+        return picker;
+    }
+
+    static GameObject PopMessagePrefab()
+    {
+        GameObject pm = UI.Build(null, "PopMessage:popMessageInstance+CanvasGroup{Arrow:Image;Body:Image;Text:Text}");
+        pm.GetComponent<popMessageInstance>().cg = pm.GetComponent<CanvasGroup>();
+        Engine.Store(pm);
+        return pm;
+    }
+}
