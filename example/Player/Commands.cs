@@ -159,6 +159,11 @@ public class Commands
 
     static object Target(string objectName, string typeName, out Type type)
     {
+        if (typeName == "GameObject")
+        {
+            type = typeof(GameObject);
+            return Find(objectName);
+        }
         type = UI.TypeNamed(typeName);
         try
         {
@@ -222,6 +227,8 @@ public class Commands
         const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
         object v;
         FieldInfo f = type.GetField(name, all);
+        if (target == null && !(f?.IsStatic ?? type.GetProperty(name, all)?.GetMethod.IsStatic ?? true))
+            throw new ArgumentException("no " + type.Name + " object for " + name);
         if (f != null)
             v = f.GetValue(f.IsStatic ? null : target);
         else

@@ -1,6 +1,10 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -14,6 +18,7 @@ public static class Host
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
+        ResetStatics();
         Application.persistentDataPath = Path.Combine(Path.GetFullPath(data), "Android", "data", "app", "files");
         Directory.CreateDirectory(Application.persistentDataPath);
         if (web != null)
@@ -28,9 +33,36 @@ public static class Host
         Engine.Boot(0);
     }
 
+    static List<(FieldInfo field, object value)> statics;
+
+    /// <summary>
+    /// The project's static fields as a new process has them, so that a host started again in the
+    /// same process (as the tests do) starts clean: taken once, put back each time, with a new
+    /// empty collection for one that started empty.
+    /// </summary>
+    static void ResetStatics()
+    {
+        if (statics == null)
+        {
+            statics = new List<(FieldInfo, object)>();
+            foreach (Type t in typeof(Manager).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters)
+                    continue;
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        statics.Add((f, f.GetValue(null)));
+            }
+            return;
+        }
+        foreach ((FieldInfo f, object v) in statics)
+            f.SetValue(null, v is ICollection c && c.Count == 0 && !(v is Array) ? Activator.CreateInstance(v.GetType()) : v);
+    }
+
     public static void Frames(int count)
     {
-        for (int i = 0; i < count && !Application.isQuitting; i++)
+        for (int i = 0; i < count && (i == 0 || !Application.isQuitting); i++)
             Engine.Frame();
     }
 }

@@ -139,6 +139,12 @@ public static class Scenes
         return Object.FindObjectsOfType<T>().First();
     }
 
+    /// <summary>A list inside its own scroll view, as the lists code refreshes through their parent.</summary>
+    static GameObject InView(Transform c, string outline)
+    {
+        return UI.Build(UI.Build(c, outline.Split(':', '{')[0] + "View:ScrollRect").transform, outline);
+    }
+
     /// <summary>The child structures that code reads by index or path.</summary>
     static void Structures(Transform c, GameObject camObject)
     {
@@ -147,7 +153,7 @@ public static class Scenes
         Mode mode = Of<Mode>();
         UI.Build(mode.transform, "Label:Text");
         UI.Build(mode.transform, "Icon:Image");
-        mode.container = UI.Build(c, "ModeList{Sculpt:Button+Image{Text:Text;Icon:Image};Paint:Button+Image{Text:Text;Icon:Image};Transform:Button+Image{Text:Text;Icon:Image}}");
+        mode.container = InView(c, "ModeList{Sculpt:Button+Image{Text:Text;Icon:Image};Paint:Button+Image{Text:Text;Icon:Image};Transform:Button+Image{Text:Text;Icon:Image}}");
         string[] modes = { "Sculpt", "Vertex Paint", "Transform" };
         for (int i = 0; i < 3; i++)
             mode.container.transform.GetChild(i).GetChild(0).GetComponent<Text>().text = modes[i];
@@ -162,14 +168,14 @@ public static class Scenes
         falloffs.falloffsList = new[] { AnimationCurve.Linear(0, 0, 1, 1), new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)), new AnimationCurve(new Keyframe(0, 0, 2, 2), new Keyframe(1, 1)) };
 
         FileManager files = Of<FileManager>();
-        files.container = UI.Build(c, "FileList{FileTemplate:Button+Image{Name:Text;Icon:Image}}");
-        files.favsContainer = UI.Build(c, "Favourites{FavTemplate:Button+Image{Name:Text}}");
+        files.container = InView(c, "FileList{FileTemplate:Button+Image{Name:Text;Icon:Image}}");
+        files.favsContainer = InView(c, "Favourites{FavTemplate:Button+Image{Name:Text}}");
         files.warningText = UI.Build(c, "Warning{Text:Text}");
         files.selectBtn = UI.Build(c, "SelectButton:Button+Image{Text:Text}");
         files.imageDisplay = UI.Build(c, "ImageDisplay:Image{Image:RawImage}");
 
         LoadWork work = Of<LoadWork>();
-        work.contentHolder = UI.Build(c, "Feed{PostTemplate:Image{Frame{Image:RawImage;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
+        work.contentHolder = InView(c, "Feed{PostTemplate:Image{Frame{Image:RawImage;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
 
         Manager manager = Of<Manager>();
         manager.menu = UI.Build(c, "Menu:Image{New:Button+Image;Open:Button+Image;Row{Save:Button+Image;Export:Button+Image}}");
@@ -178,15 +184,15 @@ public static class Scenes
         manager.menuButtons = menus.Select(m => UI.Build(c, m + "MenuButton:Button+Image")).ToArray();
 
         MatSelection mats = Of<MatSelection>();
-        mats.container = UI.Build(c, "Matcaps:GridLayoutGroup{MatTemplate{Button:Button+Image{Image:RawImage}}}");
+        mats.container = InView(c, "Matcaps:GridLayoutGroup{MatTemplate{Button:Button+Image{Image:RawImage}}}");
 
         MeshManager meshManager = Of<MeshManager>();
-        meshManager.contentHolder = UI.Build(c, "MeshMenuContent{SubTransform:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMirror:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMask:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
+        meshManager.contentHolder = InView(c, "MeshMenuContent{SubTransform:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMirror:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubMask:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
         RenderEditing renderEditing = Of<RenderEditing>();
-        renderEditing.contentHolder = UI.Build(c, "RenderContent{SubEffects:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubLight:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
+        renderEditing.contentHolder = InView(c, "RenderContent{SubEffects:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubLight:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
 
         ObjectsManager objects = Of<ObjectsManager>();
-        objects.objectsListContainer = UI.Build(c, "ObjectsList{ObjectTemplate:Button+Image{Name:Text;ShowHide:Button+Image;Selected:Image;More:Button+Image}}");
+        objects.objectsListContainer = InView(c, "ObjectsList{ObjectTemplate:Button+Image{Name:Text;ShowHide:Button+Image;Selected:Image;More:Button+Image}}");
         objects.camAxes = new GameObject("CamAxes");
         new GameObject("AxesCam").transform.SetParent(objects.camAxes.transform, false);
 
@@ -199,7 +205,7 @@ public static class Scenes
         sculpter.maskingBtn = UI.Build(c, "MaskingButton:Button+Image{On:Image}").GetComponent<Button>();
 
         PrimitiveManager primitives = Of<PrimitiveManager>();
-        primitives.primsContainer = UI.Build(c, "Prims{PrimTemplate{Selected:Image;Button:Button+Image;Name{Text:Text}}}");
+        primitives.primsContainer = InView(c, "Prims{PrimTemplate{Selected:Image;Button:Button+Image;Name{Text:Text}}}");
         GameObject baseMesh = Prims.Cube.Create(Vector3.zero, 1, null, Color.white);
         baseMesh.name = "Base";
         Engine.Store(baseMesh);
@@ -207,7 +213,7 @@ public static class Scenes
             .Select(n => new PrimitiveManager.prim { name = n, sprite = Placeholders.Sprite(n), meshFilter = n == "Base" ? baseMesh.GetComponent<MeshFilter>() : null }).ToArray();
 
         RenderImagesManager renders = Of<RenderImagesManager>();
-        renders.rendersContainerUploads = UI.Build(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage};Title{Text:Text};Buttons{Delete:Button+Image}}}");
+        renders.rendersContainerUploads = InView(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage};Title{Text:Text};Buttons{Delete:Button+Image}}}");
 
         References references = Of<References>();
         references.referencePlanes = Enumerable.Range(0, 6).Select(i =>
@@ -221,9 +227,13 @@ public static class Scenes
         references.refDisplay = UI.Build(c, "RefDisplay:Button+RawImage").GetComponent<Button>();
         references.refDisplay2 = UI.Build(c, "RefDisplay2:Button+RawImage").GetComponent<Button>();
 
+        Of<brushSelection>().alphas = Enumerable.Range(0, 4).Select(i => Placeholders.Texture("alpha" + i)).ToArray();
+        manager.loadingSlider = UI.Build(c, "LoadingSlider:Slider").GetComponent<Slider>();
+        manager.loadingSlider.maxValue = 100;
+
         Save_Load saveLoad = Of<Save_Load>();
-        saveLoad.recentProjectsHolder = UI.Build(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
-        saveLoad.loadProjectsHolder = UI.Build(c, "LoadProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
+        saveLoad.recentProjectsHolder = InView(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
+        saveLoad.loadProjectsHolder = InView(c, "LoadProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
         saveLoad.SaveProjectMenu = UI.Build(c, "SaveProjectMenu{Menu{InputField:InputField+Image{Text:Text}}}");
     }
 

@@ -35,7 +35,7 @@ namespace GoogleMobileAds.Api
         public bool IsLoaded() => loaded;
         public virtual void Show()
         {
-            Debug.Log("Ad shown: " + GetType().Name);
+            if (!(this is BannerView)) Debug.Log("Ad shown: " + GetType().Name);
             loaded = false;
             Opening();
             Engine.Later(Closed);

@@ -94,6 +94,7 @@ namespace UnityEngine
             awoken.Clear(); started.Clear(); pending.Clear(); stored.Clear(); scenes.Clear(); later.Clear();
             deferring = 0; activeScene = pendingScene = -1; pendingOperation = null;
             Input.Reset();
+            Application.Reset();
         }
 
         /// <summary>Takes an object out of the world, as a prefab asset that code instantiates.</summary>
@@ -278,6 +279,7 @@ namespace UnityEngine
             Dictionary<object, object> map = new Dictionary<object, object>();
             Defer();
             GameObject copy = CopyTree(source, null, map);
+            copy.name += "(Clone)";
             foreach (KeyValuePair<object, object> p in map.ToList())
                 if (p.Key is Component c && !(c is Transform)) CopyFields(c, (Component)p.Value, map);
             if (parent != null) copy.transform.SetParent(parent, false);

@@ -124,6 +124,7 @@ namespace UnityEngine
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
         public static void Quit() { isQuitting = true; Console.WriteLine("Quit"); quitting?.Invoke(); }
         internal static void Log(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
+        internal static void Reset() { logMessageReceived = null; quitting = null; isQuitting = false; }
     }
 
     public static class Debug

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Starts the Player on a fresh data dir, as a person would, and runs its commands.
+/// </summary>
+public class Play
+{
+    public readonly string data;
+    readonly StringWriter output = new StringWriter();
+    readonly Commands commands;
+
+    /// <summary>With boot, storage access is granted and the Main scene is loaded.</summary>
+    public Play(bool boot = true, string data = null, string web = null)
+    {
+        this.data = data ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+        Console.SetOut(output);
+        Host.Start(this.data, web);
+        commands = new Commands(output);
+        if (boot)
+            Run("send Main requestComplete 1", "frames 120");
+    }
+
+    public string Run(params string[] lines)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string line in lines)
+            commands.Do(line);
+        return output.ToString();
+    }
+
+    /// <summary>The value that print shows.</summary>
+    public string Print(string what)
+    {
+        string line = Run("print " + what).TrimEnd();
+        return line.Substring(line.IndexOf(" = ") + 3);
+    }
+
+    public static T Of<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+}
