@@ -174,6 +174,7 @@ public class Manager : MonoBehaviour
     }
 
     public void showGuide() {
+        hf();
     }
 
     void hf() {

@@ -97,6 +97,7 @@ public class Commands
             case "hold": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true), true); break;
             case "release": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true), false); break;
             case "touch": Touch(rest.Split(' ')); break;
+            case "pointer": Pointer(Split(rest, 4)); break;
             case "keyboard": TouchScreenKeyboard.Answer(rest); Host.Frames(1); break;
             case "set": Set(rest); break;
             case "print": output.WriteLine(rest + " = " + Show(Get(Split(rest, 2)))); break;
@@ -154,6 +155,30 @@ public class Commands
         if (a.Length > 5) touch.type = a[5] == "stylus" ? TouchType.Stylus : TouchType.Direct;
         if (index >= 0) Input.touches[index] = touch; else Input.touches.Add(touch);
         Input.mousePosition = position;
+        Host.Frames(1);
+    }
+
+    /// <summary>
+    /// pointer down|up|click|drag|enter|exit PATH [X Y]: what the event system sends the UI object
+    /// under the pointer (its pointer handlers and EventTrigger entries); X Y move the pointer first.
+    /// </summary>
+    void Pointer(string[] a)
+    {
+        GameObject g = Find(a[1]);
+        if (a.Length > 3)
+            Input.mousePosition = new Vector3(F(a[2]), F(a[3]), 0);
+        PointerEventData data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pointerPress = g };
+        EventTriggerType type = (EventTriggerType)Enum.Parse(typeof(EventTriggerType), a[0] == "drag" ? "Drag" : "Pointer" + a[0], true);
+        foreach (Component c in g.GetComponents<Component>())
+        {
+            if (a[0] == "down" && c is IPointerDownHandler d) d.OnPointerDown(data);
+            if (a[0] == "up" && c is IPointerUpHandler u) u.OnPointerUp(data);
+            if (a[0] == "click" && c is IPointerClickHandler k) k.OnPointerClick(data);
+            if (a[0] == "drag" && c is IDragHandler r) r.OnDrag(data);
+            if (a[0] == "enter" && c is IPointerEnterHandler e) e.OnPointerEnter(data);
+            if (a[0] == "exit" && c is IPointerExitHandler x) x.OnPointerExit(data);
+            if (c is EventTrigger t) t.Raise(type, data);
+        }
         Host.Frames(1);
     }
 

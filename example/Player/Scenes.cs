@@ -132,6 +132,10 @@ public static class Scenes
             gif.renderCamera = renderCam;
         }
         Wiring.Wire(Engine.Roots());
+        // The file view is a panel that opens on demand.
+        Of<FileManager>().gameObject.SetActive(false);
+        // Panels read the last tap's time before Inputs restarts it for this frame.
+        Of<Inputs>().transform.SetAsLastSibling();
     }
 
     static T Of<T>() where T : Component
@@ -231,10 +235,41 @@ public static class Scenes
         manager.loadingSlider = UI.Build(c, "LoadingSlider:Slider").GetComponent<Slider>();
         manager.loadingSlider.maxValue = 100;
 
+        Widgets(c, manager, camObject);
+
         Save_Load saveLoad = Of<Save_Load>();
         saveLoad.recentProjectsHolder = InView(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
         saveLoad.loadProjectsHolder = InView(c, "LoadProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
         saveLoad.SaveProjectMenu = UI.Build(c, "SaveProjectMenu{Menu{InputField:InputField+Image{Text:Text}}}");
+    }
+
+    /// <summary>The small behaviours that sit on panels, buttons and images.</summary>
+    static void Widgets(Transform c, Manager manager, GameObject camObject)
+    {
+        events menuEvents = manager.menu.AddComponent<events>();
+        menuEvents.hideOnBackspace = true;
+        menuEvents.hideOnClickOutside = true;
+        menuEvents.containerRect = (RectTransform)manager.menu.transform;
+        manager.menusHolder = UI.Build(c, "MenusHolder:Image+MenuAnimate+OutEvent");
+        OutEvent outEvent = manager.menusHolder.GetComponent<OutEvent>();
+        outEvent.hideOnClickOutside = true;
+        outEvent.containerRect = (RectTransform)manager.menusHolder.transform;
+
+        GameObject panel = UI.Build(c, "FloatingPanel:Image+clickEvent{Header:Image+DragHeader+alphaCast;Content:Image+resetScroll;Blink:Image+UIblink;Pointer:Button+Image+PointerEvents;Log:Image+Debugger{Text:Text}}");
+        DragHeader header = UI.At<DragHeader>(panel, "Header");
+        header.Container = (RectTransform)panel.transform.Find("Content");
+        header.lastSiblingObject = UI.Build(c, "TopLayer");
+        header.hasCloseButton = true;
+        ((RectTransform)panel.transform).sizeDelta = new Vector2(400, 300);
+        ((RectTransform)header.transform).sizeDelta = new Vector2(400, 40);
+        UI.At<Debugger>(panel, "Log").textContent = UI.At<Text>(panel, "Log/Text");
+
+        c.gameObject.AddComponent<eventIni>();
+        camObject.AddComponent<Points>();
+        foreach (System.Type t in new[] { typeof(hideGizmos), typeof(MenuFade), typeof(Pen), typeof(MySlider_), typeof(Compiler), typeof(Sculpt) })
+            UI.Build(c, t.Name + ":" + t.Name);
+        GameObject axes = new GameObject("Axes");
+        new GameObject("AxesLabel").AddComponent<lookRot>().transform.SetParent(axes.transform, false);
     }
 
     static GameObject MessagePrefab()

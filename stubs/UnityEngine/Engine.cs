@@ -216,6 +216,9 @@ namespace UnityEngine
                 }
         }
 
+        /// <summary>UI components live on a RectTransform, as Unity requires.</summary>
+        internal static bool NeedsRect(Type t) => typeof(RectTransform).IsAssignableFrom(t) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(t) && t != typeof(EventSystems.EventSystem) || t == typeof(Canvas);
+
         internal static void MakeRect(GameObject g)
         {
             Transform old = g.transform;

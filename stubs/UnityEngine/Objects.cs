@@ -70,7 +70,7 @@ namespace UnityEngine
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
-            transform = typeof(RectTransform).IsAssignableFrom(types.FirstOrDefault() ?? typeof(object)) ? new RectTransform() : new Transform();
+            transform = types.Any(Engine.NeedsRect) ? new RectTransform() : new Transform();
             transform.gameObject = this;
             components.Add(transform);
             Engine.roots.Add(transform);
@@ -91,7 +91,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(RectTransform) && !(transform is RectTransform)) { Engine.MakeRect(this); return transform; }
+            if (Engine.NeedsRect(type) && !(transform is RectTransform)) Engine.MakeRect(this);
+            if (type == typeof(RectTransform)) return transform;
             Component c = Engine.Create(type);
             c.gameObject = this;
             components.Add(c);

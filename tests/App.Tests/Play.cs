@@ -37,8 +37,9 @@ public class Play
         return line.Substring(line.IndexOf(" = ") + 3);
     }
 
-    public static T Of<T>() where T : UnityEngine.Object
+    /// <summary>A component of the object that the Player's commands find by this name.</summary>
+    public T Of<T>(string name) where T : Component
     {
-        return UnityEngine.Object.FindObjectOfType<T>();
+        return Commands.Find(name).GetComponent<T>();
     }
 }
