@@ -154,6 +154,9 @@ public class Commands
         if (a.Length > 4) touch.pressure = F(a[4]);
         if (a.Length > 5) touch.type = a[5] == "stylus" ? TouchType.Stylus : TouchType.Direct;
         if (index >= 0) Input.touches[index] = touch; else Input.touches.Add(touch);
+        int slot = Input.touches.IndexOf(touch);
+        ((float[])AndroidJavaObject.values["touch_pressure"])[slot] = touch.pressure;
+        ((int[])AndroidJavaObject.values["touch_type"])[slot] = touch.type == TouchType.Stylus ? 1 : 0;
         Input.mousePosition = position;
         Host.Frames(1);
     }

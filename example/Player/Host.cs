@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -29,6 +30,16 @@ public static class Host
         }
         if (platform != null)
             Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
+        // The Android plugin's side: the activity objects, storage permission that can be asked for,
+        // and the pressure and type of each touch (set by the touch command).
+        AndroidJavaObject.values = new Dictionary<string, object>
+        {
+            { "instance", new AndroidJavaObject("MainActivity") },
+            { "currentActivity", new AndroidJavaObject("UnityPlayerActivity") },
+            { "canRequest", true },
+            { "touch_pressure", Enumerable.Repeat(1f, 20).ToArray() },
+            { "touch_type", new int[20] },
+        };
         Scenes.Register();
         Engine.Boot(0);
     }

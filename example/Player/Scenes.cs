@@ -83,6 +83,7 @@ public static class Scenes
         camObject.AddComponent<Navigation>();
         Camera renderCam = new GameObject("RenderCam").AddComponent<Camera>();
         renderCam.enabled = false;
+        Wiring.choose[typeof(Camera)] = name => name.ToLower().Contains("render") ? renderCam : mainCam;
 
         popMessage pop = Add<popMessage>(c);
         pop.Canvas = canvas;
@@ -205,6 +206,14 @@ public static class Scenes
         Sculpter sculpter = Of<Sculpter>();
         sculpter.brushTracks = Enumerable.Range(0, 3).Select(i => preferences.brushTracksHolder.transform.GetChild(i).gameObject).ToArray();
         sculpter.previewBrushTrack = UI.Build(c, "PreviewBrushTrack:Shape+RawImage{Image:RawImage}");
+        // Layer 10 holds the selected object, 11 the others and the mirrors.
+        sculpter.sculptMask = 1 << 10;
+        Of<PrimitiveManager>().sculptMask = (1 << 10) | (1 << 11);
+        camObject.GetComponent<Cam>().layermask = (1 << 10) | (1 << 11);
+        sculpter.stg = UI.Build(c, "StrengthSlider:Slider").GetComponent<Slider>();
+        sculpter.stg.value = 0.5f;
+        sculpter.rad = UI.Build(c, "SizeSlider:Slider").GetComponent<Slider>();
+        sculpter.rad.value = 0.1f;
         sculpter.smoothingBtn = UI.Build(c, "SmoothingButton:Button+Image{On:Image}").GetComponent<Button>();
         sculpter.maskingBtn = UI.Build(c, "MaskingButton:Button+Image{On:Image}").GetComponent<Button>();
 

@@ -32,6 +32,9 @@ public static class Wiring
     /// <summary>The sizes of the arrays that code indexes, as "Type.field".</summary>
     public static readonly Dictionary<string, int> sizes = new Dictionary<string, int>();
 
+    /// <summary>For types the scene has several of: which one a field of that name gets.</summary>
+    public static readonly Dictionary<Type, Func<string, Component>> choose = new Dictionary<Type, Func<string, Component>>();
+
     /// <summary>Fields the scene leaves empty, as "Type.field": code fills them while it runs.</summary>
     public static readonly HashSet<string> empty = new HashSet<string> { "ObjectsManager.currentSculpter",
         "events.ifThisIsDisabled", "events.disableIfEnabled", "events.disableWithMe", "OutEvent.disableWithMe", "OutEvent.enableWhenDisable", "DragHeader.headPointer" };
@@ -110,6 +113,9 @@ public static class Wiring
             return Child(owner, name).gameObject;
         if (type == typeof(Transform) || type == typeof(RectTransform))
             return Child(owner, name, type == typeof(RectTransform));
+        Func<string, Component> pick;
+        if (choose.TryGetValue(type, out pick))
+            return pick(name);
         if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
         {
             Component[] found = singles.Where(x => type.IsInstanceOfType(x)).ToArray();

@@ -50,9 +50,11 @@ namespace UnityEngine
         static HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int i) => touches[i];
-        public static bool GetMouseButton(int b) => buttons.Contains(b);
-        public static bool GetMouseButtonDown(int b) => buttonsDown.Contains(b);
-        public static bool GetMouseButtonUp(int b) => buttonsUp.Contains(b);
+        // The first touch also acts as the left mouse button, as on a phone.
+        static bool Touching => touches.Count > 0 && touches[0].phase != TouchPhase.Ended && touches[0].phase != TouchPhase.Canceled;
+        public static bool GetMouseButton(int b) => buttons.Contains(b) || b == 0 && Touching;
+        public static bool GetMouseButtonDown(int b) => buttonsDown.Contains(b) || b == 0 && touches.Count > 0 && touches[0].phase == TouchPhase.Began;
+        public static bool GetMouseButtonUp(int b) => buttonsUp.Contains(b) || b == 0 && touches.Count > 0 && touches[0].phase == TouchPhase.Ended;
         public static bool GetKey(KeyCode k) => keys.Contains(k);
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
         public static bool GetKeyUp(KeyCode k) => keysUp.Contains(k);
@@ -254,18 +256,23 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The Android side is a host: calls do nothing and values are default.</summary>
+    /// <summary>
+    /// The Android side is a host: calls do nothing but print, and values are default unless the
+    /// host has set them in values (by member name).
+    /// </summary>
     public class AndroidJavaObject : IDisposable
     {
+        public static Dictionary<string, object> values = new Dictionary<string, object>();
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string method, params object[] args) { }
-        public T Call<T>(string method, params object[] args) => default(T);
-        public T Get<T>(string field) => default(T);
-        public void Set<T>(string field, T value) { }
-        public void CallStatic(string method, params object[] args) { }
-        public T CallStatic<T>(string method, params object[] args) => default(T);
-        public T GetStatic<T>(string field) => default(T);
-        public void SetStatic<T>(string field, T value) { }
+        static T Value<T>(string name) => values.TryGetValue(name, out object v) && v is T t ? t : default(T);
+        public void Call(string method, params object[] args) => Console.WriteLine("Android " + method + " " + string.Join(" ", args.Where(a => !(a is AndroidJavaObject))));
+        public T Call<T>(string method, params object[] args) => Value<T>(method);
+        public T Get<T>(string field) => Value<T>(field);
+        public void Set<T>(string field, T value) => values[field] = value;
+        public void CallStatic(string method, params object[] args) => Call(method, args);
+        public T CallStatic<T>(string method, params object[] args) => Value<T>(method);
+        public T GetStatic<T>(string field) => Value<T>(field);
+        public void SetStatic<T>(string field, T value) => values[field] = value;
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }

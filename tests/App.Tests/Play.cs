@@ -19,7 +19,7 @@ public class Play
         Host.Start(this.data, web);
         commands = new Commands(output);
         if (boot)
-            Run("send Main requestComplete 1", "frames 120");
+            Run("frames 1", "send Main requestComplete 1", "frames 120");
     }
 
     public string Run(params string[] lines)
