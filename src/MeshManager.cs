@@ -271,8 +271,56 @@ public class MeshManager : MonoBehaviour
 		Sculpter.maskOpsPanel.SetActive(false);
 	}
 
+	/// <summary>
+	/// Copies the triangles whose three corners are masked (alpha under 0.5) into a new object
+	/// placed like the current one; the copy starts unmasked.
+	/// </summary>
 	public void createMeshFromMask()
 	{
+		var mesh = ObjectsManager.currentSculpter.GetComponent<MeshFilter>().mesh;
+		var vertices = mesh.vertices;
+		var normals = mesh.normals;
+		var colors = mesh.colors;
+		var triangles = mesh.triangles;
+		var map = new Dictionary<int, int>();
+		var newVertices = new List<Vector3>();
+		var newNormals = new List<Vector3>();
+		var newColors = new List<Color>();
+		var newTriangles = new List<int>();
+
+		for (int i = 0; i < triangles.Length; i += 3)
+		{
+			if (colors[triangles[i]].a >= 0.5f || colors[triangles[i + 1]].a >= 0.5f || colors[triangles[i + 2]].a >= 0.5f)
+				continue;
+			for (int k = 0; k < 3; k++)
+			{
+				int z = triangles[i + k];
+				if (!map.ContainsKey(z))
+				{
+					map[z] = newVertices.Count;
+					newVertices.Add(vertices[z]);
+					newNormals.Add(normals[z]);
+					var color = colors[z];
+					color.a = 1;
+					newColors.Add(color);
+				}
+				newTriangles.Add(map[z]);
+			}
+		}
+
+		if (newTriangles.Count == 0)
+		{
+			popMessage.show("Nothing is masked", popMessage.type.alert);
+			return;
+		}
+		var newMesh = new Mesh();
+		newMesh.setIndex();
+		newMesh.vertices = newVertices.ToArray();
+		newMesh.normals = newNormals.ToArray();
+		newMesh.colors = newColors.ToArray();
+		newMesh.triangles = newTriangles.ToArray();
+		Sculpter.maskOpsPanel.SetActive(false);
+		ObjectsManager.objectFromMesh(newMesh);
 	}
 
 	public void hideMask(bool on)

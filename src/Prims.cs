@@ -22,7 +22,7 @@ public static class Prims
         mesh.colors = colors;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
-        go.AddComponent<MeshFilter>().sharedMesh = mesh;
+        go.AddComponent<MeshFilter>().mesh = mesh;
         go.AddComponent<MeshRenderer>().sharedMaterial = material;
         go.AddComponent<MeshCollider>().sharedMesh = mesh;
         return go;

@@ -135,8 +135,9 @@ public static class Scenes
         Wiring.Wire(Engine.Roots());
         // The file view is a panel that opens on demand.
         Of<FileManager>().gameObject.SetActive(false);
-        // Panels read the last tap's time before Inputs restarts it for this frame.
-        Of<Inputs>().transform.SetAsLastSibling();
+        // Panels read the last tap's time before Inputs (early on, as Sculpter reads its touches)
+        // restarts it for this frame.
+        Of<Manager>().menu.transform.SetAsFirstSibling();
     }
 
     static T Of<T>() where T : Component
