@@ -110,12 +110,18 @@ public class Commands
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>An object by name or by the end of its path; active ones first.</summary>
+    /// <summary>An object by name or by the end of its path, active ones first; NAME#i is the i-th of several.</summary>
     public static GameObject Find(string name)
     {
+        int nth = 0;
+        if (name.Contains("#"))
+        {
+            nth = int.Parse(name.Substring(name.IndexOf('#') + 1));
+            name = name.Substring(0, name.IndexOf('#'));
+        }
         GameObject[] all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).ToArray();
         Func<GameObject, bool> match = g => g.name == name || Path(g.transform).EndsWith("/" + name);
-        GameObject found = all.Where(match).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        GameObject found = all.Where(match).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(nth).FirstOrDefault();
         if (found == null)
             throw new ArgumentException("no object " + name);
         return found;

@@ -97,7 +97,6 @@ public static class Scenes
         Add<ModeSelection>(c);
         Add<undoStack>(c);
         Add<MatSelection>(c);
-        Add<GetColorPicker>(c);
         Add<Mirror>(c);
         Add<MeshManager>(c);
         Add<References>(c);

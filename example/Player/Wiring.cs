@@ -20,6 +20,7 @@ public static class Wiring
     /// <summary>The components that a component takes from its own object.</summary>
     public static readonly Dictionary<Type, Type[]> companions = new Dictionary<Type, Type[]>
     {
+        { typeof(UnityEngine.UI.Button), new[] { typeof(UnityEngine.UI.Image) } },
         { typeof(myToggle), new[] { typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image) } },
         { typeof(GetColorPicker), new[] { typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image) } },
         { typeof(Mode), new[] { typeof(UnityEngine.UI.Button) } },

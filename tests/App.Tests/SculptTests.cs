@@ -36,3 +36,118 @@ public class SculptTests
         }
     }
 }
+
+public class SculptRuleTests
+{
+    static ObjectsManager.Objects Sphere => Object.FindObjectOfType<ObjectsManager>().objects[0];
+    static Sculpter Sculpter => Object.FindObjectOfType<Sculpter>();
+
+    static Play Start()
+    {
+        Play play = new Play();
+        play.Run("call Save_Load Save_Load.showWelcome false");
+        return play;
+    }
+
+    static void Stroke(Play play, float y = 660, float from = 330, float to = 390)
+    {
+        play.Run("touch 0 begin " + from + " " + y);
+        for (int i = 1; i <= 6; i++)
+            play.Run("touch 0 move " + (from + (to - from) * i / 6) + " " + y);
+        play.Run("touch 0 end " + to + " " + y, "frames 10");
+    }
+
+    static int[] Moved(Vector3[] before)
+    {
+        Vector3[] after = Sphere.mesh.vertices;
+        return Enumerable.Range(0, before.Length).Where(i => (before[i] - after[i]).magnitude > 1e-5f).ToArray();
+    }
+
+    [Fact]
+    public void AStrokeRaisesTheSurfaceAndInvertLowersIt()
+    {
+        Play play = Start();
+        Vector3[] before = Sphere.mesh.vertices;
+        Stroke(play);
+        int[] moved = Moved(before);
+        Assert.NotEmpty(moved);
+        Assert.All(moved, i => Assert.True(Sphere.mesh.vertices[i].magnitude > before[i].magnitude));
+
+        play.Run("call Sculpter Sculpter.QuickInvert true");
+        before = Sphere.mesh.vertices;
+        Stroke(play, 700);
+        Assert.All(Moved(before), i => Assert.True(Sphere.mesh.vertices[i].magnitude < before[i].magnitude));
+    }
+
+    [Fact]
+    public void MaskedVerticesResistSculptingAndPaintKeepsTheMask()
+    {
+        Play play = Start();
+        play.Run("call Sculpter Sculpter.maskingClick");
+        Vector3[] before = Sphere.mesh.vertices;
+        Stroke(play);
+        Assert.Empty(Moved(before));
+        int[] masked = Enumerable.Range(0, before.Length).Where(i => Sphere.mesh.colors[i].a == 0).ToArray();
+        Assert.NotEmpty(masked);
+
+        play.Run("call Sculpter Sculpter.maskingClick");
+        Stroke(play);
+        Assert.All(masked, i => Assert.Equal(before[i], Sphere.mesh.vertices[i]));
+
+        play.Run("call ModeSelection ModeSelection.setMode 1");
+        Sculpter.paintColor.setColor(Color.red);
+        Stroke(play, 740);
+        Assert.Contains(Sphere.mesh.colors, c => c.a == 1 && c.r > c.g);
+        Assert.All(masked, i => Assert.Equal(0, Sphere.mesh.colors[i].a));
+        play.Run("call MeshManager MeshManager.fillcolor");
+        Assert.All(Sphere.mesh.colors, c => Assert.Equal(Color.red.g, c.g));
+        play.Run("call MeshManager MeshManager.clearcolor");
+        Assert.All(masked, i => Assert.Equal(new Color(1, 1, 1, 0), Sphere.mesh.colors[i]));
+
+        play.Run("call MeshManager MeshManager.createMeshFromMask");
+        ObjectsManager objects = Object.FindObjectOfType<ObjectsManager>();
+        Assert.Equal(2, objects.objects.Count);  // the sphere and the copy of its masked part
+        Assert.InRange(objects.objects[1].mesh.vertexCount, 3, masked.Length);
+        Assert.Equal(1, objects.objects[1].mesh.colors[0].a);
+        // The copy is now the current object: flipping its mask masks it all.
+        play.Run("call MeshManager MeshManager.flipMask");
+        Assert.Equal(0, objects.objects[1].mesh.colors[0].a);
+    }
+
+    [Fact]
+    public void SymmetryMovesTheMirroredSide()
+    {
+        Play play = Start();
+        play.Run("call Sculpter Sculpter.setSymmetry 1");
+        Vector3[] before = Sphere.mesh.vertices;
+        Stroke(play, 660, 420, 440);
+        int[] moved = Moved(before);
+        Assert.Contains(moved, i => before[i].x > 0.2f);
+        Assert.Contains(moved, i => before[i].x < -0.2f);
+    }
+
+    [Fact]
+    public void CancelRestoresTheMeshMidStroke()
+    {
+        Play play = Start();
+        Sculpter.cancelStroke.isOn = true;
+        Vector3[] before = Sphere.mesh.vertices;
+        play.Run("touch 0 begin 330 660", "touch 0 move 350 660", "touch 0 move 370 660", "frames 3");
+        Assert.NotEmpty(Moved(before));
+        play.Run("hold Space", "frames 2", "release Space", "touch 0 end 370 660", "frames 5");
+        Assert.Empty(Moved(before));
+        Assert.Single(Sphere.dataTrack);
+    }
+
+    [Fact]
+    public void ModesAreChosenFromTheWheelAndTransformTurnsGizmosOn()
+    {
+        Play play = Start();
+        play.Run("call ModeSelection ModeSelection.show", "frames 10", "pointer down ModeTemplate(Clone)#2", "call ModeSelection ModeSelection.hide", "frames 10");
+        Assert.Equal(Mode.modes.transform, Mode.CurrentMode);
+        Assert.True(GizmosManager.dis.isGizmos);
+        play.Run("call ModeSelection ModeSelection.setMode 0");
+        Assert.Equal(Mode.modes.sculptmode, Mode.CurrentMode);
+        Assert.False(GizmosManager.dis.isGizmos);
+    }
+}
