@@ -214,6 +214,8 @@ public static class Scenes
         sculpter.stg.value = 0.5f;
         sculpter.rad = UI.Build(c, "SizeSlider:Slider").GetComponent<Slider>();
         sculpter.rad.value = 0.1f;
+        sculpter.lazySteps = UI.Build(c, "LazySteps:Input1").GetComponent<Input1>();
+        sculpter.lazySteps.value = "0.05";
         sculpter.smoothingBtn = UI.Build(c, "SmoothingButton:Button+Image{On:Image}").GetComponent<Button>();
         sculpter.maskingBtn = UI.Build(c, "MaskingButton:Button+Image{On:Image}").GetComponent<Button>();
 

@@ -115,6 +115,32 @@ public class SculptRuleTests
     }
 
     [Fact]
+    public void RepeatLazyTouchAndPressureShapeTheStroke()
+    {
+        Play play = Start();
+        Vector3[] before = Sphere.mesh.vertices;
+        Stroke(play);
+        int history = Sphere.dataTrack.Count;
+        before = Sphere.mesh.vertices;
+        play.Run("call Sculpter Sculpter.repeatLastStroke", "frames 10");
+        Assert.NotEmpty(Moved(before));
+        Assert.Equal(history + 1, Sphere.dataTrack.Count);
+
+        play.Run("call Sculpter Sculpter.setLazyTouch true");
+        Sculpter.lazySteps.value = "5";
+        before = Sphere.mesh.vertices;
+        Stroke(play, 740);
+        Assert.Empty(Moved(before));
+        play.Run("call Sculpter Sculpter.setLazyTouch false");
+
+        Sculpter.stylusUsePressure.isOn = true;
+        play.Run("touch 0 begin 330 600 1", "touch 0 move 335 600 1", "touch 0 end 335 600 1", "frames 10");
+        int full = Sculpter.foundVertsCount;
+        play.Run("touch 0 begin 390 600 0.2", "touch 0 move 395 600 0.2", "touch 0 end 395 600 0.2", "frames 10");
+        Assert.True(Sculpter.foundVertsCount < full);
+    }
+
+    [Fact]
     public void SymmetryMovesTheMirroredSide()
     {
         Play play = Start();
