@@ -186,6 +186,7 @@ public class PrimitiveManager : MonoBehaviour
 
         isDraggingNow = false;
         isDrag = false;
+        firstObj = null;
     }
 
     void dragCreating()
@@ -325,6 +326,11 @@ public class PrimitiveManager : MonoBehaviour
                 newObjectObject.Scale = newObject.transform.localScale;
                 newObjectObject.Rotation = newObject.transform.eulerAngles;
                 newObjectObject.newMeshData(2);
+                // With merge on, each shape after the first of this drag joins the first one.
+                if (mergeTog.isOn && firstObj != newObjectObject)
+                {
+                    mergeObject(firstObj, newObjectObject);
+                }
 
                 isDraggingNow = false;
 
