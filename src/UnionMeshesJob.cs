@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Remeshes by merging the vertices that fall in the same cell of a grid threeshold wide: each
+/// Remeshes by merging the vertices that fall in the same cell of a grid threeshold wide (cells
+/// centred on its multiples): each
 /// cell's vertices become one at their mean, with their mean normal and colour, and triangles that
 /// lose a corner that way are dropped.
 /// </summary>
@@ -33,7 +34,7 @@ public class UnionMeshesJob : ThreadedJob
         List<int> count = new List<int>();
         for (int i = 0; i < verts.Length; i++)
         {
-            Vector3Int key = new Vector3Int(Mathf.FloorToInt(verts[i].x / cell), Mathf.FloorToInt(verts[i].y / cell), Mathf.FloorToInt(verts[i].z / cell));
+            Vector3Int key = new Vector3Int(Mathf.RoundToInt(verts[i].x / cell), Mathf.RoundToInt(verts[i].y / cell), Mathf.RoundToInt(verts[i].z / cell));
             int index;
             if (!cells.TryGetValue(key, out index))
             {

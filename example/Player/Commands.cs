@@ -114,14 +114,19 @@ public class Commands
     public static GameObject Find(string name)
     {
         int nth = 0;
+        string rest = null;
         if (name.Contains("#"))
         {
-            nth = int.Parse(name.Substring(name.IndexOf('#') + 1));
+            string after = name.Substring(name.IndexOf('#') + 1);
+            nth = int.Parse(after.Split('/')[0]);
+            rest = after.Contains("/") ? after.Substring(after.IndexOf('/') + 1) : null;
             name = name.Substring(0, name.IndexOf('#'));
         }
         GameObject[] all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).ToArray();
         Func<GameObject, bool> match = g => g.name == name || Path(g.transform).EndsWith("/" + name);
         GameObject found = all.Where(match).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(nth).FirstOrDefault();
+        if (found != null && rest != null)
+            found = found.transform.Find(rest)?.gameObject;
         if (found == null)
             throw new ArgumentException("no object " + name);
         return found;

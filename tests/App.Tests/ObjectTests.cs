@@ -47,3 +47,133 @@ public class ObjectTests
         Assert.Equal(16, Objects.objects[1].mesh.vertexCount);
     }
 }
+
+public class ObjectListTests
+{
+    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
+
+    static Play StartWithCube()
+    {
+        Play play = new Play();
+        play.Run("call Save_Load Save_Load.showWelcome false", "call ObjectsManager ObjectsManager.CreateNewObject 2");
+        return play;
+    }
+
+    [Fact]
+    public void TheListSelectsHidesAndItsPopUpActsOnTheObject()
+    {
+        Play play = StartWithCube();
+        play.Run("click ObjectTemplate(Clone)#0");
+        Assert.Equal(0, Objects.currentSculpterIndex);
+        play.Run("click ObjectTemplate(Clone)#1/ShowHide");
+        Assert.False(Objects.objects[1].go.activeSelf);
+        play.Run("click ObjectTemplate(Clone)#1/ShowHide");
+
+        play.Run("pointer down ObjectTemplate(Clone)#1", "frames 15");
+        Assert.True(Objects.popUp.activeSelf);
+        play.Run("call ObjectsManager ObjectsManager.popSelectedItem 2", "keyboard Box");
+        Assert.Equal("Box", Objects.objects[1].go.name);
+        Assert.Equal("Box", play.Print("ObjectTemplate(Clone)#1/Name Text.text"));
+
+        Objects.objects[1].go.transform.position = new Vector3(1, 2, 3);
+        play.Run("call ObjectsManager ObjectsManager.popSelectedItem 4");
+        Assert.Equal(Vector3.zero, Objects.objects[1].go.transform.position);
+
+        play.Run("call ObjectsManager ObjectsManager.popSelectedItem 7");
+        Assert.Equal(3, Objects.objects.Count);
+        Assert.Equal(8, Objects.objects[2].mesh.vertexCount);
+
+        play.Run("call ObjectsManager ObjectsManager.showPopUp 2", "call ObjectsManager ObjectsManager.popSelectedItem 3", "click Message(Clone)/Buttons/No");
+        Assert.True(Objects.objects[2].deleted);
+        Assert.False(Objects.objects[2].go.activeSelf);
+    }
+
+    [Fact]
+    public void MovingStopsAtTheListsEnds()
+    {
+        Play play = StartWithCube();
+        play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.moveObject -1");
+        Assert.Equal("Sphere", Objects.objects[0].go.name);
+        play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.moveObject 1");
+        Assert.Equal("Cube", Objects.objects[0].go.name);
+        Assert.Equal(1, Objects.currentSculpterIndex);
+        play.Run("call ObjectsManager ObjectsManager.showPopUp 1", "call ObjectsManager ObjectsManager.moveObject 1");
+        Assert.Equal("Sphere", Objects.objects[1].go.name);
+    }
+
+    [Fact]
+    public void UndoAndRedoWalkTheHistoryAcrossObjects()
+    {
+        Play play = StartWithCube();
+        ObjectsManager.Objects sphere = Objects.objects[0], cube = Objects.objects[1];
+        play.Run("call ObjectsManager ObjectsManager.setCurrentObject 0");
+        play.Run("call MeshManager MeshManager.updatePos 1 0 0");
+        Assert.Equal(new Vector3(1, 0, 0), sphere.go.transform.position);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo -1");
+        Assert.Equal(Vector3.zero, sphere.go.transform.position);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo -1");
+        Assert.False(cube.go.activeSelf);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo 1");
+        Assert.True(cube.go.activeSelf);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo 1");
+        Assert.Equal(new Vector3(1, 0, 0), sphere.go.transform.position);
+
+        // A new change drops what could be redone.
+        play.Run("call ObjectsManager ObjectsManager.undoRedo -1", "call ObjectsManager ObjectsManager.setCurrentObject 1", "call MeshManager MeshManager.updatePos 0 2 0");
+        int count = Objects.globalMeshData.Count;
+        play.Run("call ObjectsManager ObjectsManager.undoRedo 1");
+        Assert.Equal(Vector3.zero, sphere.go.transform.position);
+        Assert.Equal(count, Objects.globalMeshData.Count);
+
+        // A deleted object comes back with undo.
+        play.Run("call ObjectsManager ObjectsManager.deleteObjectNow 1");
+        Assert.False(cube.go.activeSelf);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo -1");
+        Assert.True(cube.go.activeSelf);
+    }
+
+    [Fact]
+    public void TheHistoryKeepsToTheUndoLimit()
+    {
+        Play play = StartWithCube();
+        Preferences.undoLimit = 0;
+        for (int i = 0; i < 15; i++)
+            play.Run("call MeshManager MeshManager.updatePos " + i + " 0 0");
+        Assert.Equal(undoStack.instance.lengths[0], Objects.globalMeshData.Count);
+    }
+
+    [Fact]
+    public void SubdivisionSplitsEachTriangleInFourAndStopsAtTheLimit()
+    {
+        Play play = StartWithCube();
+        play.Run("call MeshManager MeshManager.subdevideMesh", "frames 5");
+        Mesh cube = Objects.objects[1].mesh;
+        Assert.Equal(48, cube.triangles.Length / 3);
+        Assert.Equal(8 + 18, cube.vertexCount);
+
+        int limit = Sculpter.subLimits[1];
+        Sculpter.subLimits[1] = 26 * 4 - 1;
+        play.Run("call MeshManager MeshManager.subdevideMesh", "frames 5");
+        Sculpter.subLimits[1] = limit;
+        Assert.Equal(26, Objects.objects[1].mesh.vertexCount);
+        Assert.Equal("Subdivision limit reached", popMessage.pms.Last().GetComponent<popMessageInstance>().message);
+    }
+
+    [Fact]
+    public void RemeshMergesCloseVerticesUnlessPastTheLimit()
+    {
+        Play play = new Play();
+        play.Run("call Save_Load Save_Load.showWelcome false");
+        Objects.remeshinput.value = "0.3";
+        int limit = Sculpter.subLimits[1];
+        Sculpter.subLimits[1] = 10;
+        play.Run("call ObjectsManager ObjectsManager.remesh", "frames 5");
+        Sculpter.subLimits[1] = limit;
+        Assert.Equal(642, Objects.objects[0].mesh.vertexCount);
+        play.Run("call ObjectsManager ObjectsManager.remesh", "frames 5");
+        Mesh mesh = Objects.objects[0].mesh;
+        Assert.InRange(mesh.vertexCount, 20, 641);
+        Assert.All(mesh.triangles, t => Assert.InRange(t, 0, mesh.vertexCount - 1));
+        Assert.NotEmpty(mesh.triangles);
+    }
+}
