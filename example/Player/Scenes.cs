@@ -124,6 +124,7 @@ public static class Scenes
 
         Structures(c, camObject);
         Cam cam = camObject.GetComponent<Cam>();
+        cam.rotations = new[] { Vector3.zero, new Vector3(0, 180, 0), new Vector3(0, 90, 0), new Vector3(0, -90, 0), new Vector3(90, 0, 0), new Vector3(-90, 0, 0) };
         cam.cam = mainCam;
         cam.RenderCam = renderCam;
         foreach (GifRecorder gif in Object.FindObjectsOfType<GifRecorder>())
@@ -132,6 +133,7 @@ public static class Scenes
             gif.renderCamera = renderCam;
         }
         Wiring.Wire(Engine.Roots());
+        Events(cam);
         // The file view is a panel that opens on demand.
         Of<FileManager>().gameObject.SetActive(false);
         // Panels read the last tap's time before Inputs (early on, as Sculpter reads its touches)
@@ -247,11 +249,82 @@ public static class Scenes
         manager.loadingSlider.maxValue = 100;
 
         Widgets(c, manager, camObject);
+        Gizmos();
+        Tube();
 
         Save_Load saveLoad = Of<Save_Load>();
         saveLoad.recentProjectsHolder = InView(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
         saveLoad.loadProjectsHolder = InView(c, "LoadProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");
         saveLoad.SaveProjectMenu = UI.Build(c, "SaveProjectMenu{Menu{InputField:InputField+Image{Text:Text}}}");
+    }
+
+    /// <summary>
+    /// The transform gizmos: move, scale and rotate handles (layer 8, tagged Gm, Gs, Gr), one along
+    /// each axis of the holder.
+    /// </summary>
+    static void Gizmos()
+    {
+        GizmosManager gizmos = Of<GizmosManager>();
+        gizmos.gizmosHolder = new GameObject("GizmosHolder");
+        gizmos.GizmosObjectsHolders = new List<GameObject>();
+        Vector3[] axes = { Vector3.right, Vector3.up, Vector3.forward };
+        Color[] colors = { Color.red, Color.blue, Color.green };
+        string[] kinds = { "Gm", "Gs", "Gr" };
+        List<GameObject>[] handles = new List<GameObject>[3];
+        for (int k = 0; k < 3; k++)
+        {
+            GameObject holder = new GameObject(kinds[k] + "Holder");
+            holder.transform.SetParent(gizmos.gizmosHolder.transform, false);
+            gizmos.GizmosObjectsHolders.Add(holder);
+            handles[k] = new List<GameObject>();
+            for (int a = 0; a < 3; a++)
+            {
+                GameObject handle = Prims.Cube.Create(Vector3.zero, 1, new Material(Shader.Find("gizmo")), colors[a]);
+                handle.name = kinds[k] + "xyz"[a];
+                handle.tag = kinds[k];
+                handle.layer = 8;
+                handle.transform.SetParent(holder.transform, false);
+                handle.transform.localRotation = Quaternion.FromToRotation(Vector3.up, axes[a]);
+                handle.transform.localPosition = axes[a] * 1.2f;
+                handle.transform.localScale = new Vector3(0.3f, 1.5f, 0.3f);
+                handles[k].Add(handle);
+            }
+        }
+        // The centre piece is no handle: a press on it goes to the on-screen control.
+        GameObject centre = Prims.IcoSphere.Create(Vector3.zero, 1, 0.4f, new Material(Shader.Find("gizmo")), Color.white);
+        centre.name = "GizmoCentre";
+        centre.layer = 8;
+        centre.transform.SetParent(gizmos.gizmosHolder.transform, false);
+        gizmos.movingAxis = new GizmosManager.MovingAxis { Holder = gizmos.GizmosObjectsHolders[0], Axis = handles[0] };
+        gizmos.scalers = new GizmosManager.Scalers { Holder = gizmos.GizmosObjectsHolders[1], Axis = handles[1], Pointers = handles[1] };
+        gizmos.rotaters = new GizmosManager.Scalers { Holder = gizmos.GizmosObjectsHolders[2], Axis = handles[2], Pointers = handles[2] };
+    }
+
+    /// <summary>A tube between two ZSpheres spheres.</summary>
+    static void Tube()
+    {
+        ZSpheres spheres = new GameObject("ZSpheres").AddComponent<ZSpheres>();
+        Cylender tube = new GameObject("Tube", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<Cylender>();
+        tube.ZSpheres = spheres;
+        tube.sph1_ = new ZSpheres.Sph { Object = Prims.IcoSphere.Create(new Vector3(-3, 0, 5), 1, 0.5f, null, Color.white) };
+        tube.sph2_ = new ZSpheres.Sph { Object = Prims.IcoSphere.Create(new Vector3(3, 0, 5), 1, 0.5f, null, Color.white) };
+        tube.sph1_.Object.name = "ZSphere1";
+        tube.sph2_.Object.name = "ZSphere2";
+        spheres.hitSpheres = new[] { tube.sph1_, tube.sph2_ };
+    }
+
+    /// <summary>What the scene's fields and sliders call when they change.</summary>
+    static void Events(Cam cam)
+    {
+        MeshManager mesh = Of<MeshManager>();
+        mesh.positionInput.Onchange.AddPersistentListener(mesh, "updatePos");
+        mesh.scaleInput.Onchange.AddPersistentListener(mesh, "updateScale");
+        mesh.rotationInput.Onchange.AddPersistentListener(mesh, "updateRotation");
+        cam.positionInput.Onchange.AddPersistentListener(cam, "updatePos");
+        cam.rotationInput.Onchange.AddPersistentListener(cam, "updateRotation");
+        cam.zoomInput.OnchangeNumber.AddPersistentListener(cam, "setZoom");
+        cam.FieldOfViewSlider.Onchange.AddPersistentListener(cam, "setFieldOfView");
+        cam.projectionDropDown.onValueChanged.AddPersistentListener(cam, "setCamMode");
     }
 
     /// <summary>The small behaviours that sit on panels, buttons and images.</summary>
