@@ -75,7 +75,7 @@ public static class Scenes
         prefabs.CanvasScaler = canvas.GetComponent<CanvasScaler>();
 
         GameObject pivot = new GameObject("CamPivot");
-        GameObject camObject = new GameObject("Main Camera") { tag = "MainCamera" };
+        GameObject camObject = new GameObject("MainCamera") { tag = "MainCamera" };
         camObject.transform.SetParent(pivot.transform, false);
         camObject.transform.localPosition = new Vector3(0, 0, -10);
         Camera mainCam = camObject.AddComponent<Camera>();
@@ -125,6 +125,11 @@ public static class Scenes
         Structures(c, camObject);
         Cam cam = camObject.GetComponent<Cam>();
         cam.rotations = new[] { Vector3.zero, new Vector3(0, 180, 0), new Vector3(0, 90, 0), new Vector3(0, -90, 0), new Vector3(90, 0, 0), new Vector3(-90, 0, 0) };
+        // Start toggles the lock once, so the scene holds it on for the camera to start free.
+        cam.lockRotationOn = true;
+        cam.rotSpeed = 10;
+        cam.zoomSpeed = 2;
+        camObject.GetComponent<Navigation>().rotSpeed = 10;
         cam.cam = mainCam;
         cam.RenderCam = renderCam;
         foreach (GifRecorder gif in Object.FindObjectsOfType<GifRecorder>())

@@ -146,7 +146,8 @@ public class ObjectListTests
     public void SubdivisionSplitsEachTriangleInFourAndStopsAtTheLimit()
     {
         Play play = StartWithCube();
-        play.Run("call MeshManager MeshManager.subdevideMesh", "frames 5");
+        play.Run("call MeshManager MeshManager.subdevideMesh");
+        play.Until(() => Objects.objects[1].mesh.vertexCount != 8);
         Mesh cube = Objects.objects[1].mesh;
         Assert.Equal(48, cube.triangles.Length / 3);
         Assert.Equal(8 + 18, cube.vertexCount);
@@ -167,10 +168,12 @@ public class ObjectListTests
         Objects.remeshinput.value = "0.3";
         int limit = Sculpter.subLimits[1];
         Sculpter.subLimits[1] = 10;
-        play.Run("call ObjectsManager ObjectsManager.remesh", "frames 5");
+        play.Run("call ObjectsManager ObjectsManager.remesh");
+        play.Until(() => popMessage.pms.Count > 0);
         Sculpter.subLimits[1] = limit;
         Assert.Equal(642, Objects.objects[0].mesh.vertexCount);
-        play.Run("call ObjectsManager ObjectsManager.remesh", "frames 5");
+        play.Run("call ObjectsManager ObjectsManager.remesh");
+        play.Until(() => Objects.objects[0].mesh.vertexCount != 642);
         Mesh mesh = Objects.objects[0].mesh;
         Assert.InRange(mesh.vertexCount, 20, 641);
         Assert.All(mesh.triangles, t => Assert.InRange(t, 0, mesh.vertexCount - 1));

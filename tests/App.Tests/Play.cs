@@ -30,11 +30,28 @@ public class Play
         return output.ToString();
     }
 
+    /// <summary>Runs frames until work on another thread has shown its result, as a person waits.</summary>
+    public void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 2000 && !done(); i++)
+        {
+            Run("frames 1");
+            System.Threading.Thread.Sleep(1);
+        }
+        Run("frames 2");
+    }
+
     /// <summary>The value that print shows.</summary>
     public string Print(string what)
     {
         string line = Run("print " + what).TrimEnd();
         return line.Substring(line.IndexOf(" = ") + 3);
+    }
+
+    /// <summary>Equal as Unity's == has it, within 1e-5.</summary>
+    public static void Near(Vector3 expected, Vector3 actual)
+    {
+        Xunit.Assert.True(expected == actual, expected.ToString("0.#####") + " != " + actual.ToString("0.#####"));
     }
 
     /// <summary>A component of the object that the Player's commands find by this name.</summary>

@@ -1,0 +1,58 @@
+using UnityEngine;
+using Xunit;
+
+public class CameraTests
+{
+    static Transform Pivot => Camera.main.transform.parent;
+
+    static Play Start()
+    {
+        Play play = new Play();
+        play.Run("call Save_Load Save_Load.showWelcome false");
+        return play;
+    }
+
+    [Fact]
+    public void DraggingOffTheObjectTurnsTheViewAndTheWheelAndVMoveIt()
+    {
+        Play play = Start();
+        play.Run("touch 0 begin 60 200", "touch 0 move 60 260", "touch 0 move 60 320", "touch 0 end 60 320", "frames 2");
+        Assert.NotEqual(Quaternion.identity, Pivot.rotation);
+        Assert.Equal(0, Object.FindObjectOfType<ObjectsManager>().objects[0].dataTrack.Count - 1);
+
+        Pivot.rotation = Quaternion.identity;
+        play.Run("call MainCamera Cam.zoomInOut 1", "frames 10", "call MainCamera Cam.zoomInOut 0");
+        float z = Camera.main.transform.localPosition.z;
+        Assert.True(z > -10);
+
+        play.Run("mouse 100 100", "hold V", "frames 1", "mouse 150 100", "release V");
+        Assert.Equal(-1, Pivot.position.x, 3);
+
+        play.Run("touch 0 begin 300 600", "touch 1 begin 400 600", "touch 0 move 250 600", "touch 1 move 450 600", "touch 0 end 250 600", "touch 1 end 450 600");
+        Assert.True(Camera.main.transform.localPosition.z > z);
+    }
+
+    [Fact]
+    public void ViewButtonsAndSettingsSetTheCamera()
+    {
+        Play play = Start();
+        play.Run("call MainCamera Cam.setViewRotaion 1");
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0, 180, 0), Pivot.rotation) < 0.01f);
+        // Past the list, the button turns the view to its inverse.
+        play.Run("call MainCamera Cam.setViewRotaion 2", "call MainCamera Cam.setViewRotaion 9");
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0, -90, 0), Pivot.rotation) < 0.01f);
+        play.Run("call MainCamera Cam.setCamMode 1", "call MainCamera Cam.setFieldOfView 40");
+        Assert.True(Camera.main.orthographic);
+        Assert.Equal(40, Camera.main.fieldOfView);
+        Pivot.position = new Vector3(1, 2, 3);
+        play.Run("call MainCamera Cam.resetPosition");
+        Play.Near(Vector3.zero, Pivot.position);
+        Play.Near(new Vector3(0, 0, -10), Camera.main.transform.localPosition);
+        play.Run("click MainCamera/positionInput/boxes0", "send NativeNative Dialogue3Result 0,1,0");
+        Play.Near(new Vector3(0, 1, 0), Pivot.position);
+        Quaternion turned = Pivot.rotation;
+        play.Run("call MainCamera Cam.lockRotation", "touch 0 begin 60 200", "touch 0 move 60 300", "touch 0 end 60 300");
+        Assert.Equal(turned, Pivot.rotation);
+        play.Run("call ObjectsManager ObjectsManager.centerCamToBound", "call MainCamera Cam.ShowBoundsPlane true");
+    }
+}
