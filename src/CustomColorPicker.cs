@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The colour picker of the ColorPicker prefab: red, green and blue sliders; done writes the colour
-/// into colorDisplay and calls delgate.
+/// The colour picker of the ColorPicker prefab: red, green and blue sliders. A colour it is given or
+/// that is picked (done) is written into colorDisplay and reported through delgate.
 /// </summary>
 public class CustomColorPicker : MonoBehaviour
 {
@@ -24,19 +24,28 @@ public class CustomColorPicker : MonoBehaviour
     {
         for (int i = 0; i < channels.Length; i++)
             channels[i].value = color[i];
-        if (preview != null)
-            preview.color = color;
+        show(color);
     }
 
+    /// <summary>
+    /// The picked colour from the sliders; the picker closes.
+    /// </summary>
     public void done()
     {
         Color color = Color.white;
         for (int i = 0; i < channels.Length; i++)
             color[i] = channels[i].value;
+        show(color);
+        gameObject.SetActive(false);
+    }
+
+    void show(Color color)
+    {
+        if (preview != null)
+            preview.color = color;
         if (colorDisplay != null)
             colorDisplay.color = color;
         if (delgate != null)
             delgate();
-        gameObject.SetActive(false);
     }
 }

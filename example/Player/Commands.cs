@@ -110,7 +110,10 @@ public class Commands
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>An object by name or by the end of its path, active ones first; NAME#i is the i-th of several.</summary>
+    /// <summary>
+    /// An object by name or by the end of its path, active ones first (NAME#i is the i-th of
+    /// several), else an active button by its label.
+    /// </summary>
     public static GameObject Find(string name)
     {
         int nth = 0;
@@ -127,6 +130,9 @@ public class Commands
         GameObject found = all.Where(match).OrderBy(g => g.activeInHierarchy ? 0 : 1).Skip(nth).FirstOrDefault();
         if (found != null && rest != null)
             found = found.transform.Find(rest)?.gameObject;
+        // Else a button by the label it shows, as a person picks a file from a list.
+        if (found == null)
+            found = all.Where(g => g.activeInHierarchy && g.GetComponent<Button>() != null && g.GetComponentInChildren<Text>()?.text == name).Skip(nth).FirstOrDefault();
         if (found == null)
             throw new ArgumentException("no object " + name);
         return found;

@@ -185,6 +185,7 @@ public static class Scenes
         files.warningText = UI.Build(c, "Warning{Text:Text}");
         files.selectBtn = UI.Build(c, "SelectButton:Button+Image{Text:Text}");
         files.imageDisplay = UI.Build(c, "ImageDisplay:Image{Image:RawImage}");
+        files.backButton = UI.Build(files.transform, "BackButton:Button+Image");
 
         LoadWork work = Of<LoadWork>();
         work.contentHolder = InView(c, "Feed{PostTemplate:Image{Frame{Image:RawImage;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
@@ -204,6 +205,9 @@ public static class Scenes
         renderEditing.contentHolder = InView(c, "RenderContent{SubEffects:Image{Button:Button+Image{Text:Text;Arrow:Image}};SubLight:Image{Button:Button+Image{Text:Text;Arrow:Image}}}");
 
         ObjectsManager objects = Of<ObjectsManager>();
+        // One picker sets the selected object's colour.
+        GetColorPicker objectColor = (GetColorPicker)Wiring.Add(UI.Build(c, "ObjectColor"), typeof(GetColorPicker));
+        objects.colorPicker = manager.colorPicker = Of<Save_Load>().ColorPicker = objectColor;
         objects.objectsListContainer = InView(c, "ObjectsList{ObjectTemplate:Button+Image{Name:Text;ShowHide:Button+Image;Selected:Image;More:Button+Image}}");
         objects.camAxes = new GameObject("CamAxes");
         new GameObject("AxesCam").transform.SetParent(objects.camAxes.transform, false);
@@ -321,6 +325,8 @@ public static class Scenes
     /// <summary>What the scene's fields and sliders call when they change.</summary>
     static void Events(Cam cam)
     {
+        ObjectsManager objects = Of<ObjectsManager>();
+        objects.colorPicker.Onchange.AddPersistentListener(objects, "updateMatColor");
         MeshManager mesh = Of<MeshManager>();
         mesh.positionInput.Onchange.AddPersistentListener(mesh, "updatePos");
         mesh.scaleInput.Onchange.AddPersistentListener(mesh, "updateScale");

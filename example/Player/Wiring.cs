@@ -38,7 +38,7 @@ public static class Wiring
 
     /// <summary>Fields the scene leaves empty, as "Type.field": code fills them while it runs.</summary>
     public static readonly HashSet<string> empty = new HashSet<string> { "ObjectsManager.currentSculpter",
-        "events.ifThisIsDisabled", "events.disableIfEnabled", "events.disableWithMe", "OutEvent.disableWithMe", "OutEvent.enableWhenDisable", "DragHeader.headPointer" };
+        "events.ifThisIsDisabled", "events.disableIfEnabled", "events.disableWithMe", "OutEvent.disableWithMe", "OutEvent.enableWhenDisable", "DragHeader.headPointer", "GetColorPicker.myColorPicker" };
 
     /// <summary>What a widget's own prefab holds, built when the widget is made.</summary>
     public static readonly Dictionary<Type, Action<Component>> builders = new Dictionary<Type, Action<Component>>();
