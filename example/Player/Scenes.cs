@@ -336,6 +336,11 @@ public static class Scenes
         cam.zoomInput.OnchangeNumber.AddPersistentListener(cam, "setZoom");
         cam.FieldOfViewSlider.Onchange.AddPersistentListener(cam, "setFieldOfView");
         cam.projectionDropDown.onValueChanged.AddPersistentListener(cam, "setCamMode");
+        cam.projectionDropDown.AddOptions(new List<string> { "Perspective", "Orthographic" });
+        References references = Of<References>();
+        references.selection.AddOptions(new List<string> { "Front", "Side", "Top" });
+        references.renderMode.AddOptions(new List<string> { "Behind", "In front" });
+        Of<Save_Load>().orderDrop.AddOptions(new List<string> { "Date", "Name" });
     }
 
     /// <summary>The small behaviours that sit on panels, buttons and images.</summary>

@@ -130,3 +130,69 @@ public class FileTests
         Assert.Equal(84 + 50 * 1283, stl.Length);
     }
 }
+
+public class FileManagerTests
+{
+    [Fact]
+    public void TheFileViewBrowsesFiltersKeepsFavouritesAndChecksNames()
+    {
+        Play play = new Play();
+        string root = Path.Combine(play.data, "Sculpt+") + "/";
+        Directory.CreateDirectory(Path.Combine(root, "Models"));
+        File.WriteAllText(Path.Combine(root, "Models", "a.obj"), "v 0 0 0\n");
+        File.WriteAllText(Path.Combine(root, "Models", "b.txt"), "");
+        File.WriteAllBytes(Path.Combine(root, "Models", "pic.png"), new Texture2D(8, 4).EncodeToPNG());
+        string picked = null;
+        FileManager.instance.getPath("Pick", p => picked = p, root, false, ".obj,.png");
+        play.Run("frames 1", "click Models");
+        Assert.Equal(root + "Models/", play.Print("FileManager FileManager.currentPath"));
+        Assert.Equal(new[] { "a.obj", "pic.png" }, Object.FindObjectsOfType<UnityEngine.UI.Button>()
+            .Where(b => b.name == "FileTemplate(Clone)").Select(b => b.GetComponentInChildren<UnityEngine.UI.Text>().text).OrderBy(n => n));
+        play.Run("click pic.png");
+        Assert.True(FileManager.instance.imageDisplay.activeSelf);
+        Assert.Equal(8, FileManager.instance.imageDisplay.GetComponentInChildren<UnityEngine.UI.RawImage>().texture.width);
+        play.Run("call FileManager FileManager.addToFavs", "call FileManager FileManager.Back");
+        Assert.Equal(root, play.Print("FileManager FileManager.currentPath"));
+        play.Run("call FileManager FileManager.showFavsMenu", "click FavTemplate(Clone)");
+        Assert.Equal(root + "Models/", play.Print("FileManager FileManager.currentPath"));
+        play.Run("click a.obj", "call FileManager FileManager.selectFile");
+        Assert.Equal(root + "Models/a.obj", picked);
+        Assert.False(FileManager.isON);
+
+        FileManager.instance.getPath("Save", p => picked = p, root + "Models/", false, ".obj", false, true);
+        play.Run("type savingFileInput a");
+        Assert.False(FileManager.instance.selectBtn.GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.Equal("File with the same name exist.", FileManager.instance.warningText.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        play.Run("type savingFileInput a/b");
+        Assert.False(FileManager.instance.selectBtn.GetComponent<UnityEngine.UI.Button>().interactable);
+        play.Run("type savingFileInput c", "call FileManager FileManager.selectFile");
+        Assert.Equal(root + "Models/c.obj", picked);
+    }
+
+    [Fact]
+    public void ReferenceImagesSitOnTheirPlanesAndAreClearedByANewProject()
+    {
+        Play play = new Play();
+        play.Run("call Save_Load Save_Load.showWelcome false");
+        References references = Object.FindObjectOfType<References>();
+        File.WriteAllBytes(Path.Combine(play.data, "Sculpt+", "front.png"), new Texture2D(6, 3).EncodeToPNG());
+        play.Run("call References References.showRefsMenu", "call References References.LoadRef 0", "click front.png", "call FileManager FileManager.selectFile");
+        Assert.Equal(6, references.refs[0].mat.mainTexture.width);
+        Assert.Equal(6, references.refDisplay.GetComponent<UnityEngine.UI.RawImage>().texture.width);
+        Vector3 place = references.referencePlanes[0].transform.position;
+        play.Run("type widthField 2", "type heightField 3", "type offsetXField 1", "type offsetYField 0.5");
+        Assert.Equal(new Vector3(-2, 1, -3), references.referencePlanes[0].transform.localScale);
+        Play.Near(place + new Vector3(1, 0.5f, 0), references.referencePlanes[0].transform.position);
+        play.Run("call References References.enableRefTog false", "call References References.chnageOpacity 0.5");
+        Assert.False(references.referencePlanes[0].activeSelf);
+        Assert.Equal(0.5f, references.refs[2].mat2.GetFloat("_opacityValue"));
+        play.Run("call References References.setRefOn true");
+        Assert.True(references.ReferencesHolder.activeSelf);
+        play.Run("call References References.remove 0");
+        Assert.Equal("", references.refs[0].path);
+        play.Run("call References References.LoadRef 1", "click front.png", "call FileManager FileManager.selectFile", "call Manager Manager.newSession");
+        Assert.Equal("", references.refs[0].path2);
+        play.Run("frames 1");
+        Assert.True(references.refs[0].mat2.mainTexture == null);
+    }
+}
