@@ -318,11 +318,12 @@ public class Cam : MonoBehaviour {
 			editing = false;
 			opsPanel.SetActive(!editing);
 			editingPanel.SetActive(editing);
-			objectsManager.prepareObjectsForRendering();
+			prepareMats(true);
 			RenderImage.color = Color.clear;
 			cam.enabled = false;
 			renderNow();
 		} else {
+			prepareMats(false);
 			cam.enabled = true;
 			cam.orthographic = wasOrtho;
 			backgroundCanvas.worldCamera = cam;

@@ -124,14 +124,12 @@ public class Native : MonoBehaviour
     }
 
     public void sendRenderToDev() {
-        sendRenderToDevNow();
+        StartCoroutine(sendRenderToDevNow());
     }
 
-    void sendRenderToDevNow() {
+    System.Collections.IEnumerator sendRenderToDevNow() {
         Cam.dis.deleteTempRend();
-        StartCoroutine(Cam.dis.saveRender(true,true));
-        // The render coroutine has only made its first step here, so the file may not exist yet;
-        // then nothing is sent.
+        yield return StartCoroutine(Cam.dis.saveRender(true,true));
         string path = Cam.currentTempRenderPath;
         if (System.IO.File.Exists(path) &&  path.EndsWith(".jpg")) {
             this.Main.CallStatic("sendRenderToDev", jo, path);

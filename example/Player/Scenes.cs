@@ -46,6 +46,12 @@ public static class Scenes
             "ObjectsManager.showHideSprites 2", "ObjectsManager.showHideTex 2", "PrimitiveManager.mirrorButtons 3", "References.refs 3", "References.references 6",
             "References.referencePlanes 6", "Sculpter.quickInvertSprites 2", "user.signuploginImgs 2" })
             Wiring.sizes[size.Split(' ')[0]] = int.Parse(size.Split(' ')[1]);
+        // A list box's items are its child buttons.
+        Wiring.builders[typeof(UI_ListBox)] = c =>
+        {
+            for (int i = 0; i < 5; i++)
+                UI.Build(c.transform, c.name + i + ":Button+Image{Text:Text}").GetComponentInChildren<Text>().text = c.name + " " + i;
+        };
         Wiring.builders[typeof(myToggle)] = c =>
         {
             myToggle toggle = (myToggle)c;
@@ -130,6 +136,7 @@ public static class Scenes
         cam.rotSpeed = 10;
         cam.zoomSpeed = 2;
         camObject.GetComponent<Navigation>().rotSpeed = 10;
+        cam.logo = cam.logo2 = new Texture2D(250, 100) { name = "logo" };
         cam.cam = mainCam;
         cam.RenderCam = renderCam;
         foreach (GifRecorder gif in Object.FindObjectsOfType<GifRecorder>())
@@ -213,6 +220,7 @@ public static class Scenes
         new GameObject("AxesCam").transform.SetParent(objects.camAxes.transform, false);
 
         Preferences preferences = Of<Preferences>();
+        preferences.backgrounds = new[] { Placeholders.Texture("background0"), Placeholders.Texture("background1") };
         preferences.brushTracksHolder = UI.Build(c, "BrushTracks{Track0:RawImage+Shape;Track1:RawImage+Shape;Track2:RawImage+Shape}");
         Sculpter sculpter = Of<Sculpter>();
         sculpter.brushTracks = Enumerable.Range(0, 3).Select(i => preferences.brushTracksHolder.transform.GetChild(i).gameObject).ToArray();
@@ -337,6 +345,9 @@ public static class Scenes
         cam.FieldOfViewSlider.Onchange.AddPersistentListener(cam, "setFieldOfView");
         cam.projectionDropDown.onValueChanged.AddPersistentListener(cam, "setCamMode");
         cam.projectionDropDown.AddOptions(new List<string> { "Perspective", "Orthographic" });
+        Preferences preferences = Of<Preferences>();
+        preferences.orientation.Onchange.AddPersistentListener(preferences, "orientationChanged");
+        preferences.background.Onchange.AddPersistentListener(preferences, "backgroundChanged");
         References references = Of<References>();
         references.selection.AddOptions(new List<string> { "Front", "Side", "Top" });
         references.renderMode.AddOptions(new List<string> { "Behind", "In front" });

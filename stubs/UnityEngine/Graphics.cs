@@ -131,7 +131,7 @@ namespace UnityEngine
                 if (!_own && _material != null) { _material = new Material(_material); _own = true; }
                 return _material;
             }
-            set { _material = value; _own = false; }
+            set { _material = value; _own = true; }
         }
         public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
         public virtual Bounds bounds
