@@ -146,8 +146,9 @@ public static class Scenes
         }
         Wiring.Wire(Engine.Roots());
         Events(cam);
-        // The file view is a panel that opens on demand.
+        // The file view and the image viewer are panels that open on demand.
         Of<FileManager>().gameObject.SetActive(false);
+        Of<ImageViewer>().gameObject.SetActive(false);
         // Panels read the last tap's time before Inputs (early on, as Sculpter reads its touches)
         // restarts it for this frame.
         Of<Manager>().menu.transform.SetAsFirstSibling();
@@ -245,6 +246,10 @@ public static class Scenes
         Engine.Store(baseMesh);
         primitives.prims = new[] { "Sphere", "Plane", "Cube", "Torus", "Base" }
             .Select(n => new PrimitiveManager.prim { name = n, sprite = Placeholders.Sprite(n), meshFilter = n == "Base" ? baseMesh.GetComponent<MeshFilter>() : null }).ToArray();
+
+        ImageViewer viewer = Of<ImageViewer>();
+        viewer.imageDisplay = UI.Build(viewer.transform, "Image:RawImage").GetComponent<RawImage>();
+        viewer.imageDisplayRect = viewer.imageDisplay.rectTransform;
 
         RenderImagesManager renders = Of<RenderImagesManager>();
         renders.rendersContainerUploads = InView(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage};Title{Text:Text};Buttons{Delete:Button+Image}}}");

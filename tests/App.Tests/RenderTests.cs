@@ -120,3 +120,31 @@ public class RenderTests
         Assert.Equal(0, Object.FindObjectOfType<Preferences>().orientation.selctedIndex);
     }
 }
+
+public class ImageViewerTests
+{
+    [Fact]
+    public void TheViewerPansOnlyWhenZoomedAndZoomsBetweenOneAndTwo()
+    {
+        Play play = new Play();
+        UnityEngine.UI.RawImage source = new GameObject("Shot", typeof(UnityEngine.UI.RawImage)).GetComponent<UnityEngine.UI.RawImage>();
+        source.texture = new Texture2D(40, 20);
+        ImageViewer.showImage(source);
+        RectTransform image = ImageViewer.dis.imageDisplayRect;
+        Assert.True(ImageViewer.dis.gameObject.activeSelf);
+        play.Run("drag 300 600 400 700 4");
+        Assert.Equal(Vector2.zero, image.anchoredPosition);
+
+        play.Run("touch 0 begin 300 640", "touch 1 begin 420 640");
+        for (int i = 1; i <= 20; i++)
+            play.Run("touch 0 move " + (300 - 40 * i) + " 640", "touch 1 move " + (420 + 40 * i) + " 640");
+        play.Run("touch 0 end 0 640", "touch 1 end 720 640");
+        Assert.Equal(new Vector2(1440, 2560), image.sizeDelta);
+        image.anchoredPosition = Vector2.zero;
+        play.Run("drag 300 600 400 700 4");
+        Assert.Equal(new Vector2(100, 100), image.anchoredPosition);
+
+        play.Run("call ImageViewer ImageViewer.close");
+        Assert.False(ImageViewer.dis.gameObject.activeSelf);
+    }
+}
