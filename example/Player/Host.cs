@@ -13,6 +13,8 @@ using UnityEngine;
 /// </summary>
 public static class Host
 {
+    static readonly string hosts = Environment.GetEnvironmentVariable("UNITY_HOSTS");
+
     /// <summary>--data DIR, --web URL and --platform NAME; then loads scene 0.</summary>
     public static void Start(string data, string web = null, string platform = null)
     {
@@ -25,8 +27,7 @@ public static class Host
         if (web != null)
         {
             Scenes.website = web.TrimEnd('/');
-            string hosts = Environment.GetEnvironmentVariable("UNITY_HOSTS");
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", (string.IsNullOrEmpty(hosts) ? "" : hosts + ",") + "www.reddit.com=" + Scenes.website);
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", "www.reddit.com=" + Scenes.website + (string.IsNullOrEmpty(hosts) ? "" : "," + hosts));
         }
         if (platform != null)
             Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
@@ -74,6 +75,9 @@ public static class Host
     public static void Frames(int count)
     {
         for (int i = 0; i < count && (i == 0 || !Application.isQuitting); i++)
+        {
+            Web.Settle();
             Engine.Frame();
+        }
     }
 }

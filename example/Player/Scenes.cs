@@ -146,9 +146,11 @@ public static class Scenes
         }
         Wiring.Wire(Engine.Roots());
         Events(cam);
-        // The file view and the image viewer are panels that open on demand.
+        // The file view, image viewer, feed and reward panels open on demand.
         Of<FileManager>().gameObject.SetActive(false);
         Of<ImageViewer>().gameObject.SetActive(false);
+        Of<LoadWork>().gameObject.SetActive(false);
+        Of<Reward_ed>().gameObject.SetActive(false);
         // Panels read the last tap's time before Inputs (early on, as Sculpter reads its touches)
         // restarts it for this frame.
         Of<Manager>().menu.transform.SetAsFirstSibling();
@@ -273,6 +275,12 @@ public static class Scenes
         Widgets(c, manager, camObject);
         Gizmos();
         Tube();
+
+        user account = Of<user>();
+        account.loginsigneupPanel = UI.Build(c, "LoginSignup:Image{Tabs;Signup;Login}");
+        account.stayLoggedIn = UI.Build(c, "StayLoggedIn:Toggle").GetComponent<Toggle>();
+        account.waitingscrren = UI.Build(c, "WaitingScreen:Image");
+        account.signuploginBtn = UI.Build(c, "SignupLoginButton:Button+Image{Text:Text}");
 
         Save_Load saveLoad = Of<Save_Load>();
         saveLoad.recentProjectsHolder = InView(c, "RecentProjects{ProjectTemplate:Button+Image{Name:Text+Button;More:Button+Image}}");

@@ -8,9 +8,17 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    internal static class Web
+    public static class Web
     {
         internal static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static int pending;
+
+        /// <summary>Waits for the requests under way, so that a host's frames don't outrun them.</summary>
+        public static void Settle()
+        {
+            for (int i = 0; i < 3000 && System.Threading.Volatile.Read(ref pending) > 0; i++)
+                System.Threading.Thread.Sleep(5);
+        }
 
         /// <summary>UNITY_HOSTS ("host=http://127.0.0.1:8090,...") sends a host that the code names to this machine.</summary>
         internal static string Route(string url)
@@ -27,6 +35,7 @@ namespace UnityEngine
 
         internal static async Task<(long code, byte[] body, string error)> Fetch(string url, HttpContent post, Dictionary<string, string> headers)
         {
+            System.Threading.Interlocked.Increment(ref pending);
             try
             {
                 if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
@@ -42,6 +51,7 @@ namespace UnityEngine
                 return ((long)res.StatusCode, body, res.IsSuccessStatusCode ? null : (int)res.StatusCode + " " + res.ReasonPhrase);
             }
             catch (Exception e) { return (0, new byte[0], e.InnerException?.Message ?? e.Message); }
+            finally { System.Threading.Interlocked.Decrement(ref pending); }
         }
     }
 

@@ -22,12 +22,17 @@ public class Play
             Run("frames 1", "send Main requestComplete 1", "frames 120");
     }
 
+    /// <summary>Everything the Player has printed so far.</summary>
+    public readonly System.Text.StringBuilder log = new System.Text.StringBuilder();
+
     public string Run(params string[] lines)
     {
         output.GetStringBuilder().Clear();
         foreach (string line in lines)
             commands.Do(line);
-        return output.ToString();
+        string said = output.ToString();
+        log.Append(said);
+        return said;
     }
 
     /// <summary>Runs frames until work on another thread has shown its result, as a person waits.</summary>
