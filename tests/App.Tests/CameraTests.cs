@@ -5,17 +5,11 @@ public class CameraTests
 {
     static Transform Pivot => Camera.main.transform.parent;
 
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
 
     [Fact]
     public void DraggingOffTheObjectTurnsTheViewAndTheWheelAndVMoveIt()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("touch 0 begin 60 200", "touch 0 move 60 260", "touch 0 move 60 320", "touch 0 end 60 320", "frames 2");
         Assert.NotEqual(Quaternion.identity, Pivot.rotation);
         Assert.Equal(0, Object.FindObjectOfType<ObjectsManager>().objects[0].dataTrack.Count - 1);
@@ -35,7 +29,7 @@ public class CameraTests
     [Fact]
     public void ViewButtonsAndSettingsSetTheCamera()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call MainCamera Cam.setViewRotaion 1");
         Assert.True(Quaternion.Angle(Quaternion.Euler(0, 180, 0), Pivot.rotation) < 0.01f);
         // Past the list, the button turns the view to its inverse.

@@ -5,14 +5,7 @@ using Xunit;
 
 public class FileTests
 {
-    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
 
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
 
     static string Projects(Play play) => Path.Combine(play.data, "Sculpt+", "Projects");
 
@@ -26,15 +19,15 @@ public class FileTests
     [Fact]
     public void ASavedProjectOpensAsItWas()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");
-        GameObject cube = Objects.currentSculpter;
+        GameObject cube = Play.Objects.currentSculpter;
         cube.transform.position = new Vector3(1, 2, 3);
         cube.transform.localScale = new Vector3(2, 2, 2);
         Mesh mesh = cube.GetComponent<MeshFilter>().mesh;
         mesh.colors = mesh.colors.Select((c, i) => new Color(0.5f, 0.25f, 0, i % 2)).ToArray();
         play.Run("call Mirror Mirror.mirrorObject 2", "call MatSelection MatSelection.selectMat 2", "call ObjectsManager ObjectsManager.showHide 0");
-        Objects.objects[1].color = new Color(1, 0, 0, 1);
+        Play.Objects.objects[1].color = new Color(1, 0, 0, 1);
         Vector3[] vertices = mesh.vertices;
         Color[] colors = mesh.colors;
         File.WriteAllBytes(Path.Combine(play.data, "Sculpt+", "ref.png"), new Texture2D(4, 4).EncodeToPNG());
@@ -44,7 +37,7 @@ public class FileTests
         Assert.Equal("first", play.Print("Manager Manager.projectName.text"));
 
         play.Run("call Manager Manager.newSession", "call Save_Load Save_Load.showWelcome true", "click RecentProjects/ProjectTemplate(Clone)", "frames 30");
-        ObjectsManager.Objects loaded = Objects.objects[1];
+        ObjectsManager.Objects loaded = Play.Objects.objects[1];
         Assert.Equal("Cube", loaded.go.name);
         Assert.Equal(vertices, loaded.mesh.vertices);
         Assert.Equal(36, loaded.mesh.triangles.Length);
@@ -54,14 +47,14 @@ public class FileTests
         Assert.Equal(1, loaded.mirrorAxes);
         Assert.Equal(2, loaded.matIndex);
         Assert.Equal(new Color(1, 0, 0, 1), loaded.color);
-        Assert.False(Objects.objects[0].go.activeSelf);
+        Assert.False(Play.Objects.objects[0].go.activeSelf);
         Assert.Equal(Path.Combine(play.data, "Sculpt+", "ref.png"), Object.FindObjectOfType<References>().refs[0].path);
     }
 
     [Fact]
     public void BadEmptyAndTakenNamesAreRefused()
     {
-        Play play = Start();
+        Play play = Play.Working();
         SaveAs(play, "");
         Assert.Equal("Enter a name for this project.", LastNotice);
         SaveAs(play, "a/b");
@@ -75,7 +68,7 @@ public class FileTests
     [Fact]
     public void RecentProjectsKeepTheNewestFirstAndAtMostEight()
     {
-        Play play = Start();
+        Play play = Play.Working();
         for (int i = 0; i < 10; i++)
             Save_Load.dis.updateRecentProjects("p" + i);
         Save_Load.dis.updateRecentProjects("p3");
@@ -86,22 +79,22 @@ public class FileTests
     [Fact]
     public void ABrokenFileGivesADialogAndLoadsNothing()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Directory.CreateDirectory(Projects(play));
         File.WriteAllText(Path.Combine(Projects(play), "broken.sculpt+"), "2 0\nSphere 3 x\n");
         play.Run("call Save_Load Save_Load.openFile", "click broken.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
         Assert.Equal("failed to load project", play.Print("Message(Clone)/Bg/Title Text.text"));
-        Assert.DoesNotContain(Objects.objects, o => !o.deleted && o.go.name != "Sphere");
+        Assert.DoesNotContain(Play.Objects.objects, o => !o.deleted && o.go.name != "Sphere");
     }
 
     [Fact]
     public void ProjectsAreImportedIntoTheSceneAndDeletedButNotWhenOpen()
     {
-        Play play = Start();
+        Play play = Play.Working();
         SaveAs(play, "one");
         play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");
         play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click one.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
-        Assert.Equal(3, Objects.objects.Count(o => !o.deleted));
+        Assert.Equal(3, Play.Objects.objects.Count(o => !o.deleted));
 
         play.Run("call Save_Load Save_Load.showLoadProjectMenu true", "call Save_Load Save_Load.projectPopUp 0", "click Message(Clone)/Buttons/No");
         Assert.Equal("Close \"" + Save_Load.dis.projects[0] + "\" before deleting it.", LastNotice);
@@ -113,13 +106,13 @@ public class FileTests
     [Fact]
     public void ObjFilesComeInOneObjectAGroupAndGoOutWithStl()
     {
-        Play play = Start();
+        Play play = Play.Working();
         string obj = Path.Combine(play.data, "Sculpt+", "two.obj");
         File.WriteAllText(obj, "g first\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\ng second\nv 0 0 1\nv 1 0 1\nv 0 1 1\nf -3 -2 -1\n");
         play.Run("call Save_Load Save_Load.importMesh 1", "click two.obj", "call FileManager FileManager.selectFile", "frames 10");
-        Assert.Equal(new[] { "Sphere", "first", "second" }, Objects.objects.Select(o => o.go.name));
-        Assert.Equal(6, Objects.objects[1].mesh.triangles.Length);
-        Assert.Equal(3, Objects.objects[2].mesh.vertexCount);
+        Assert.Equal(new[] { "Sphere", "first", "second" }, Play.Objects.objects.Select(o => o.go.name));
+        Assert.Equal(6, Play.Objects.objects[1].mesh.triangles.Length);
+        Assert.Equal(3, Play.Objects.objects[2].mesh.vertexCount);
 
         play.Run("call Save_Load Save_Load.showExportMenu 0", "type savingFileInput all", "call FileManager FileManager.selectFile", "frames 5");
         string exported = Path.Combine(play.data, "Sculpt+", "all.obj");

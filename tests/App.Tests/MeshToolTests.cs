@@ -4,20 +4,13 @@ using Xunit;
 
 public class MeshToolTests
 {
-    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
-    static GameObject Current => Objects.currentSculpter;
+    static GameObject Current => Play.Objects.currentSculpter;
 
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
 
     [Fact]
     public void NumberDialogsAnswerThroughTheNativeSide()
     {
-        Play play = Start();
+        Play play = Play.Working();
         string asked = play.Run("click MeshManager/positionInput/boxes0");
         Assert.Contains("Android showDialogue3", asked);
         play.Run("send NativeNative Dialogue3Result 1.234,2,-3");
@@ -38,7 +31,7 @@ public class MeshToolTests
     [Fact]
     public void FlipMirrorsTheMeshOnItsAxis()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Vector3[] before = Current.GetComponent<MeshFilter>().mesh.vertices;
         play.Run("call MeshManager MeshManager.flipMesh 0");
         Vector3[] after = Current.GetComponent<MeshFilter>().mesh.vertices;
@@ -51,9 +44,9 @@ public class MeshToolTests
     [Fact]
     public void AMirrorCopyFollowsTheObjectReflected()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call Mirror Mirror.mirrorObject 1");
-        GameObject mirror = Objects.objects[0].mirror;
+        GameObject mirror = Play.Objects.objects[0].mirror;
         Assert.NotNull(mirror);
         Current.transform.position = new Vector3(2, 1, 0);
         play.Run("frames 1");
@@ -64,20 +57,20 @@ public class MeshToolTests
         Assert.Equal(1, Object.FindObjectOfType<Mirror>().mirrorList.selctedIndex);
         play.Run("call Mirror Mirror.mirrorObject 0", "frames 1");
         Assert.True(mirror == null);
-        Assert.Equal(-1, Objects.objects[0].mirrorAxes);
+        Assert.Equal(-1, Play.Objects.objects[0].mirrorAxes);
     }
 
     [Fact]
     public void GizmoDragsMoveTheObjectWithSnappingAndRecordOneStep()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call ModeSelection ModeSelection.setMode 2", "call GizmosManager GizmosManager.setCurrentTool 0", "frames 2");
         Assert.True(GizmosManager.dis.isGizmos);
-        int history = Objects.globalMeshData.Count;
+        int history = Play.Objects.globalMeshData.Count;
         Vector3 handle = Camera.main.WorldToScreenPoint(GameObject.Find("Gmx").transform.position);
         play.Run("drag " + handle.x + " " + handle.y + " " + (handle.x + 50) + " " + handle.y + " 5");
         Assert.Equal(1, Current.transform.position.x, 3);
-        Assert.Equal(history + 1, Objects.globalMeshData.Count);
+        Assert.Equal(history + 1, Play.Objects.globalMeshData.Count);
 
         play.Run("type snapPos 0.75");
         handle = Camera.main.WorldToScreenPoint(GameObject.Find("Gmx").transform.position);
@@ -96,7 +89,7 @@ public class MeshToolTests
     [Fact]
     public void ATubeStaysBetweenItsSpheres()
     {
-        Play play = Start();
+        Play play = Play.Working();
         GameObject tube = GameObject.Find("Tube");
         GameObject second = GameObject.Find("ZSphere2");
         second.transform.position = new Vector3(3, 4, 5);

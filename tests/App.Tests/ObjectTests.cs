@@ -4,53 +4,45 @@ using Xunit;
 
 public class ObjectTests
 {
-    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
 
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
 
     [Fact]
     public void PrimitivesAreMadeFromThePickedEntryOrByDragging()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call PrimitiveManager PrimitiveManager.showPrims", "call PrimitiveManager PrimitiveManager.loadPrims 0",
             "click PrimTemplate(Clone)/Button#2", "call PrimitiveManager PrimitiveManager.createNow");
-        Assert.Equal("Cube", Objects.objects[1].go.name);
-        Assert.Equal(12, Objects.objects[1].mesh.triangles.Length / 3);
+        Assert.Equal("Cube", Play.Objects.objects[1].go.name);
+        Assert.Equal(12, Play.Objects.objects[1].mesh.triangles.Length / 3);
 
         play.Run("call PrimitiveManager PrimitiveManager.loadPrims 1", "click PrimTemplate(Clone)/Button#0", "call PrimitiveManager PrimitiveManager.createNow");
-        Assert.Equal("Base", Objects.objects[2].go.name);
+        Assert.Equal("Base", Play.Objects.objects[2].go.name);
 
-        Objects.PrimitiveManager.dragCreate.isOn = true;
+        Play.Objects.PrimitiveManager.dragCreate.isOn = true;
         play.Run("call PrimitiveManager PrimitiveManager.loadPrims 0", "click PrimTemplate(Clone)/Button#1", "call PrimitiveManager PrimitiveManager.createNow",
             "drag 360 640 360 840 5");
-        Assert.Equal(4, Objects.objects.Count);
-        Assert.Equal("Plane", Objects.objects[3].go.name);
-        Assert.Equal(2, Objects.objects[3].go.transform.localScale.x, 1);
+        Assert.Equal(4, Play.Objects.objects.Count);
+        Assert.Equal("Plane", Play.Objects.objects[3].go.name);
+        Assert.Equal(2, Play.Objects.objects[3].go.transform.localScale.x, 1);
         Assert.False(PrimitiveManager.isDrag);
     }
 
     [Fact]
     public void ShapesDraggedOutWithMergeOnJoinTheFirst()
     {
-        Play play = Start();
-        PrimitiveManager primitives = Objects.PrimitiveManager;
+        Play play = Play.Working();
+        PrimitiveManager primitives = Play.Objects.PrimitiveManager;
         primitives.dragCreate.isOn = true;
         primitives.continuousTog.isOn = true;
         primitives.mergeTog.isOn = true;
         play.Run("click PrimTemplate(Clone)/Button#2", "call PrimitiveManager PrimitiveManager.createNow", "drag 360 640 360 700 3", "drag 370 650 370 700 3");
-        Assert.True(Objects.objects[2].deleted);
-        Assert.Equal(16, Objects.objects[1].mesh.vertexCount);
+        Assert.True(Play.Objects.objects[2].deleted);
+        Assert.Equal(16, Play.Objects.objects[1].mesh.vertexCount);
     }
 }
 
 public class ObjectListTests
 {
-    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
 
     static Play StartWithCube()
     {
@@ -64,28 +56,28 @@ public class ObjectListTests
     {
         Play play = StartWithCube();
         play.Run("click ObjectTemplate(Clone)#0");
-        Assert.Equal(0, Objects.currentSculpterIndex);
+        Assert.Equal(0, Play.Objects.currentSculpterIndex);
         play.Run("click ObjectTemplate(Clone)#1/ShowHide");
-        Assert.False(Objects.objects[1].go.activeSelf);
+        Assert.False(Play.Objects.objects[1].go.activeSelf);
         play.Run("click ObjectTemplate(Clone)#1/ShowHide");
 
         play.Run("pointer down ObjectTemplate(Clone)#1", "frames 15");
-        Assert.True(Objects.popUp.activeSelf);
+        Assert.True(Play.Objects.popUp.activeSelf);
         play.Run("call ObjectsManager ObjectsManager.popSelectedItem 2", "keyboard Box");
-        Assert.Equal("Box", Objects.objects[1].go.name);
+        Assert.Equal("Box", Play.Objects.objects[1].go.name);
         Assert.Equal("Box", play.Print("ObjectTemplate(Clone)#1/Name Text.text"));
 
-        Objects.objects[1].go.transform.position = new Vector3(1, 2, 3);
+        Play.Objects.objects[1].go.transform.position = new Vector3(1, 2, 3);
         play.Run("call ObjectsManager ObjectsManager.popSelectedItem 4");
-        Assert.Equal(Vector3.zero, Objects.objects[1].go.transform.position);
+        Assert.Equal(Vector3.zero, Play.Objects.objects[1].go.transform.position);
 
         play.Run("call ObjectsManager ObjectsManager.popSelectedItem 7");
-        Assert.Equal(3, Objects.objects.Count);
-        Assert.Equal(8, Objects.objects[2].mesh.vertexCount);
+        Assert.Equal(3, Play.Objects.objects.Count);
+        Assert.Equal(8, Play.Objects.objects[2].mesh.vertexCount);
 
         play.Run("call ObjectsManager ObjectsManager.showPopUp 2", "call ObjectsManager ObjectsManager.popSelectedItem 3", "click Message(Clone)/Buttons/No");
-        Assert.True(Objects.objects[2].deleted);
-        Assert.False(Objects.objects[2].go.activeSelf);
+        Assert.True(Play.Objects.objects[2].deleted);
+        Assert.False(Play.Objects.objects[2].go.activeSelf);
     }
 
     [Fact]
@@ -93,19 +85,19 @@ public class ObjectListTests
     {
         Play play = StartWithCube();
         play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.moveObject -1");
-        Assert.Equal("Sphere", Objects.objects[0].go.name);
+        Assert.Equal("Sphere", Play.Objects.objects[0].go.name);
         play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.moveObject 1");
-        Assert.Equal("Cube", Objects.objects[0].go.name);
-        Assert.Equal(1, Objects.currentSculpterIndex);
+        Assert.Equal("Cube", Play.Objects.objects[0].go.name);
+        Assert.Equal(1, Play.Objects.currentSculpterIndex);
         play.Run("call ObjectsManager ObjectsManager.showPopUp 1", "call ObjectsManager ObjectsManager.moveObject 1");
-        Assert.Equal("Sphere", Objects.objects[1].go.name);
+        Assert.Equal("Sphere", Play.Objects.objects[1].go.name);
     }
 
     [Fact]
     public void UndoAndRedoWalkTheHistoryAcrossObjects()
     {
         Play play = StartWithCube();
-        ObjectsManager.Objects sphere = Objects.objects[0], cube = Objects.objects[1];
+        ObjectsManager.Objects sphere = Play.Objects.objects[0], cube = Play.Objects.objects[1];
         play.Run("call ObjectsManager ObjectsManager.setCurrentObject 0");
         play.Run("call MeshManager MeshManager.updatePos 1 0 0");
         Assert.Equal(new Vector3(1, 0, 0), sphere.go.transform.position);
@@ -120,10 +112,10 @@ public class ObjectListTests
 
         // A new change drops what could be redone.
         play.Run("call ObjectsManager ObjectsManager.undoRedo -1", "call ObjectsManager ObjectsManager.setCurrentObject 1", "call MeshManager MeshManager.updatePos 0 2 0");
-        int count = Objects.globalMeshData.Count;
+        int count = Play.Objects.globalMeshData.Count;
         play.Run("call ObjectsManager ObjectsManager.undoRedo 1");
         Assert.Equal(Vector3.zero, sphere.go.transform.position);
-        Assert.Equal(count, Objects.globalMeshData.Count);
+        Assert.Equal(count, Play.Objects.globalMeshData.Count);
 
         // A deleted object comes back with undo.
         play.Run("call ObjectsManager ObjectsManager.deleteObjectNow 1");
@@ -139,7 +131,7 @@ public class ObjectListTests
         Preferences.undoLimit = 0;
         for (int i = 0; i < 15; i++)
             play.Run("call MeshManager MeshManager.updatePos " + i + " 0 0");
-        Assert.Equal(undoStack.instance.lengths[0], Objects.globalMeshData.Count);
+        Assert.Equal(undoStack.instance.lengths[0], Play.Objects.globalMeshData.Count);
     }
 
     [Fact]
@@ -147,8 +139,8 @@ public class ObjectListTests
     {
         Play play = StartWithCube();
         play.Run("call MeshManager MeshManager.subdevideMesh");
-        play.Until(() => Objects.objects[1].mesh.vertexCount != 8);
-        Mesh cube = Objects.objects[1].mesh;
+        play.Until(() => Play.Objects.objects[1].mesh.vertexCount != 8);
+        Mesh cube = Play.Objects.objects[1].mesh;
         Assert.Equal(48, cube.triangles.Length / 3);
         Assert.Equal(8 + 18, cube.vertexCount);
 
@@ -156,7 +148,7 @@ public class ObjectListTests
         Sculpter.subLimits[1] = 26 * 4 - 1;
         play.Run("call MeshManager MeshManager.subdevideMesh", "frames 5");
         Sculpter.subLimits[1] = limit;
-        Assert.Equal(26, Objects.objects[1].mesh.vertexCount);
+        Assert.Equal(26, Play.Objects.objects[1].mesh.vertexCount);
         Assert.Equal("Subdivision limit reached", popMessage.pms.Last().GetComponent<popMessageInstance>().message);
     }
 
@@ -165,16 +157,16 @@ public class ObjectListTests
     {
         Play play = new Play();
         play.Run("call Save_Load Save_Load.showWelcome false");
-        Objects.remeshinput.value = "0.3";
+        Play.Objects.remeshinput.value = "0.3";
         int limit = Sculpter.subLimits[1];
         Sculpter.subLimits[1] = 10;
         play.Run("call ObjectsManager ObjectsManager.remesh");
         play.Until(() => popMessage.pms.Count > 0);
         Sculpter.subLimits[1] = limit;
-        Assert.Equal(642, Objects.objects[0].mesh.vertexCount);
+        Assert.Equal(642, Play.Objects.objects[0].mesh.vertexCount);
         play.Run("call ObjectsManager ObjectsManager.remesh");
-        play.Until(() => Objects.objects[0].mesh.vertexCount != 642);
-        Mesh mesh = Objects.objects[0].mesh;
+        play.Until(() => Play.Objects.objects[0].mesh.vertexCount != 642);
+        Mesh mesh = Play.Objects.objects[0].mesh;
         Assert.InRange(mesh.vertexCount, 20, 641);
         Assert.All(mesh.triangles, t => Assert.InRange(t, 0, mesh.vertexCount - 1));
         Assert.NotEmpty(mesh.triangles);

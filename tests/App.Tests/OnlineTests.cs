@@ -25,13 +25,6 @@ public class OnlineTests : IDisposable
     static user User => UnityEngine.Object.FindObjectOfType<user>();
     static string LastNotice => popMessage.pms.Last(p => p != null).GetComponent<popMessageInstance>().message;
 
-    Play Start()
-    {
-        Play play = new Play(true, null, server.address);
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
-
     /// <summary>Signs up through the form; the server prints the new password, or null when it refused.</summary>
     static string SignUp(Play play, string name)
     {
@@ -54,7 +47,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void SignUpLogInChangeThePasswordAndLogOut()
     {
-        Play play = Start();
+        Play play = Play.Working(server.address);
         string password = SignUp(play, "anna");
         Assert.NotNull(password);
         Assert.Null(SignUp(play, "anna"));
@@ -86,7 +79,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void NamesAndEmailsAreCheckedBeforeAsking()
     {
-        Play play = Start();
+        Play play = Play.Working(server.address);
         play.Run("type username_signupfield an na", "call user user.signup");
         Assert.Equal("Only \"A-Z a-z 0-9 _\" Characters are allowed in the username.", LastNotice);
         play.Run("type username_signupfield anna", "type email_signupfield anna@", "call user user.signup");
@@ -98,7 +91,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void ARenderOfASavedProjectIsUploadedListedAndDeleted()
     {
-        Play play = Start();
+        Play play = Play.Working(server.address);
         play.Run("call MainCamera Cam.render", "call MainCamera Cam.UploadRender");
         Assert.Equal("You have to save this project before uploading.", LastNotice);
         Assert.Equal("you need to Login before uploading. (Preferences)", popMessage.pms[popMessage.pms.Count - 2].GetComponent<popMessageInstance>().message);
@@ -126,7 +119,7 @@ public class OnlineTests : IDisposable
         for (int i = 0; i < 18; i++)
             File.WriteAllBytes(Path.Combine(feed, "artist" + i.ToString("00") + "_" + (i * 1234) + ".png"), new Texture2D(4, 2).EncodeToPNG());
         File.WriteAllText(Path.Combine(feed, "aardvark_5.txt"), "Question");
-        Play play = Start();
+        Play play = Play.Working(server.address);
         play.Run("call LoadWork LoadWork.show");
         play.Until(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text == "artist14"));
         string[] authors = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.name == "Author").Select(t => t.text).ToArray();

@@ -35,6 +35,16 @@ public class Play
         return said;
     }
 
+    /// <summary>Booted, with the welcome screen closed, as a person starts working.</summary>
+    public static Play Working(string web = null)
+    {
+        Play play = new Play(true, null, web);
+        play.Run("call Save_Load Save_Load.showWelcome false");
+        return play;
+    }
+
+    public static ObjectsManager Objects => UnityEngine.Object.FindObjectOfType<ObjectsManager>();
+
     /// <summary>Runs frames until work on another thread has shown its result, as a person waits.</summary>
     public void Until(Func<bool> done)
     {

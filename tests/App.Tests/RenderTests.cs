@@ -5,15 +5,8 @@ using Xunit;
 
 public class RenderTests
 {
-    static ObjectsManager Objects => Object.FindObjectOfType<ObjectsManager>();
     static Cam Cam => Object.FindObjectOfType<Cam>();
 
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
 
     [Fact]
     public void MatcapsShadingAndTheColourPickerDressTheObject()
@@ -25,29 +18,29 @@ public class RenderTests
         MatSelection mats = Object.FindObjectOfType<MatSelection>();
         Assert.Equal(5, mats.mats.Length);
         play.Run("click MatTemplate(Clone)#4/Button");
-        Assert.Equal(5, Objects.objects[0].mat.GetTexture("_MatCap").width);
-        Assert.Equal(4, Objects.objects[0].matIndex);
+        Assert.Equal(5, Play.Objects.objects[0].mat.GetTexture("_MatCap").width);
+        Assert.Equal(4, Play.Objects.objects[0].matIndex);
 
         play.Run("call ObjectsManager ObjectsManager.changeShading 1");
-        Assert.Equal(Objects.flatShader, Objects.objects[0].mat.shader);
+        Assert.Equal(Play.Objects.flatShader, Play.Objects.objects[0].mat.shader);
 
         play.Run("click ObjectColor", "set ColorPicker(Clone)/G Slider.value 0.5", "click ColorPicker(Clone)/Done");
-        Assert.Equal(new Color(1, 0.5f, 1, 1), Objects.objects[0].color);
-        Assert.Equal(new Color(1, 0.5f, 1, 1), Objects.objects[0].mat.GetColor("_Color"));
+        Assert.Equal(new Color(1, 0.5f, 1, 1), Play.Objects.objects[0].color);
+        Assert.Equal(new Color(1, 0.5f, 1, 1), Play.Objects.objects[0].mat.GetColor("_Color"));
 
         play.Run("call MainCamera Cam.colorsInSculptMode true");
-        Assert.Equal(1, Objects.objects[0].mat.GetFloat("_vertColors"));
+        Assert.Equal(1, Play.Objects.objects[0].mat.GetFloat("_vertColors"));
     }
 
     [Fact]
     public void RendersAreNumberedWatermarkedAndPngWhenTransparent()
     {
-        Play play = Start();
+        Play play = Play.Working();
         string renders = Path.Combine(play.data, "Sculpt+", "Renders");
         Directory.CreateDirectory(renders);
         File.WriteAllText(Path.Combine(renders, "untitled_Render_00001.jpg"), "taken");
         play.Run("call MainCamera Cam.render");
-        Assert.Equal(1, Objects.objects[0].mat.GetFloat("_render"));
+        Assert.Equal(1, Play.Objects.objects[0].mat.GetFloat("_render"));
         play.Run("call MainCamera Cam.saveRenderNow", "frames 30");
         string second = Path.Combine(renders, "untitled_Render_00002.jpg");
         Assert.True(File.Exists(second));
@@ -64,7 +57,7 @@ public class RenderTests
         Cam.transparentTog.isOn = false;
         Assert.Contains("Android sendRenderToDev", play.Run("call Native Native.sendRenderToDev", "frames 30"));
         play.Run("call MainCamera Cam.render");
-        Assert.Equal(0, Objects.objects[0].mat.GetFloat("_render"));
+        Assert.Equal(0, Play.Objects.objects[0].mat.GetFloat("_render"));
     }
 
     [Fact]
@@ -75,7 +68,7 @@ public class RenderTests
         Screen.height = 128;
         try
         {
-            Play play = Start();
+            Play play = Play.Working();
             play.Run("call GifRecorder GifRecorder.startRecording", "type savingFileInput turn", "call FileManager FileManager.selectFile", "frames 300");
             string gif = Path.Combine(play.data, "Sculpt+", "turn.gif");
             using (SixLabors.ImageSharp.Image image = SixLabors.ImageSharp.Image.Load(gif))
@@ -91,7 +84,7 @@ public class RenderTests
     [Fact]
     public void PreferencesApplyPersistAndRevert()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Preferences preferences = Object.FindObjectOfType<Preferences>();
         play.Run("call Preferences Preferences.showPrefs");
         preferences.RenderWatermarkTog.set(false, true);
@@ -113,7 +106,7 @@ public class RenderTests
     [Fact]
     public void LandscapeAsksFirstOnAPhoneSizedScreen()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call Preferences Preferences.showPrefs", "click orientation1");
         Assert.Equal("Change orientation", play.Print("Message(Clone)/Bg/Title Text.text"));
         play.Run("click Message(Clone)/Buttons/No");

@@ -4,10 +4,10 @@ using Xunit;
 
 public class SculptTests
 {
-    static ObjectsManager.Objects Sphere => Object.FindObjectOfType<ObjectsManager>().objects[0];
+    static ObjectsManager.Objects Sphere => Play.Objects.objects[0];
 
     /// <summary>A finger across the sphere, left of its centre to right.</summary>
-    static void Stroke(Play play, float y = 660, float from = 330, float to = 390)
+    internal static void Stroke(Play play, float y = 660, float from = 330, float to = 390)
     {
         play.Run("touch 0 begin " + from + " " + y);
         for (int i = 1; i <= 6; i++)
@@ -39,23 +39,9 @@ public class SculptTests
 
 public class SculptRuleTests
 {
-    static ObjectsManager.Objects Sphere => Object.FindObjectOfType<ObjectsManager>().objects[0];
+    static ObjectsManager.Objects Sphere => Play.Objects.objects[0];
     static Sculpter Sculpter => Object.FindObjectOfType<Sculpter>();
-
-    static Play Start()
-    {
-        Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
-        return play;
-    }
-
-    static void Stroke(Play play, float y = 660, float from = 330, float to = 390)
-    {
-        play.Run("touch 0 begin " + from + " " + y);
-        for (int i = 1; i <= 6; i++)
-            play.Run("touch 0 move " + (from + (to - from) * i / 6) + " " + y);
-        play.Run("touch 0 end " + to + " " + y, "frames 10");
-    }
+    static void Stroke(Play play, float y = 660, float from = 330, float to = 390) => SculptTests.Stroke(play, y, from, to);
 
     static int[] Moved(Vector3[] before)
     {
@@ -66,7 +52,7 @@ public class SculptRuleTests
     [Fact]
     public void AStrokeRaisesTheSurfaceAndInvertLowersIt()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Vector3[] before = Sphere.mesh.vertices;
         Stroke(play);
         int[] moved = Moved(before);
@@ -82,7 +68,7 @@ public class SculptRuleTests
     [Fact]
     public void MaskedVerticesResistSculptingAndPaintKeepsTheMask()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call Sculpter Sculpter.maskingClick");
         Vector3[] before = Sphere.mesh.vertices;
         Stroke(play);
@@ -117,7 +103,7 @@ public class SculptRuleTests
     [Fact]
     public void RepeatLazyTouchAndPressureShapeTheStroke()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Vector3[] before = Sphere.mesh.vertices;
         Stroke(play);
         int history = Sphere.dataTrack.Count;
@@ -143,7 +129,7 @@ public class SculptRuleTests
     [Fact]
     public void SymmetryMovesTheMirroredSide()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call Sculpter Sculpter.setSymmetry 1");
         Vector3[] before = Sphere.mesh.vertices;
         Stroke(play, 660, 420, 440);
@@ -155,7 +141,7 @@ public class SculptRuleTests
     [Fact]
     public void CancelRestoresTheMeshMidStroke()
     {
-        Play play = Start();
+        Play play = Play.Working();
         Sculpter.cancelStroke.isOn = true;
         Vector3[] before = Sphere.mesh.vertices;
         play.Run("touch 0 begin 330 660", "touch 0 move 350 660", "touch 0 move 370 660", "frames 3");
@@ -168,7 +154,7 @@ public class SculptRuleTests
     [Fact]
     public void ModesAreChosenFromTheWheelAndTransformTurnsGizmosOn()
     {
-        Play play = Start();
+        Play play = Play.Working();
         play.Run("call ModeSelection ModeSelection.show", "frames 10", "pointer down ModeTemplate(Clone)#2", "call ModeSelection ModeSelection.hide", "frames 10");
         Assert.Equal(Mode.modes.transform, Mode.CurrentMode);
         Assert.True(GizmosManager.dis.isGizmos);
