@@ -231,6 +231,8 @@ public class Commands
             .FirstOrDefault(x => x.Name == cm[1] && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
         if (m == null)
             throw new ArgumentException("no method " + a[1]);
+        if (target == null && !m.IsStatic)
+            throw new ArgumentException("no " + cm[0] + " on an object named " + a[0]);
         ParameterInfo[] ps = m.GetParameters();
         object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object result = m.Invoke(m.IsStatic ? null : target, values);
