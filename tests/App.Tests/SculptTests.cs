@@ -163,3 +163,24 @@ public class SculptRuleTests
         Assert.False(GizmosManager.dis.isGizmos);
     }
 }
+
+public class RadialTests
+{
+    [Fact]
+    public void RadialSymmetrySculptsTheRotatedCopies()
+    {
+        Play play = Play.Working();
+        Sculpter sculpter = Object.FindObjectOfType<Sculpter>();
+        play.Run("call Sculpter Sculpter.setSymmetry 2");
+        sculpter.radialTog.isOn = true;
+        sculpter.radialList.set(2);
+        Vector3[] before = Play.Objects.objects[0].mesh.vertices;
+        SculptTests.Stroke(play, 660, 420, 440);
+        Vector3[] after = Play.Objects.objects[0].mesh.vertices;
+        int[] moved = Enumerable.Range(0, before.Length).Where(i => (before[i] - after[i]).magnitude > 1e-5f).ToArray();
+        // Four copies around the y axis: the front, the back and both sides move.
+        Assert.Contains(moved, i => before[i].z < -0.5f);
+        Assert.Contains(moved, i => before[i].z > 0.5f);
+        Assert.Contains(moved, i => before[i].x < -0.5f);
+    }
+}
