@@ -37,7 +37,9 @@ public static class Scenes
     {
         GameObject g = new GameObject(typeof(T).Name, typeof(RectTransform));
         g.transform.SetParent(parent, false);
-        return (T)Wiring.Add(g, typeof(T));
+        T added = (T)Wiring.Add(g, typeof(T));
+        Wiring.instances.Add(added);
+        return added;
     }
 
     static Scenes()
@@ -63,6 +65,7 @@ public static class Scenes
 
     static void LoaderScene()
     {
+        Wiring.instances.Clear();
         new GameObject("LocalPrefs").AddComponent<LocalPrefs>();
         new GameObject("exceptionManager").AddComponent<exceptionManager>();
         GameObject canvas = Canvas();
@@ -74,6 +77,7 @@ public static class Scenes
 
     static void MainScene()
     {
+        Wiring.instances.Clear();
         GameObject canvas = Canvas();
         Transform c = canvas.transform;
         MyPrefabs prefabs = Add<MyPrefabs>(c);
@@ -85,8 +89,8 @@ public static class Scenes
         camObject.transform.SetParent(pivot.transform, false);
         camObject.transform.localPosition = new Vector3(0, 0, -10);
         Camera mainCam = camObject.AddComponent<Camera>();
-        camObject.AddComponent<Cam>();
-        camObject.AddComponent<Navigation>();
+        Wiring.instances.Add(camObject.AddComponent<Cam>());
+        Wiring.instances.Add(camObject.AddComponent<Navigation>());
         Camera renderCam = new GameObject("RenderCam").AddComponent<Camera>();
         renderCam.enabled = false;
         Wiring.choose[typeof(Camera)] = name => name.ToLower().Contains("render") ? renderCam : mainCam;
@@ -236,8 +240,6 @@ public static class Scenes
         sculpter.stg.value = 0.5f;
         sculpter.rad = UI.Build(c, "SizeSlider:Slider").GetComponent<Slider>();
         sculpter.rad.value = 0.1f;
-        sculpter.lazySteps = UI.Build(c, "LazySteps:Input1").GetComponent<Input1>();
-        sculpter.lazySteps.value = "0.05";
         sculpter.smoothingBtn = UI.Build(c, "SmoothingButton:Button+Image{On:Image}").GetComponent<Button>();
         sculpter.maskingBtn = UI.Build(c, "MaskingButton:Button+Image{On:Image}").GetComponent<Button>();
 
@@ -348,6 +350,7 @@ public static class Scenes
     {
         ObjectsManager objects = Of<ObjectsManager>();
         objects.colorPicker.Onchange.AddPersistentListener(objects, "updateMatColor");
+        Of<Sculpter>().lazySteps.value = "0.05";
         MeshManager mesh = Of<MeshManager>();
         mesh.positionInput.Onchange.AddPersistentListener(mesh, "updatePos");
         mesh.scaleInput.Onchange.AddPersistentListener(mesh, "updateScale");

@@ -33,6 +33,9 @@ public static class Wiring
     /// <summary>The sizes of the arrays that code indexes, as "Type.field".</summary>
     public static readonly Dictionary<string, int> sizes = new Dictionary<string, int>();
 
+    /// <summary>The components the scene placed as its own objects.</summary>
+    public static readonly HashSet<Component> instances = new HashSet<Component>();
+
     /// <summary>For types the scene has several of: which one a field of that name gets.</summary>
     public static readonly Dictionary<Type, Func<string, Component>> choose = new Dictionary<Type, Func<string, Component>>();
 
@@ -63,10 +66,10 @@ public static class Wiring
         List<Component> all = new List<Component>();
         foreach (GameObject root in roots)
             all.AddRange(root.GetComponentsInChildren<Component>(true));
-        // Only what stood in the scene before wiring can be "the scene's one instance"; engine UI
-        // types other than these never are.
+        // Only the scene's own objects (its managers, added by the scene itself) and these engine
+        // types can be "the scene's one instance"; widgets in hand-made structures never are.
         Type[] shared = { typeof(Camera), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(UnityEngine.EventSystems.EventSystem) };
-        List<Component> singles = all.Where(c => c.GetType().Assembly == project || shared.Contains(c.GetType())).ToList();
+        List<Component> singles = all.Where(c => instances.Contains(c) || shared.Contains(c.GetType())).ToList();
         Queue<Component> todo = new Queue<Component>(all.Where(c => c.GetType().Assembly == project));
         while (todo.Count > 0)
         {

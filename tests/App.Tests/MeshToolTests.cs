@@ -29,6 +29,21 @@ public class MeshToolTests
     }
 
     [Fact]
+    public void ASingleNumberIsRoundedMadeWholeAndClampedBeforeItIsHandedOn()
+    {
+        Play play = Play.Working();
+        Input1 zoom = Object.FindObjectOfType<Cam>().zoomInput;
+        zoom.isNumber = zoom.isInt = zoom.hasRange = zoom.hasMaxRange = true;
+        zoom.maxRange = -2;
+        Assert.Contains("Android showDialogue1", play.Run("click zoomInput/inputBox"));
+        play.Run("send NativeNative Dialogue1Result -7.6");
+        Assert.Equal("-8", zoom.value);
+        Assert.Equal(-8, Camera.main.transform.position.z);
+        play.Run("click zoomInput/inputBox", "send NativeNative Dialogue1Result 3");
+        Assert.Equal(-2, Camera.main.transform.position.z);
+    }
+
+    [Fact]
     public void FlipMirrorsTheMeshOnItsAxis()
     {
         Play play = Play.Working();
