@@ -296,8 +296,6 @@ public class Commands
         string[] path = a[1].Split('.');
         object target = Get(a, 1);
         Type type = target?.GetType() ?? UI.TypeNamed(path[0]);
-        if (path.Length == 2)
-            Target(a[0], path[0], out type);
         string name = path[path.Length - 1];
         const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
         FieldInfo f = type.GetField(name, all);

@@ -162,7 +162,7 @@ public static class Scenes
 
     static T Of<T>() where T : Component
     {
-        return Object.FindObjectsOfType<T>().First();
+        return Object.FindObjectOfType<T>();
     }
 
     /// <summary>A list inside its own scroll view, as the lists code refreshes through their parent.</summary>

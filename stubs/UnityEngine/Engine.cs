@@ -192,7 +192,6 @@ namespace UnityEngine
                 else if (b.enabled) Call(b, "OnEnable");
             }
         }
-        internal static void Wake(GameObject g) => Activated(g);
 
         internal static void Deactivating(GameObject g, bool wasActive)
         {
@@ -208,12 +207,7 @@ namespace UnityEngine
         {
             bool now = g.activeInHierarchy;
             if (!was && now) Activated(g);
-            else if (was && !now)
-                foreach (Behaviour b in BehavioursOf(g, true))
-                {
-                    if (awoken.Contains(b) && b.enabled) Call(b, "OnDisable");
-                    foreach (Coroutine c in coroutines.ToArray()) if (c.owner == b) c.Stop();
-                }
+            else if (was && !now) Deactivating(g, true);
         }
 
         /// <summary>UI components live on a RectTransform, as Unity requires.</summary>

@@ -50,7 +50,7 @@ namespace UnityEngine
             T c = (T)Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity, false);
             Transform t = (c as GameObject)?.transform ?? (c as Component)?.transform;
             t?.SetParent(parent, worldPositionStays);
-            Engine.Wake(t?.gameObject);
+            Engine.Activated(t?.gameObject);
             return c;
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, true, position, rotation);
