@@ -457,6 +457,10 @@ public class Cam : MonoBehaviour {
 		Sculpter.setQuickToolDisplay(false, null);
 	}
 
+	void Update() {
+		QuickNavUpdate();
+	}
+
 	void QuickNavUpdate() {
 		int lastTouch = Input.touchCount - 1;
 		if (!quickNavOn || Input.touchCount != 2) {
@@ -503,7 +507,7 @@ public class Cam : MonoBehaviour {
 	public void updateTransformInput() {
 		Vector3 pos = transform.parent.transform.position;
 		Vector3 rot = transform.parent.transform.eulerAngles;
-		float zoom = transform.position.z;
+		float zoom = transform.localPosition.z;
 		positionInput.setValues(pos.x, pos.y, pos.z);
 		rotationInput.setValues(rot.x, rot.y, rot.z);
 		zoomInput.setValue(zoom.ToString());
@@ -516,7 +520,7 @@ public class Cam : MonoBehaviour {
 
 	public Input1 zoomInput;
 	public void setZoom(float z) {
-		transform.position = new Vector3(0, 0, z);
+		transform.localPosition = new Vector3(0, 0, z);
 	}
 
 	public void updateRotation(float x, float y, float z) {

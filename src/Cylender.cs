@@ -148,10 +148,8 @@ public class Cylender : MonoBehaviour {
 
         // cotés
         while (t <= nbTriangleFaces) {
-            // When t reaches nbTriangleFaces the quad is written with indices 0..2, which are
-            // bottom-cap vertices, not side vertices.
+            // When t reaches nbTriangleFaces the last quad closes the side.
             if (t == nbTriangleFaces) {
-                t = 0;
                 triangles[tri + 0] = t + 2;
                 triangles[tri + 1] = t + 1;
                 triangles[tri + 2] = t + 0;

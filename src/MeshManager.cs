@@ -345,6 +345,13 @@ public class MeshManager : MonoBehaviour
 		}
 
 		mesh.vertices = vertices;
+		// Negating one axis turns the surface inside out; reversing the winding keeps it facing out.
+		if (flip.x * flip.y * flip.z < 0)
+		{
+			var triangles = mesh.triangles;
+			Array.Reverse(triangles);
+			mesh.triangles = triangles;
+		}
 		// Normals are recalculated because negating one axis changes the surface orientation.
 		mesh.RecalculateNormals();
 		ObjectsManager.updateGround();

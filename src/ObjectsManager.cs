@@ -275,9 +275,10 @@ public class ObjectsManager : MonoBehaviour
             return;
         }
         groundObj.SetActive(true);
-        // The bounds start empty at the origin. The first object's bounds then replace them, so
-        // the origin is not pulled into the result.
+        // The bounds start empty at the origin. The first visible object's bounds then replace
+        // them, so the origin is not pulled into the result.
         objectsBound = new Bounds();
+        bool first = true;
         for (int i = 0; i < objects.Count; i++)
         {
             if (all)
@@ -291,18 +292,19 @@ public class ObjectsManager : MonoBehaviour
             if (objects[i].go.activeInHierarchy)
             {
                 Bounds b = objects[i].go.GetComponent<MeshRenderer>().bounds;
-                if (i == 0)
+                if (first)
                 {
                     objectsBound = b;
+                    first = false;
                 }
                 else
                 {
                     objectsBound.Encapsulate(b);
-                    if (objects[i].mirror != null)
-                    {
-                        b = objects[i].mirror.GetComponent<MeshRenderer>().bounds;
-                        objectsBound.Encapsulate(b);
-                    }
+                }
+                if (objects[i].mirror != null)
+                {
+                    b = objects[i].mirror.GetComponent<MeshRenderer>().bounds;
+                    objectsBound.Encapsulate(b);
                 }
             }
         }
@@ -538,6 +540,7 @@ public class ObjectsManager : MonoBehaviour
                 currentSculpterIndex = objBtnIndexClicked - 1;
             }
         }
+        setCurrentObject(currentSculpterIndex, false, false);
         setUplist();
     }
 
@@ -752,6 +755,12 @@ public class ObjectsManager : MonoBehaviour
         if (index == -1)
         {
             i = objBtnIndexClicked;
+            // The pop-up's object is selected first, so Subdevide records it as the current one.
+            setCurrentObject(i, false, false);
+            for (int k = 0; k < objListBtn.Count; k++)
+            {
+                objListBtn[k].transform.GetChild(2).gameObject.SetActive(k == i);
+            }
         }
         else
         {

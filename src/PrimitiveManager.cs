@@ -218,18 +218,18 @@ public class PrimitiveManager : MonoBehaviour
         }
 
         var otherTransform = o2.go.transform;
+        var firstTransform = o1.go.transform;
 
         for (int i = 0; i < vert2.Length; i++)
         {
-            // TransformPoint gives world coordinates, which match o1's local space only when o1
-            // has an identity transform.
-            vert2[i] = otherTransform.TransformPoint(vert2[i]);
+            // From o2's local space through the world into o1's local space.
+            vert2[i] = firstTransform.InverseTransformPoint(otherTransform.TransformPoint(vert2[i]));
         }
 
         var normals2 = mesh2.normals;
         for (int i = 0; i < normals2.Length; i++)
         {
-            normals2[i] = otherTransform.TransformVector(normals2[i]);
+            normals2[i] = firstTransform.InverseTransformVector(otherTransform.TransformVector(normals2[i]));
         }
 
         verts.AddRange(vert2);

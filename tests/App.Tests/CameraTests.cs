@@ -24,6 +24,11 @@ public class CameraTests
 
         play.Run("touch 0 begin 300 600", "touch 1 begin 400 600", "touch 0 move 250 600", "touch 1 move 450 600", "touch 0 end 250 600", "touch 1 end 450 600");
         Assert.True(Camera.main.transform.localPosition.z > z);
+
+        // Quick navigation: a finger holds the pan button and the second finger pans.
+        Vector3 at = Pivot.position;
+        play.Run("call MainCamera Cam.QuickNav 0", "overui on", "touch 0 begin 50 1200", "overui off", "touch 1 begin 400 600", "touch 1 move 400 700", "touch 1 end 400 700");
+        Assert.Equal(at.y - 100 / 60f * 0.5f, Pivot.position.y, 3);
     }
 
     [Fact]
@@ -48,5 +53,11 @@ public class CameraTests
         play.Run("call MainCamera Cam.lockRotation", "touch 0 begin 60 200", "touch 0 move 60 300", "touch 0 end 60 300");
         Assert.Equal(turned, Pivot.rotation);
         play.Run("call ObjectsManager ObjectsManager.centerCamToBound", "call MainCamera Cam.ShowBoundsPlane true");
+
+        // The ground goes under the visible objects, the first one hidden.
+        play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");
+        Play.Objects.objects[1].go.transform.position = new Vector3(4, 3, 0);
+        play.Run("click ObjectTemplate(Clone)#0/ShowHide");
+        Play.Near(new Vector3(4, 2, 0), Play.Objects.groundObj.transform.position);
     }
 }

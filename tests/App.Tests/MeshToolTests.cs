@@ -39,8 +39,9 @@ public class MeshToolTests
         play.Run("send NativeNative Dialogue1Result -7.6");
         Assert.Equal("-8", zoom.value);
         Assert.Equal(-8, Camera.main.transform.position.z);
+        Camera.main.transform.parent.rotation = Quaternion.Euler(0, 90, 0);
         play.Run("click zoomInput/inputBox", "send NativeNative Dialogue1Result 3");
-        Assert.Equal(-2, Camera.main.transform.position.z);
+        Assert.Equal(new Vector3(0, 0, -2), Camera.main.transform.localPosition);
     }
 
     [Fact]
@@ -52,6 +53,7 @@ public class MeshToolTests
         Vector3[] after = Current.GetComponent<MeshFilter>().mesh.vertices;
         Assert.Equal(-before[3].x, after[3].x);
         Assert.Equal(before[3].y, after[3].y);
+        Assert.True(Vector3.Dot(after[3], Current.GetComponent<MeshFilter>().mesh.normals[3]) > 0);
         play.Run("call MeshManager MeshManager.soloView true");
         play.Run("call MeshManager MeshManager.soloView false");
     }
@@ -111,6 +113,7 @@ public class MeshToolTests
         play.Run("mouse 5 5", "down", "frames 1", "up");
         Vector3 dir = (second.transform.position - GameObject.Find("ZSphere1").transform.position).normalized;
         Assert.True(Vector3.Angle(dir, tube.transform.up) < 0.01f);
-        Assert.True(tube.GetComponent<MeshFilter>().mesh.vertexCount > 0);
+        Mesh mesh = tube.GetComponent<MeshFilter>().mesh;
+        Assert.Equal(mesh.vertexCount, mesh.triangles.Distinct().Count());
     }
 }

@@ -38,6 +38,10 @@ public class ObjectTests
         play.Run("click PrimTemplate(Clone)/Button#2", "call PrimitiveManager PrimitiveManager.createNow", "drag 360 640 360 700 3", "drag 370 650 370 700 3");
         Assert.True(Play.Objects.objects[2].deleted);
         Assert.Equal(16, Play.Objects.objects[1].mesh.vertexCount);
+        // The joined shape keeps its place in the world.
+        ObjectsManager.Objects first = Play.Objects.objects[1], second = Play.Objects.objects[2];
+        Play.Near(second.go.transform.TransformPoint(second.go.GetComponent<MeshFilter>().sharedMesh.vertices[0]),
+            first.go.transform.TransformPoint(first.go.GetComponent<MeshFilter>().sharedMesh.vertices[8]));
     }
 }
 
@@ -89,6 +93,7 @@ public class ObjectListTests
         play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.moveObject 1");
         Assert.Equal("Cube", Play.Objects.objects[0].go.name);
         Assert.Equal(1, Play.Objects.currentSculpterIndex);
+        Assert.Same(Play.Objects.objects[1].go, Play.Objects.currentSculpter);
         play.Run("call ObjectsManager ObjectsManager.showPopUp 1", "call ObjectsManager ObjectsManager.moveObject 1");
         Assert.Equal("Sphere", Play.Objects.objects[1].go.name);
     }
@@ -150,6 +155,12 @@ public class ObjectListTests
         Sculpter.subLimits[1] = limit;
         Assert.Equal(26, Play.Objects.objects[1].mesh.vertexCount);
         Assert.Equal("Subdivision limit reached", popMessage.pms.Last().GetComponent<popMessageInstance>().message);
+
+        // From the list's pop-up, the object it was opened on is the one subdivided and recorded.
+        play.Run("call ObjectsManager ObjectsManager.showPopUp 0", "call ObjectsManager ObjectsManager.popSelectedItem 1");
+        play.Until(() => Play.Objects.objects[0].mesh.vertexCount != 642);
+        play.Run("call ObjectsManager ObjectsManager.undoRedo -1");
+        Assert.Equal(642, Play.Objects.objects[0].go.GetComponent<MeshFilter>().sharedMesh.vertexCount);
     }
 
     [Fact]
