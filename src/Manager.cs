@@ -294,7 +294,6 @@ public class Manager : MonoBehaviour
 
     void restartNow() {
         SceneManager.LoadScene(1);
-        Application.Quit();
     }
 
     public void newSession() {

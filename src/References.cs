@@ -114,6 +114,7 @@ public class References : MonoBehaviour
 				Destroy(tex);
 			}
 		}
+		references = new Texture2D[references.Length];
 
 		foreach (Ref rfs in refs)
 		{

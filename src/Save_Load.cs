@@ -948,12 +948,13 @@ public class Save_Load : MonoBehaviour
         finally
         {
             // Reaching here with done still false means an exception was thrown. The objects added
-            // so far are removed and the exception keeps propagating, so the lines after this
-            // block do not run.
+            // so far are removed (an import that added none leaves the scene alone) and the
+            // exception keeps propagating, so the lines after this block do not run.
             if (done == false)
             {
                 new Message("failed to load project", "the selected project file may be corrupted.", Message.type.ok, "ok", "", Message.icon.error);
-                ObjectsManager.clearALl(false, addedObject);
+                if (clearExisting || addedObject > 0)
+                    ObjectsManager.clearALl(false, addedObject);
                 showSLPpanel();
             }
         }
@@ -1013,7 +1014,7 @@ public class Save_Load : MonoBehaviour
 
     /// <summary>
     /// The open project cannot be deleted. Otherwise the file, its recent entry, its button and its
-    /// list entry are all removed.
+    /// list entry are all removed, and the list is built again so each row keeps its own project.
     /// </summary>
     void deleteProjectNow(int index)
     {
@@ -1030,6 +1031,7 @@ public class Save_Load : MonoBehaviour
             Destroy(projectButtons[index].gameObject);
             projectButtons.RemoveAt(index);
             projects.RemoveAt(index);
+            loadRecentProjects(true);
         }
     }
     #endregion
@@ -1160,6 +1162,10 @@ public class Save_Load : MonoBehaviour
             return;
         }
         exportMenu.SetActive(false);
+        // The typed name goes into the export folder that showExportMenu opens.
+        string folder = PlayerPrefs.GetString("exportPath", (FileManager.getDefaultPath() + "Exports" + FileManager.splitChar));
+        Directory.CreateDirectory(folder);
+        exportingPath = folder + exportNameText.text + (exportIndex == 0 ? ".obj" : ".stl");
         showSLPpanel();
         setProgress(1, 1, "Exporting...");
         if (exportIndex == 0)

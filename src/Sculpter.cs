@@ -704,7 +704,10 @@ public class Sculpter : MonoBehaviour
 		{
 			if (previewBrush)
 			{
+				// A stroke made while previewing is dropped, so the next one can start.
+				strokes.RemoveAt(strokes.Count - 1);
 				UpdatingSculpting = false;
+				jobOn = false;
 				yield break;
 			}
 			Quaternion[] array = new Quaternion[strk.hitsCount];

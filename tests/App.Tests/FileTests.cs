@@ -101,6 +101,19 @@ public class FileTests
         Save_Load.dis.currentProject = "";
         play.Run("call Save_Load Save_Load.projectPopUp 0", "click Message(Clone)/Buttons/No");
         Assert.False(File.Exists(Path.Combine(Projects(play), "one.sculpt+")));
+
+        // After a delete each row still deletes its own project.
+        foreach (string n in new[] { "a", "b", "c" })
+            File.WriteAllText(Path.Combine(Projects(play), n + ".sculpt+"), "");
+        Save_Load.dis.orderDrop.value = 1;
+        play.Run("call Save_Load Save_Load.showLoadProjectMenu true", "click ProjectTemplate(Clone)#0/More", "click Message(Clone)/Buttons/No",
+            "click ProjectTemplate(Clone)#1/More", "click Message(Clone)/Buttons/No");
+        Assert.Equal(new[] { "b.sculpt+" }, Directory.GetFiles(Projects(play)).Select(Path.GetFileName));
+
+        // A broken file imports nothing and leaves the scene as it was.
+        File.WriteAllText(Path.Combine(Projects(play), "broken.sculpt+"), "x\n");
+        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click broken.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
+        Assert.Equal(3, Play.Objects.objects.Count(o => !o.deleted));
     }
 
     [Fact]
@@ -121,6 +134,10 @@ public class FileTests
         byte[] stl = File.ReadAllBytes(Path.Combine(play.data, "Sculpt+", "all.stl"));
         Assert.Equal(1280 + 2 + 1, System.BitConverter.ToInt32(stl, 80));
         Assert.Equal(84 + 50 * 1283, stl.Length);
+
+        // The export panel writes the typed name into the export folder.
+        play.Run("set Save_Load Save_Load.exportNameText.text panel", "call Save_Load Save_Load.ExportMesh", "frames 5");
+        Assert.Equal(stl, File.ReadAllBytes(Path.Combine(play.data, "Sculpt+", "Exports", "panel.stl")));
     }
 }
 
@@ -187,5 +204,6 @@ public class FileManagerTests
         Assert.Equal("", references.refs[0].path2);
         play.Run("frames 1");
         Assert.True(references.refs[0].mat2.mainTexture == null);
+        Assert.Equal(0, references.refs[0].mat2.GetFloat("_hasRef"));
     }
 }

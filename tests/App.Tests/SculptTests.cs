@@ -149,6 +149,13 @@ public class SculptRuleTests
         play.Run("hold Space", "frames 2", "release Space", "touch 0 end 370 660", "frames 5");
         Assert.Empty(Moved(before));
         Assert.Single(Sphere.dataTrack);
+
+        play.Run("call Sculpter Sculpter.PreviewBrush true");
+        Stroke(play);
+        Assert.Empty(Moved(before));
+        play.Run("call Sculpter Sculpter.PreviewBrush false");
+        Stroke(play);
+        Assert.NotEmpty(Moved(before));
     }
 
     [Fact]

@@ -86,9 +86,9 @@ public class ShellTests
         play.Run("call Manager Manager.restartApp");
         Assert.Equal("Restart", play.Print("Message(Clone)/Bg/Title Text.text"));
         Object.FindObjectOfType<ObjectsManager>().name = "old";
-        Assert.Contains("Quit", play.Run("click Message(Clone)/Buttons/No"));
+        play.Run("click Message(Clone)/Buttons/No");
+        Assert.False(Application.isQuitting);
         Assert.Equal("ObjectsManager", Object.FindObjectOfType<ObjectsManager>().name);
-        Application.isQuitting = false;
         Assert.Contains("Quit", play.Run("call Manager Manager.exit", "click Message(Clone)/Buttons/No"));
         Application.isQuitting = false;
     }
