@@ -155,6 +155,11 @@ public static class Scenes
         Of<ImageViewer>().gameObject.SetActive(false);
         Of<LoadWork>().gameObject.SetActive(false);
         Of<Reward_ed>().gameObject.SetActive(false);
+        // Manager shows the welcome when the preference says so; the progress panel shows while a
+        // project loads or saves; the lazy line while a lazy stroke trails.
+        Of<Save_Load>().welcome.SetActive(false);
+        Of<Save_Load>().slp_panel.SetActive(false);
+        Of<Sculpter>().lazyTouchLine.gameObject.SetActive(false);
         // Panels read the last tap's time before Inputs (early on, as Sculpter reads its touches)
         // restarts it for this frame.
         Of<Manager>().menu.transform.SetAsFirstSibling();
@@ -198,6 +203,7 @@ public static class Scenes
         files.favsContainer = InView(c, "Favourites{FavTemplate:Button+Image{Name:Text}}");
         files.warningText = UI.Build(c, "Warning{Text:Text}");
         files.selectBtn = UI.Build(c, "SelectButton:Button+Image{Text:Text}");
+        files.selectBtn.GetComponent<Button>().onClick.AddPersistentListener(files, "selectFile");
         files.imageDisplay = UI.Build(c, "ImageDisplay:Image{Image:RawImage}");
         files.backButton = UI.Build(files.transform, "BackButton:Button+Image");
 
@@ -223,8 +229,10 @@ public static class Scenes
         GetColorPicker objectColor = (GetColorPicker)Wiring.Add(UI.Build(c, "ObjectColor"), typeof(GetColorPicker));
         objects.colorPicker = manager.colorPicker = Of<Save_Load>().ColorPicker = objectColor;
         objects.objectsListContainer = InView(c, "ObjectsList{ObjectTemplate:Button+Image{Name:Text;ShowHide:Button+Image;Selected:Image;More:Button+Image}}");
-        objects.camAxes = new GameObject("CamAxes");
-        new GameObject("AxesCam").transform.SetParent(objects.camAxes.transform, false);
+        // The camera's pivot, whose child 0 is the camera, is what "go to" and centring move.
+        objects.camAxes = camObject.transform.parent.gameObject;
+        // One ground object, placed by ObjectsManager and shown or hidden by Cam.
+        objects.groundObj = camObject.GetComponent<Cam>().boundsPlaneObj = new GameObject("Ground");
 
         Preferences preferences = Of<Preferences>();
         preferences.backgrounds = new[] { Placeholders.Texture("background0"), Placeholders.Texture("background1") };
@@ -232,6 +240,8 @@ public static class Scenes
         Sculpter sculpter = Of<Sculpter>();
         sculpter.brushTracks = Enumerable.Range(0, 3).Select(i => preferences.brushTracksHolder.transform.GetChild(i).gameObject).ToArray();
         sculpter.previewBrushTrack = UI.Build(c, "PreviewBrushTrack:Shape+RawImage{Image:RawImage}");
+        // The line Sculpter draws for lazy touch is the one Preferences colours.
+        sculpter.lazyTouchLine = preferences.lazyLine = UI.Build(c, "LazyTouchLine:UIline").GetComponent<UIline>();
         // Layer 10 holds the selected object, 11 the others and the mirrors.
         sculpter.sculptMask = 1 << 10;
         Of<PrimitiveManager>().sculptMask = (1 << 10) | (1 << 11);
@@ -316,7 +326,8 @@ public static class Scenes
                 handle.tag = kinds[k];
                 handle.layer = 8;
                 handle.transform.SetParent(holder.transform, false);
-                handle.transform.localRotation = Quaternion.FromToRotation(Vector3.up, axes[a]);
+                // Move and scale handles point along their axis; a rotate ring faces its axis.
+                handle.transform.localRotation = Quaternion.FromToRotation(k == 2 ? Vector3.forward : Vector3.up, axes[a]);
                 handle.transform.localPosition = axes[a] * 1.2f;
                 handle.transform.localScale = new Vector3(0.3f, 1.5f, 0.3f);
                 handles[k].Add(handle);
@@ -350,7 +361,16 @@ public static class Scenes
     {
         ObjectsManager objects = Of<ObjectsManager>();
         objects.colorPicker.Onchange.AddPersistentListener(objects, "updateMatColor");
-        Of<Sculpter>().lazySteps.value = "0.05";
+        Sculpter sculpter = Of<Sculpter>();
+        Number(sculpter.lazySteps, "0.05", 0.01f);
+        Number(objects.remeshinput, "0.1", 0.01f);
+        // The camera sits at or behind its pivot: zoom values stop at 0.
+        cam.zoomInput.isNumber = cam.zoomInput.hasRange = cam.zoomInput.hasMaxRange = true;
+        sculpter.alphaToggle.Onchange.AddListener(on => sculpter.UsingAlphaFalloff());
+        sculpter.falloffToggle.Onchange.AddListener(on => sculpter.UsingAlphaFalloff());
+        foreach (Slider effect in new[] { cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider })
+            effect.onValueChanged.AddListener(v => cam.setHue());
+        cam.transparentTog.Onchange.AddPersistentListener(cam, "setRenderTrans");
         MeshManager mesh = Of<MeshManager>();
         mesh.positionInput.Onchange.AddPersistentListener(mesh, "updatePos");
         mesh.scaleInput.Onchange.AddPersistentListener(mesh, "updateScale");
@@ -368,6 +388,14 @@ public static class Scenes
         references.selection.AddOptions(new List<string> { "Front", "Side", "Top" });
         references.renderMode.AddOptions(new List<string> { "Behind", "In front" });
         Of<Save_Load>().orderDrop.AddOptions(new List<string> { "Date", "Name" });
+    }
+
+    /// <summary>A number field with its starting value and its lowest value.</summary>
+    static void Number(Input1 field, string value, float min)
+    {
+        field.isNumber = field.hasRange = field.hasMinRange = true;
+        field.value = value;
+        field.minRange = min;
     }
 
     /// <summary>The small behaviours that sit on panels, buttons and images.</summary>

@@ -53,6 +53,8 @@ public class CameraTests
         play.Run("call MainCamera Cam.lockRotation", "touch 0 begin 60 200", "touch 0 move 60 300", "touch 0 end 60 300");
         Assert.Equal(turned, Pivot.rotation);
         play.Run("call ObjectsManager ObjectsManager.centerCamToBound", "call MainCamera Cam.ShowBoundsPlane true");
+        Assert.True(Camera.main.transform.localPosition.z <= -23);
+        Assert.True(Play.Objects.groundObj.activeSelf);
 
         // The ground goes under the visible objects, the first one hidden.
         play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");

@@ -31,7 +31,7 @@ public class FileTests
         Vector3[] vertices = mesh.vertices;
         Color[] colors = mesh.colors;
         File.WriteAllBytes(Path.Combine(play.data, "Sculpt+", "ref.png"), new Texture2D(4, 4).EncodeToPNG());
-        play.Run("call References References.LoadRef 0", "click ref.png", "call FileManager FileManager.selectFile");
+        play.Run("call References References.LoadRef 0", "click ref.png", "click SelectButton");
         SaveAs(play, "first");
         Assert.True(File.Exists(Path.Combine(Projects(play), "first.sculpt+")));
         Assert.Equal("first", play.Print("Manager Manager.projectName.text"));
@@ -82,7 +82,7 @@ public class FileTests
         Play play = Play.Working();
         Directory.CreateDirectory(Projects(play));
         File.WriteAllText(Path.Combine(Projects(play), "broken.sculpt+"), "2 0\nSphere 3 x\n");
-        play.Run("call Save_Load Save_Load.openFile", "click broken.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
+        play.Run("call Save_Load Save_Load.openFile", "click broken.sculpt+", "click SelectButton", "frames 10");
         Assert.Equal("failed to load project", play.Print("Message(Clone)/Bg/Title Text.text"));
         Assert.DoesNotContain(Play.Objects.objects, o => !o.deleted && o.go.name != "Sphere");
     }
@@ -93,7 +93,7 @@ public class FileTests
         Play play = Play.Working();
         SaveAs(play, "one");
         play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");
-        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click one.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
+        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click one.sculpt+", "click SelectButton", "frames 10");
         Assert.Equal(3, Play.Objects.objects.Count(o => !o.deleted));
 
         play.Run("call Save_Load Save_Load.showLoadProjectMenu true", "call Save_Load Save_Load.projectPopUp 0", "click Message(Clone)/Buttons/No");
@@ -112,7 +112,7 @@ public class FileTests
 
         // A broken file imports nothing and leaves the scene as it was.
         File.WriteAllText(Path.Combine(Projects(play), "broken.sculpt+"), "x\n");
-        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click broken.sculpt+", "call FileManager FileManager.selectFile", "frames 10");
+        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click broken.sculpt+", "click SelectButton", "frames 10");
         Assert.Equal(3, Play.Objects.objects.Count(o => !o.deleted));
     }
 
@@ -122,15 +122,15 @@ public class FileTests
         Play play = Play.Working();
         string obj = Path.Combine(play.data, "Sculpt+", "two.obj");
         File.WriteAllText(obj, "g first\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\ng second\nv 0 0 1\nv 1 0 1\nv 0 1 1\nf -3 -2 -1\n");
-        play.Run("call Save_Load Save_Load.importMesh 1", "click two.obj", "call FileManager FileManager.selectFile", "frames 10");
+        play.Run("call Save_Load Save_Load.importMesh 1", "click two.obj", "click SelectButton", "frames 10");
         Assert.Equal(new[] { "Sphere", "first", "second" }, Play.Objects.objects.Select(o => o.go.name));
         Assert.Equal(6, Play.Objects.objects[1].mesh.triangles.Length);
         Assert.Equal(3, Play.Objects.objects[2].mesh.vertexCount);
 
-        play.Run("call Save_Load Save_Load.showExportMenu 0", "type savingFileInput all", "call FileManager FileManager.selectFile", "frames 5");
+        play.Run("call Save_Load Save_Load.showExportMenu 0", "type savingFileInput all", "click SelectButton", "frames 5");
         string exported = Path.Combine(play.data, "Sculpt+", "all.obj");
         Assert.Equal(642 + 4 + 3, MeshMethodes.objImport.FileToMesh(exported, 1, Vector3.zero).Sum(o => o.mesh.vertexCount));
-        play.Run("call Save_Load Save_Load.showExportMenu 1", "type savingFileInput all", "call FileManager FileManager.selectFile", "frames 5");
+        play.Run("call Save_Load Save_Load.showExportMenu 1", "type savingFileInput all", "click SelectButton", "frames 5");
         byte[] stl = File.ReadAllBytes(Path.Combine(play.data, "Sculpt+", "all.stl"));
         Assert.Equal(1280 + 2 + 1, System.BitConverter.ToInt32(stl, 80));
         Assert.Equal(84 + 50 * 1283, stl.Length);
@@ -165,7 +165,7 @@ public class FileManagerTests
         Assert.Equal(root, play.Print("FileManager FileManager.currentPath"));
         play.Run("call FileManager FileManager.showFavsMenu", "click FavTemplate(Clone)");
         Assert.Equal(root + "Models/", play.Print("FileManager FileManager.currentPath"));
-        play.Run("click a.obj", "call FileManager FileManager.selectFile");
+        play.Run("click a.obj", "click SelectButton");
         Assert.Equal(root + "Models/a.obj", picked);
         Assert.False(FileManager.isON);
 
@@ -175,7 +175,7 @@ public class FileManagerTests
         Assert.Equal("File with the same name exist.", FileManager.instance.warningText.GetComponentInChildren<UnityEngine.UI.Text>().text);
         play.Run("type savingFileInput a/b");
         Assert.False(FileManager.instance.selectBtn.GetComponent<UnityEngine.UI.Button>().interactable);
-        play.Run("type savingFileInput c", "call FileManager FileManager.selectFile");
+        play.Run("type savingFileInput c", "click SelectButton");
         Assert.Equal(root + "Models/c.obj", picked);
     }
 
@@ -186,7 +186,7 @@ public class FileManagerTests
         play.Run("call Save_Load Save_Load.showWelcome false");
         References references = Object.FindObjectOfType<References>();
         File.WriteAllBytes(Path.Combine(play.data, "Sculpt+", "front.png"), new Texture2D(6, 3).EncodeToPNG());
-        play.Run("call References References.showRefsMenu", "call References References.LoadRef 0", "click front.png", "call FileManager FileManager.selectFile");
+        play.Run("call References References.showRefsMenu", "call References References.LoadRef 0", "click front.png", "click SelectButton");
         Assert.Equal(6, references.refs[0].mat.mainTexture.width);
         Assert.Equal(6, references.refDisplay.GetComponent<UnityEngine.UI.RawImage>().texture.width);
         Vector3 place = references.referencePlanes[0].transform.position;
@@ -200,7 +200,7 @@ public class FileManagerTests
         Assert.True(references.ReferencesHolder.activeSelf);
         play.Run("call References References.remove 0");
         Assert.Equal("", references.refs[0].path);
-        play.Run("call References References.LoadRef 1", "click front.png", "call FileManager FileManager.selectFile", "call Manager Manager.newSession");
+        play.Run("call References References.LoadRef 1", "click front.png", "click SelectButton", "call Manager Manager.newSession");
         Assert.Equal("", references.refs[0].path2);
         play.Run("frames 1");
         Assert.True(references.refs[0].mat2.mainTexture == null);

@@ -33,7 +33,7 @@ public class MeshToolTests
     {
         Play play = Play.Working();
         Input1 zoom = Object.FindObjectOfType<Cam>().zoomInput;
-        zoom.isNumber = zoom.isInt = zoom.hasRange = zoom.hasMaxRange = true;
+        zoom.isInt = true;
         zoom.maxRange = -2;
         Assert.Contains("Android showDialogue1", play.Run("click zoomInput/inputBox"));
         play.Run("send NativeNative Dialogue1Result -7.6");
@@ -101,6 +101,13 @@ public class MeshToolTests
         Assert.True(Object.FindObjectOfType<uiGizmos>().holding);
         play.Run("up");
         Assert.False(Object.FindObjectOfType<uiGizmos>().holding);
+
+        // A rotate ring turns the object about its own axis.
+        play.Run("call GizmosManager GizmosManager.setCurrentTool 2", "frames 2");
+        handle = Camera.main.WorldToScreenPoint(GameObject.Find("Gry").transform.position);
+        play.Run("drag " + handle.x + " " + handle.y + " " + (handle.x + 50) + " " + handle.y + " 5");
+        Vector3 turned = Current.transform.eulerAngles;
+        Assert.True(turned.y != 0 && turned.x == 0 && turned.z == 0, turned.ToString());
     }
 
     [Fact]

@@ -168,7 +168,7 @@ public class ObjectListTests
     {
         Play play = new Play();
         play.Run("call Save_Load Save_Load.showWelcome false");
-        Play.Objects.remeshinput.value = "0.3";
+        play.Run("click remeshinput/inputBox", "send NativeNative Dialogue1Result 0.3");
         int limit = Sculpter.subLimits[1];
         Sculpter.subLimits[1] = 10;
         play.Run("call ObjectsManager ObjectsManager.remesh");

@@ -50,11 +50,10 @@ public class RenderTests
         Color corner = image.GetPixel(image.width - 40, 10), top = image.GetPixel(image.width - 40, image.height - 10);
         Assert.True(corner.r > top.r + 0.1f);
 
-        Cam.transparentTog.isOn = true;
-        play.Run("call MainCamera Cam.saveRenderNow", "frames 30");
+        play.Run("click transparentTog", "call MainCamera Cam.saveRenderNow", "frames 30");
         Assert.True(File.Exists(Path.Combine(renders, "untitled_Render_00003.png")));
 
-        Cam.transparentTog.isOn = false;
+        play.Run("click transparentTog", "frames 10");
         Assert.Contains("Android sendRenderToDev", play.Run("call Native Native.sendRenderToDev", "frames 30"));
         play.Run("call MainCamera Cam.render");
         Assert.Equal(0, Play.Objects.objects[0].mat.GetFloat("_render"));
@@ -69,7 +68,7 @@ public class RenderTests
         try
         {
             Play play = Play.Working();
-            play.Run("call GifRecorder GifRecorder.startRecording", "type savingFileInput turn", "call FileManager FileManager.selectFile", "frames 300");
+            play.Run("call GifRecorder GifRecorder.startRecording", "type savingFileInput turn", "click SelectButton", "frames 300");
             string gif = Path.Combine(play.data, "Sculpt+", "turn.gif");
             using (SixLabors.ImageSharp.Image image = SixLabors.ImageSharp.Image.Load(gif))
                 Assert.Equal(73, image.Frames.Count);

@@ -113,7 +113,7 @@ public class SculptRuleTests
         Assert.Equal(history + 1, Sphere.dataTrack.Count);
 
         play.Run("call Sculpter Sculpter.setLazyTouch true");
-        Sculpter.lazySteps.value = "5";
+        play.Run("click lazySteps/inputBox", "send NativeNative Dialogue1Result 5");
         before = Sphere.mesh.vertices;
         Stroke(play, 740);
         Assert.Empty(Moved(before));
