@@ -242,6 +242,9 @@ public class LoadWork : MonoBehaviour
                 GameObject nPanel = Instantiate(panel);
 
                 nPanel.transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = tempTex;
+                // A tap on the image opens it in the viewer.
+                RawImage shown = nPanel.transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>();
+                shown.GetComponent<Button>().onClick.AddListener(() => { ImageViewer.showImage(shown); });
                
                 nPanel.transform.GetChild(2).GetComponent<Text>().text = names[i];
                 panels.Add(nPanel);

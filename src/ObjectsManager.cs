@@ -165,6 +165,8 @@ public class ObjectsManager : MonoBehaviour
         // mesh is sculpted.
         sculpt.GetComponent<MeshCollider>().cookingOptions = MeshColliderCookingOptions.None;
         sculpt.AddComponent<MyMeshCollider>();
+        // Drawn over the object while the wireframe toggle is on.
+        sculpt.AddComponent<wireframe>().enabled = Cam.dis.isWireFrame;
         Material mat = sculpt.GetComponent<MeshRenderer>().material;
         if (currentShading == 1)
         {

@@ -172,6 +172,9 @@ public class RenderImagesManager : MonoBehaviour
                     // the last one.
                     int idx = index;
                     img.transform.Find("Buttons").transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => { DeleteRender(idx); });
+                    // A tap on the image opens it in the viewer.
+                    RawImage shown = img.transform.GetChild(0).transform.GetChild(0).gameObject.GetComponent<RawImage>();
+                    shown.GetComponent<Button>().onClick.AddListener(() => { ImageViewer.showImage(shown); });
                     renderImagesList[index].panel = img;
                     index++;
                     yield return 0;

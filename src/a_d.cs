@@ -32,14 +32,18 @@ public class a_d : MonoBehaviour
         getTimeLeft();
     }
 
+    /// <summary>
+    /// The time off ads left at the last save, in minutes.
+    /// </summary>
     private float getTimeLeft()
     {
-        timeOffAds = 0f;
-        return 0f;
+        timeOffAds = PlayerPrefs.GetFloat("timeOffAds", 0f);
+        return timeOffAds;
     }
 
     private void setTimeLeft()
     {
+        PlayerPrefs.SetFloat("timeOffAds", timeOffAds);
     }
 
     GoogleMobileAds.Api.InterstitialAd interstitial;
@@ -81,6 +85,7 @@ public class a_d : MonoBehaviour
     {
 
         timeSinceLevelLoadedAd = Time.realtimeSinceStartup;
+        realTime = Time.realtimeSinceStartup;
         StartCoroutine(addLoader());
     }
     private int adsShown;
@@ -183,6 +188,21 @@ public class a_d : MonoBehaviour
         // realTimeAd counts seconds since the last shown ad or since Start, measured in real time
         // so pausing or time scale has no effect.
         realTimeAd = Time.realtimeSinceStartup - timeSinceLevelLoadedAd;
+
+        // The time off ads runs down in real time and stops at exactly 0. It is saved every 10
+        // seconds and once more when it reaches 0.
+        if (!isZero)
+        {
+            timeOffAds = Mathf.Max(timeOffAds - (Time.realtimeSinceStartup - realTime) / 60f, 0);
+            timeToSaveTimeLeft += Time.realtimeSinceStartup - realTime;
+            if (timeToSaveTimeLeft >= 10 || timeOffAds == 0)
+            {
+                timeToSaveTimeLeft = 0;
+                setTimeLeft();
+            }
+            isZero = timeOffAds == 0;
+        }
+        realTime = Time.realtimeSinceStartup;
     }
 
     public void showAd()

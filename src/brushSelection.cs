@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The brush alphas: the built-in ones, then those AssetsLoader found in the Alphas folder.
@@ -36,6 +37,15 @@ public class brushSelection : MonoBehaviour
     public List<BrushesAlphas> brushesAlphas = new List<BrushesAlphas>();
     public int brusheIndex;
     public float loadingState;
+    public GameObject alphasContainer;
+
+    /// <summary>
+    /// What an alpha button calls: the next stroke uses alpha index.
+    /// </summary>
+    public void selectBrush(int index)
+    {
+        brusheIndex = index;
+    }
 
     public IEnumerator setupAlphas()
     {
@@ -43,9 +53,18 @@ public class brushSelection : MonoBehaviour
         List<Texture2D> all = new List<Texture2D>(alphas);
         all.AddRange(AssetsLoader.alphasLoaded);
         brushesAlphas = new List<BrushesAlphas>();
+        // Child 0 is the template and is kept hidden; each alpha gets a button made from it.
+        GameObject alphaOriginal = alphasContainer.transform.GetChild(0).gameObject;
+        alphaOriginal.SetActive(false);
         for (int i = 0; i < all.Count; i++)
         {
             brushesAlphas.Add(new BrushesAlphas(all[i]));
+            GameObject alpha = Instantiate(alphaOriginal);
+            alpha.SetActive(true);
+            alpha.transform.SetParent(alphasContainer.transform, false);
+            alpha.GetComponentInChildren<RawImage>().texture = all[i];
+            int index = i;
+            alpha.GetComponent<Button>().onClick.AddListener(() => selectBrush(index));
             loadingState = (i + 1) * 100f / all.Count;
             yield return null;
         }

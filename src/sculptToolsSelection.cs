@@ -12,6 +12,14 @@ public class sculptToolsSelection : MonoBehaviour
 
     public static int selectedToolIndex;
 
+    /// <summary>
+    /// What a tool button calls: the next stroke uses tool index.
+    /// </summary>
+    public void selectTool(int index)
+    {
+        selectedToolIndex = index;
+    }
+
     public static Tool currentTool
     {
         get { return new Tool { firstVerts = selectedToolIndex == 3 || selectedToolIndex == 4 || selectedToolIndex == 9 }; }

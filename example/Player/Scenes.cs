@@ -85,6 +85,8 @@ public static class Scenes
         prefabs.CanvasScaler = canvas.GetComponent<CanvasScaler>();
 
         GameObject pivot = new GameObject("CamPivot");
+        // The camera starts first: Cam.dis is read when Manager's Start makes the first object.
+        pivot.transform.SetAsFirstSibling();
         GameObject camObject = new GameObject("MainCamera") { tag = "MainCamera" };
         camObject.transform.SetParent(pivot.transform, false);
         camObject.transform.localPosition = new Vector3(0, 0, -10);
@@ -208,7 +210,7 @@ public static class Scenes
         files.backButton = UI.Build(files.transform, "BackButton:Button+Image");
 
         LoadWork work = Of<LoadWork>();
-        work.contentHolder = InView(c, "Feed{PostTemplate:Image{Frame{Image:RawImage;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
+        work.contentHolder = InView(c, "Feed{PostTemplate:Image{Frame{Image:RawImage+Button;Spinner:Image};Flair:Text;Author:Text;Score{Text:Text}}}");
 
         Manager manager = Of<Manager>();
         manager.menu = UI.Build(c, "Menu:Image{New:Button+Image;Open:Button+Image;Row{Save:Button+Image;Export:Button+Image}}");
@@ -266,7 +268,7 @@ public static class Scenes
         viewer.imageDisplayRect = viewer.imageDisplay.rectTransform;
 
         RenderImagesManager renders = Of<RenderImagesManager>();
-        renders.rendersContainerUploads = InView(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage};Title{Text:Text};Buttons{Delete:Button+Image}}}");
+        renders.rendersContainerUploads = InView(c, "Uploads{UploadTemplate:Image{Frame{Image:RawImage+Button};Title{Text:Text};Buttons{Delete:Button+Image}}}");
 
         References references = Of<References>();
         references.referencePlanes = Enumerable.Range(0, 6).Select(i =>
@@ -280,7 +282,13 @@ public static class Scenes
         references.refDisplay = UI.Build(c, "RefDisplay:Button+RawImage").GetComponent<Button>();
         references.refDisplay2 = UI.Build(c, "RefDisplay2:Button+RawImage").GetComponent<Button>();
 
-        Of<brushSelection>().alphas = Enumerable.Range(0, 4).Select(i => Placeholders.Texture("alpha" + i)).ToArray();
+        brushSelection brushes = Of<brushSelection>();
+        brushes.alphas = Enumerable.Range(0, 4).Select(i => Placeholders.Texture("alpha" + i)).ToArray();
+        brushes.alphasContainer = InView(c, "Alphas{AlphaTemplate:Button+Image{Image:RawImage}}");
+        // The tools menu, closed until ShowsculpttoolsMenu opens it: a button a tool.
+        manager.sculpttoolsMenu = UI.Build(c, "!SculptToolsMenu:Image{" + string.Join(";", Enumerable.Range(0, 10).Select(i => "Tool" + i + ":Button+Image")) + "}");
+        for (int i = 0; i < 10; i++)
+            manager.sculpttoolsMenu.transform.GetChild(i).GetComponent<Button>().onClick.AddPersistentListener(Of<sculptToolsSelection>(), "selectTool", i);
         manager.loadingSlider = UI.Build(c, "LoadingSlider:Slider").GetComponent<Slider>();
         manager.loadingSlider.maxValue = 100;
 
@@ -371,6 +379,7 @@ public static class Scenes
         foreach (Slider effect in new[] { cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider })
             effect.onValueChanged.AddListener(v => cam.setHue());
         cam.transparentTog.Onchange.AddPersistentListener(cam, "setRenderTrans");
+        cam.wireframToggle.onValueChanged.AddListener(on => cam.setWireFrame());
         MeshManager mesh = Of<MeshManager>();
         mesh.positionInput.Onchange.AddPersistentListener(mesh, "updatePos");
         mesh.scaleInput.Onchange.AddPersistentListener(mesh, "updateScale");

@@ -387,10 +387,13 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray()) if (c.Ready(false)) c.Step();
             foreach (Behaviour b in LiveBehaviours())
                 if (b.isActiveAndEnabled && !b.destroyed && started.Contains(b)) Call(b, "LateUpdate");
-            // The render step: each enabled camera's behaviours hear OnPreRender and OnPostRender.
+            // The render step: each enabled camera's behaviours hear OnPreRender and OnPostRender,
+            // then every behaviour OnRenderObject.
             foreach (Behaviour b in LiveBehaviours())
                 if (b.isActiveAndEnabled && started.Contains(b) && b.GetComponent<Camera>() is Camera cam && cam.enabled)
                 { Call(b, "OnPreRender"); Call(b, "OnPostRender"); }
+            foreach (Behaviour b in LiveBehaviours())
+                if (b.isActiveAndEnabled && started.Contains(b)) Call(b, "OnRenderObject");
             foreach (Coroutine c in coroutines.ToArray()) if (c.Ready(true)) c.Step();
             EndOfFrame();
         }

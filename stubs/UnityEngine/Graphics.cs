@@ -272,6 +272,7 @@ namespace UnityEngine
         public void DisableKeyword(string k) => props.Remove("#" + k);
         public bool IsKeywordEnabled(string k) => props.ContainsKey("#" + k);
         public void CopyPropertiesFromMaterial(Material m) => props = new Dictionary<string, object>(m.props);
+        public bool SetPass(int pass) => true;
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -437,6 +438,7 @@ namespace UnityEngine
     {
         public static Matrix4x4 modelview = Matrix4x4.identity;
         public static void PushMatrix() { }
+        public static void MultMatrix(Matrix4x4 m) { }
         public static void PopMatrix() { }
         public static void LoadOrtho() { }
         public static void LoadIdentity() { }

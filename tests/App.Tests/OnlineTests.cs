@@ -107,6 +107,8 @@ public class OnlineTests : IDisposable
         play.Run("call RenderImagesManager RenderImagesManager.showMyUploads");
         play.Until(() => GameObject.Find("UploadTemplate(Clone)") != null);
         Assert.Contains("shot.sculpt", play.Print("UploadTemplate(Clone)/Title/Text Text.text"));
+        play.Run("click UploadTemplate(Clone)/Frame/Image");
+        Assert.True(ImageViewer.dis.gameObject.activeSelf);
         play.Run("click UploadTemplate(Clone)/Buttons/Delete", "click Message(Clone)/Buttons/No");
         play.Until(() => GameObject.Find("UploadTemplate(Clone)") == null);
         Assert.Empty(Directory.GetFiles(Path.Combine(serverData, "renders")));
@@ -130,6 +132,10 @@ public class OnlineTests : IDisposable
 
         // Scrolled to the end and let go once the page has loaded, the list asks for the next page.
         play.Until(() => play.Print("LoadWork LoadWork.loading") == "False");
+        // A tap on a post's image opens it in the viewer.
+        play.Run("click PostTemplate(Clone)#1/Frame/Image");
+        Assert.Same(play.Of<UnityEngine.UI.RawImage>("PostTemplate(Clone)#1/Frame/Image").texture, ImageViewer.dis.imageDisplay.texture);
+        play.Run("call ImageViewer ImageViewer.close");
         RectTransform content = GameObject.Find("Feed").GetComponent<RectTransform>();
         play.Run("mouse 360 640", "down", "frames 2");
         content.anchoredPosition = new Vector2(0, -50);
@@ -152,9 +158,17 @@ public class AdTests
 
         play.Run("call Reward_ed Reward_ed.show");
         Assert.Contains("Ad shown: RewardBasedVideoAd", play.Run("call a_d a_d.showRewarded", "frames 5"));
-        Assert.Equal(20, a_d.timeOffAds);
+        Assert.InRange(a_d.timeOffAds, 19.9f, 20);
         Assert.Equal("Ads are Disabled", Reward_ed.dis.timeLeftTxt.text);
         play.Run("frames 700");
         Assert.False(a_d.adLoaded);
+
+        // The time off ads is kept for the next start and runs down to 0 (here from 6 s), and ads come back.
+        new Play(true, play.data);
+        Assert.InRange(a_d.timeOffAds, 19.5f, 20);
+        a_d.timeOffAds = 0.1f;
+        play.Run("frames 1000");
+        Assert.Equal(0, a_d.timeOffAds);
+        Assert.True(a_d.adLoaded);
     }
 }

@@ -30,6 +30,9 @@ public class RenderTests
 
         play.Run("call MainCamera Cam.colorsInSculptMode true");
         Assert.Equal(1, Play.Objects.objects[0].mat.GetFloat("_vertColors"));
+
+        play.Run("set wireframToggle Toggle.isOn true", "call ObjectsManager ObjectsManager.CreateNewObject 2");
+        Assert.All(Play.Objects.objects, o => Assert.True(o.go.GetComponent<wireframe>().enabled));
     }
 
     [Fact]

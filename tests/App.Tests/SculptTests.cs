@@ -24,16 +24,20 @@ public class SculptTests
     public void EachToolChangesTheVerticesUnderTheStroke()
     {
         Play play = new Play();
-        play.Run("call Save_Load Save_Load.showWelcome false");
+        play.Run("call Save_Load Save_Load.showWelcome false", "call Manager Manager.ShowsculpttoolsMenu");
         for (int tool = 0; tool < 10; tool++)
         {
-            play.Run("set sculptToolsSelection sculptToolsSelection.selectedToolIndex " + tool);
+            play.Run("click SculptToolsMenu/Tool" + tool);
             Vector3[] before = Sphere.mesh.vertices;
             int history = Sphere.dataTrack.Count;
             Stroke(play);
             Assert.True(Changed(before, Sphere.mesh.vertices) > 0, "tool " + tool);
             Assert.Equal(history + 1, Sphere.dataTrack.Count);
         }
+
+        // Each alpha has its button.
+        play.Run("click AlphaTemplate(Clone)#3");
+        Assert.Equal(3, Object.FindObjectOfType<brushSelection>().brusheIndex);
     }
 }
 
