@@ -1013,8 +1013,8 @@ public class Save_Load : MonoBehaviour
     }
 
     /// <summary>
-    /// The open project cannot be deleted. Otherwise the file, its recent entry, its button and its
-    /// list entry are all removed, and the list is built again so each row keeps its own project.
+    /// The open project cannot be deleted. Otherwise the file and its recent entry are removed, and
+    /// the list is built again so each remaining row keeps its own project.
     /// </summary>
     void deleteProjectNow(int index)
     {
@@ -1028,9 +1028,6 @@ public class Save_Load : MonoBehaviour
             File.Delete(projects[index]);
             popMessage.show("\"" + projects[index] + "\" has been deleted.", popMessage.type.normal);
             updateRecentProjects("", projects[index], true);
-            Destroy(projectButtons[index].gameObject);
-            projectButtons.RemoveAt(index);
-            projects.RemoveAt(index);
             loadRecentProjects(true);
         }
     }
@@ -1122,8 +1119,15 @@ public class Save_Load : MonoBehaviour
     {
         exportIndex = index;
         string[] extentions = new string[] { ".obj", ".stl" };
-        string defaultPath = PlayerPrefs.GetString("exportPath", (FileManager.getDefaultPath() + "Exports" + FileManager.splitChar));
-        FileManager.instance.getPath("Export", new FileManager.FileDelg(ExportMeshNow), defaultPath, false, extentions[index], false, true, "Export");
+        FileManager.instance.getPath("Export", new FileManager.FileDelg(ExportMeshNow), exportFolder(), false, extentions[index], false, true, "Export");
+    }
+
+    /// <summary>
+    /// The "exportPath" preference, else the Exports folder in the app folder.
+    /// </summary>
+    string exportFolder()
+    {
+        return PlayerPrefs.GetString("exportPath", (FileManager.getDefaultPath() + "Exports" + FileManager.splitChar));
     }
 
     public void setExportPath()
@@ -1163,7 +1167,7 @@ public class Save_Load : MonoBehaviour
         }
         exportMenu.SetActive(false);
         // The typed name goes into the export folder that showExportMenu opens.
-        string folder = PlayerPrefs.GetString("exportPath", (FileManager.getDefaultPath() + "Exports" + FileManager.splitChar));
+        string folder = exportFolder();
         Directory.CreateDirectory(folder);
         exportingPath = folder + exportNameText.text + (exportIndex == 0 ? ".obj" : ".stl");
         showSLPpanel();

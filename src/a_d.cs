@@ -191,10 +191,11 @@ public class a_d : MonoBehaviour
 
         // The time off ads runs down in real time and stops at exactly 0. It is saved every 10
         // seconds and once more when it reaches 0.
+        float passed = Time.realtimeSinceStartup - realTime;
         if (!isZero)
         {
-            timeOffAds = Mathf.Max(timeOffAds - (Time.realtimeSinceStartup - realTime) / 60f, 0);
-            timeToSaveTimeLeft += Time.realtimeSinceStartup - realTime;
+            timeOffAds = Mathf.Max(timeOffAds - passed / 60f, 0);
+            timeToSaveTimeLeft += passed;
             if (timeToSaveTimeLeft >= 10 || timeOffAds == 0)
             {
                 timeToSaveTimeLeft = 0;

@@ -287,8 +287,9 @@ public static class Scenes
         brushes.alphasContainer = InView(c, "Alphas{AlphaTemplate:Button+Image{Image:RawImage}}");
         // The tools menu, closed until ShowsculpttoolsMenu opens it: a button a tool.
         manager.sculpttoolsMenu = UI.Build(c, "!SculptToolsMenu:Image{" + string.Join(";", Enumerable.Range(0, 10).Select(i => "Tool" + i + ":Button+Image")) + "}");
+        sculptToolsSelection tools = Of<sculptToolsSelection>();
         for (int i = 0; i < 10; i++)
-            manager.sculpttoolsMenu.transform.GetChild(i).GetComponent<Button>().onClick.AddPersistentListener(Of<sculptToolsSelection>(), "selectTool", i);
+            manager.sculpttoolsMenu.transform.GetChild(i).GetComponent<Button>().onClick.AddPersistentListener(tools, "selectTool", i);
         manager.loadingSlider = UI.Build(c, "LoadingSlider:Slider").GetComponent<Slider>();
         manager.loadingSlider.maxValue = 100;
 

@@ -389,10 +389,11 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled && !b.destroyed && started.Contains(b)) Call(b, "LateUpdate");
             // The render step: each enabled camera's behaviours hear OnPreRender and OnPostRender,
             // then every behaviour OnRenderObject.
-            foreach (Behaviour b in LiveBehaviours())
+            List<Behaviour> live = LiveBehaviours();
+            foreach (Behaviour b in live)
                 if (b.isActiveAndEnabled && started.Contains(b) && b.GetComponent<Camera>() is Camera cam && cam.enabled)
                 { Call(b, "OnPreRender"); Call(b, "OnPostRender"); }
-            foreach (Behaviour b in LiveBehaviours())
+            foreach (Behaviour b in live)
                 if (b.isActiveAndEnabled && started.Contains(b)) Call(b, "OnRenderObject");
             foreach (Coroutine c in coroutines.ToArray()) if (c.Ready(true)) c.Step();
             EndOfFrame();
