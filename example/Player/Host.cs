@@ -50,7 +50,7 @@ public static class Host
     /// <summary>
     /// The project's static fields as a new process has them, so that a host started again in the
     /// same process (as the tests do) starts clean: taken once, put back each time, with a new
-    /// empty collection for one that started empty.
+    /// empty collection for each collection (all of them start empty).
     /// </summary>
     static void ResetStatics()
     {
@@ -69,7 +69,7 @@ public static class Host
             return;
         }
         foreach ((FieldInfo f, object v) in statics)
-            f.SetValue(null, v is ICollection c && c.Count == 0 && !(v is Array) ? Activator.CreateInstance(v.GetType()) : v);
+            f.SetValue(null, v is ICollection && !(v is Array) ? Activator.CreateInstance(v.GetType()) : v);
     }
 
     public static void Frames(int count)
