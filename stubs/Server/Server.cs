@@ -56,8 +56,9 @@ public class Server
             HttpListenerContext context;
             try { context = listener.GetContext(); }
             catch (Exception) { return; }
+            // A reply whose listener was stopped (the test ended) is dropped, not left to end the process.
             try { Answer(context); }
-            catch (Exception e) { Send(context, 500, "error=" + e.Message); }
+            catch (Exception e) { try { Send(context, 500, "error=" + e.Message); } catch (Exception) { } }
         }
     }
 
