@@ -66,7 +66,6 @@ public static class Host
                     if (!f.IsLiteral && !f.IsInitOnly)
                         statics.Add((f, f.GetValue(null)));
             }
-            return;
         }
         foreach ((FieldInfo f, object v) in statics)
             f.SetValue(null, v is ICollection && !(v is Array) ? Activator.CreateInstance(v.GetType()) : v);
