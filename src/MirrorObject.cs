@@ -41,8 +41,10 @@ public class MirrorObject : MonoBehaviour
 
         transform.localScale = scale;
        
-        Vector3 direction = Vector3.Reflect(transform.up, new Vector3(0, 1, 0));
-        transform.rotation = Quaternion.LookRotation(direction, transform.up);
+        // Negating w and the component on the mirrored axis mirrors the owner's rotation across
+        // that axis, as the scale above is mirrored.
+        Quaternion r = owner.transform.rotation;
+        transform.rotation = new Quaternion(horizPlane == 0 ? -r.x : r.x, horizPlane == 1 ? -r.y : r.y, horizPlane == 2 ? -r.z : r.z, -r.w);
 
         
     }

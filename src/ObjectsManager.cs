@@ -459,8 +459,12 @@ public class ObjectsManager : MonoBehaviour
         j.norms = m.normals;
         j.tris =m.triangles;
         j.cols = m.colors;
-        // Throws if the remesh input is not a valid float.
-        j.threeshold = float.Parse(remeshinput.value);
+        // A remesh input that is not a valid float closes the waiting screen and leaves the mesh.
+        if (!float.TryParse(remeshinput.value, out j.threeshold))
+        {
+            manager.Sculpter.waitingScreen.SetActive(false);
+            yield break;
+        }
         j.Start();
         while (j.m_Thread.IsAlive)
         {
@@ -865,6 +869,8 @@ public class ObjectsManager : MonoBehaviour
                         Destroy(obj.mirror);
                     }
                     objects.Remove(obj);
+                    if (currentSculpterIndex > li)
+                        currentSculpterIndex--;
                     setUplist();
                     Debug.Log("Object deleted");
                 }
@@ -912,7 +918,7 @@ public class ObjectsManager : MonoBehaviour
                     if (currentSculpterIndex > li)
                     {
                         currentSculpterIndex--;
-                        setCurrentObject(currentSculpterIndex - 1);
+                        setCurrentObject(currentSculpterIndex);
                         sculpter.setCurrentObject();
                     }
                     setUplist();
@@ -1089,7 +1095,7 @@ public class ObjectsManager : MonoBehaviour
     static string ReplaceAll(string str, string str_)
     {
         int pdIndex = str.IndexOf(str_);
-        while (pdIndex > 0)
+        while (pdIndex >= 0)
         {
             str = str.Replace(str_, "");
             pdIndex = str.IndexOf(str_);
@@ -1234,6 +1240,7 @@ public class ObjectsManager : MonoBehaviour
             {
                 dataTrack.RemoveAt(i);
             }
+            dataTrackIndex = dataTrack.Count - 1;
             canUndo();
         }
 

@@ -105,14 +105,16 @@ public class PrimitiveManager : MonoBehaviour
     void setUpPrims()
     {
 
-        // Child 0 is the template and is kept hidden; earlier copies are destroyed before new ones
-        // are made.
+        // Child 0 is the template and is kept hidden; earlier copies are taken out and destroyed
+        // before new ones are made, so setSelected counts only the new ones.
         GameObject primOriginal = primsContainer.transform.GetChild(0).gameObject;
         primOriginal.SetActive(false);
 
-        for (int i = 1; i < primsContainer.transform.childCount; i++)
+        for (int i = primsContainer.transform.childCount - 1; i > 0; i--)
         {
-            Destroy(primsContainer.transform.GetChild(i).gameObject);
+            GameObject old = primsContainer.transform.GetChild(i).gameObject;
+            old.transform.SetParent(null);
+            Destroy(old);
         }
 
         for (int i = 0; i < prims.Length; i++)

@@ -1458,9 +1458,8 @@ public class Sculpter : MonoBehaviour
 					for (int j = 1; j < num; j++)
 					{
 						Vector3 vector6 = Hits[0].point - hitTransform.position;
-						// 360 / num is integer division, so for example 7 copies give 51° steps,
-						// not 51.43°.
-						float angle = (float)(360 / num) * (float)j;
+						// The copies are spread evenly: 7 copies give 51.43° steps.
+						float angle = 360f / (float)num * (float)j;
 						vector6 = Quaternion.Euler(array2[selectedSymmetry] * angle) * vector6;
 						vector6 += hitTransform.position;
 						Vector3 vector7 = Quaternion.Euler(array2[selectedSymmetry] * angle) * ray.direction;
@@ -1657,9 +1656,8 @@ public class Sculpter : MonoBehaviour
 		{
 			hits = (RaycastHit[])h.Clone();
 			firstHits = (Sculpter.FH[])fh.Clone();
-			// The count comes from brushWorldCords.Length, not hc, so it also includes entries
-			// whose raycast missed.
-			hitsCount = brushWorldCords.Length;
+			// The count is hc, the entries whose raycast hit.
+			hitsCount = hc;
 			brushPosition = new Vector3[hitsCount];
 			brushRotation = new Quaternion[hitsCount];
 			brushForward = new Vector3[hitsCount];

@@ -196,7 +196,7 @@ public class SetVerticesJob : ThreadedJob
                         float oBlen = Vector3.Distance(brushPosition, vertices[z]);
                         float oAlen = Mathf.Sqrt(oBlen * oBlen - oClen * oClen);
                         bool oIsNaN = float.IsNaN(oAlen);
-                        Vector3 ovect = vertices[z] + rot_ * stroke.brushForward[a] * oAlen;
+                        Vector3 ovect = vertices[z] + stroke.brushForward[a] * oAlen;
                         float distA = Vector3.Distance(brushPosition, ovect);
                         float distB = Vector3.Distance(brushPosition, vertices[z]);
                         // -1 when stepping along the brush direction takes the vertex farther from
@@ -211,7 +211,7 @@ public class SetVerticesJob : ThreadedJob
                             {
                                 if (dist < 0)
                                 {
-                                    vertices[z] += rot_ * (stroke.brushForward[a] * oAlen * 10 * strength_);
+                                    vertices[z] += stroke.brushForward[a] * oAlen * 10 * strength_;
                                     Vector3 nearPos = vertices[z];
                                     int nearCount = 1;
                                     // nears.indexs holds triangle start offsets into triangles. A
@@ -241,7 +241,7 @@ public class SetVerticesJob : ThreadedJob
                             {
                                 if (dist > 0)
                                 {
-                                    vertices[z] += rot_ * (stroke.brushForward[a] * oAlen * 10 * strength_);
+                                    vertices[z] += stroke.brushForward[a] * oAlen * 10 * strength_;
                                     Vector3 nearPos = vertices[z];
                                     int nearCount = 1;
                                     for (int f = 0; f < nears.count[z]; f++)
@@ -298,7 +298,7 @@ public class SetVerticesJob : ThreadedJob
                         Vector3 orientation = rot_ * dirs[a] * (mainCamRot * (Vector3)v / 100).magnitude * sign_;
                         vertices[z] =  verts_[z] + (orientation * alpha__);
 
-                        if (a == 0)
+                        if (k == 0)
                             verts_[z] = vertices[z];
 
                     }

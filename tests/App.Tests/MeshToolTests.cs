@@ -72,6 +72,14 @@ public class MeshToolTests
         Assert.Equal(11, mirror.layer);
         play.Run("call Mirror Mirror.updateSelected");
         Assert.Equal(1, Object.FindObjectOfType<Mirror>().mirrorList.selctedIndex);
+
+        // A MirrorObject copy turns as the mirror does.
+        MirrorObject follower = new GameObject("follower").AddComponent<MirrorObject>();
+        follower.ObjectsManager = Play.Objects;
+        follower.owner = Current;
+        Current.transform.rotation = Quaternion.Euler(20, 30, 0);
+        play.Run("frames 1");
+        Assert.Equal(0, Quaternion.Angle(mirror.transform.rotation, follower.transform.rotation), 2);
         play.Run("call Mirror Mirror.mirrorObject 0", "frames 1");
         Assert.True(mirror == null);
         Assert.Equal(-1, Play.Objects.objects[0].mirrorAxes);

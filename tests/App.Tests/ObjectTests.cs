@@ -15,7 +15,11 @@ public class ObjectTests
         Assert.Equal("Cube", Play.Objects.objects[1].go.name);
         Assert.Equal(12, Play.Objects.objects[1].mesh.triangles.Length / 3);
 
-        play.Run("call PrimitiveManager PrimitiveManager.loadPrims 1", "click PrimTemplate(Clone)/Button#0", "call PrimitiveManager PrimitiveManager.createNow");
+        // The other tab marks its first entry.
+        play.Run("call PrimitiveManager PrimitiveManager.loadPrims 1");
+        Transform container = Play.Objects.PrimitiveManager.primsContainer.transform;
+        Assert.True(container.GetChild(Play.Objects.PrimitiveManager.primsEndIndex + 1).GetChild(0).gameObject.activeSelf);
+        play.Run("click PrimTemplate(Clone)/Button#0", "call PrimitiveManager PrimitiveManager.createNow");
         Assert.Equal("Base", Play.Objects.objects[2].go.name);
 
         Play.Objects.PrimitiveManager.dragCreate.isOn = true;
@@ -137,6 +141,16 @@ public class ObjectListTests
         for (int i = 0; i < 15; i++)
             play.Run("call MeshManager MeshManager.updatePos " + i + " 0 0");
         Assert.Equal(undoStack.instance.lengths[0], Play.Objects.globalMeshData.Count);
+
+        // A deleted object before the selected one leaves with its last entry; the selection stays.
+        play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2", "call ObjectsManager ObjectsManager.deleteObjectNow 0",
+            "call MeshManager MeshManager.updatePos 0 1 0", "call ObjectsManager ObjectsManager.setCurrentObject 2");
+        GameObject selected = Play.Objects.currentSculpter;
+        for (int i = 0; i < 15; i++)
+            play.Run("call MeshManager MeshManager.updatePos " + i + " 1 0");
+        Assert.Equal(2, Play.Objects.objects.Count);
+        Assert.Same(selected, Play.Objects.currentSculpter);
+        Assert.Equal(1, Play.Objects.currentSculpterIndex);
     }
 
     [Fact]
@@ -175,6 +189,11 @@ public class ObjectListTests
         play.Until(() => popMessage.pms.Count > 0);
         Sculpter.subLimits[1] = limit;
         Assert.Equal(642, Play.Objects.objects[0].mesh.vertexCount);
+        // A threshold that is not a number closes the waiting screen.
+        Play.Objects.remeshinput.value = "abc";
+        play.Run("call ObjectsManager ObjectsManager.remesh", "frames 2");
+        Assert.False(Play.Objects.manager.Sculpter.waitingScreen.activeSelf);
+        Play.Objects.remeshinput.value = "0.3";
         play.Run("call ObjectsManager ObjectsManager.remesh");
         play.Until(() => Play.Objects.objects[0].mesh.vertexCount != 642);
         Mesh mesh = Play.Objects.objects[0].mesh;

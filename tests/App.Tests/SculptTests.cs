@@ -140,6 +140,26 @@ public class SculptRuleTests
         int[] moved = Moved(before);
         Assert.Contains(moved, i => before[i].x > 0.2f);
         Assert.Contains(moved, i => before[i].x < -0.2f);
+
+        // Where the mirrored ray misses, only the side that was hit moves.
+        Sphere.mesh.vertices = Sphere.mesh.vertices.Select(v => v + Vector3.right).ToArray();
+        play.Run("call ObjectsManager ObjectsManager.setCurrentObject 0", "call Manager Manager.ShowsculpttoolsMenu", "click SculptToolsMenu/Tool2");
+        before = Sphere.mesh.vertices;
+        Vector3 hit = Camera.main.WorldToScreenPoint(new Vector3(1.5f, 0, -0.9f));
+        Stroke(play, hit.y, hit.x, hit.x + 10);
+        Assert.All(Moved(before), i => Assert.True(before[i].x > 1));
+    }
+
+    [Fact]
+    public void AFlattenStrokeOnATurnedObjectPushesOutwards()
+    {
+        Play play = Play.Working();
+        play.Run("call Manager Manager.ShowsculpttoolsMenu", "click SculptToolsMenu/Tool1");
+        Sphere.go.transform.rotation = Quaternion.Euler(0, 180, 0);
+        Vector3[] before = Sphere.mesh.vertices;
+        Stroke(play);
+        Assert.NotEmpty(Moved(before));
+        Assert.All(Moved(before), i => Assert.True(Sphere.mesh.vertices[i].magnitude > before[i].magnitude));
     }
 
     [Fact]
@@ -193,5 +213,20 @@ public class RadialTests
         Assert.Contains(moved, i => before[i].z < -0.5f);
         Assert.Contains(moved, i => before[i].z > 0.5f);
         Assert.Contains(moved, i => before[i].x < -0.5f);
+
+        // A drag whose copies meet at the back moves the vertex there by both: straight back.
+        play = Play.Working();
+        sculpter = Object.FindObjectOfType<Sculpter>();
+        play.Run("call Sculpter Sculpter.setSymmetry 2", "call Manager Manager.ShowsculpttoolsMenu", "click SculptToolsMenu/Tool4");
+        sculpter.radialTog.isOn = true;
+        sculpter.radialList.set(1);
+        sculpter.rad.value *= 5;
+        sculpter.setRadius();
+        before = Play.Objects.objects[0].mesh.vertices;
+        SculptTests.Stroke(play, 640, 360, 420);
+        int back = System.Array.FindIndex(before, v => v.z > 0.999f);
+        Vector3 moveBack = Play.Objects.objects[0].mesh.vertices[back] - before[back];
+        Assert.Equal(0, moveBack.x, 3);
+        Assert.True(moveBack.z > 0.1f);
     }
 }
