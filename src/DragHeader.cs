@@ -48,9 +48,11 @@ public class DragHeader : MonoBehaviour, IPointerUpHandler, IDragHandler, IPoint
         autoTime = 0;
         hidden = false;
         // While dragging, the parent's click-outside and Escape handlers and headPointer are
-        // turned off. Only the reset button turns them back on.
-        checkEvents(false);
-        headPointerState(false);
+        // turned off. Only the reset button turns them back on, so a header without it keeps them.
+        if (hasCloseButton) {
+            checkEvents(false);
+            headPointerState(false);
+        }
     }
     void ClampPos() {
         Vector3 endPos = transform.parent.transform.position;

@@ -86,6 +86,13 @@ public class GetColorPicker : MonoBehaviour
 
     }
 
+    // The picker sits under the shared canvas, so it goes with its button.
+    void OnDestroy()
+    {
+        if (myColorPicker != null)
+            Destroy(myColorPicker);
+    }
+
     public void changeColor()
     {
 

@@ -54,7 +54,7 @@ public class Input1 : MonoBehaviour
 
             // The last argument tells the dialog whether to ask for a number: "1" for yes, "0" for
             // no.
-            instance.showDialogue1(title, value.ToString(), isNumber == true ? "1" : "0");
+            instance.showDialogue1(title + rangeText, value.ToString(), isNumber == true ? "1" : "0");
         });
 
 

@@ -168,8 +168,7 @@ public class Inputs : MonoBehaviour
         }
         Touches = new Touch[20];
 
-        // Starts at 1, so the first toggle in the list never runs its start-up callback.
-        for (int i = 1; i < mytoggles.Count; i++)
+        for (int i = 0; i < mytoggles.Count; i++)
         {
             if (mytoggles[i] != null && mytoggles[i].executeATstart)
             {

@@ -13,6 +13,7 @@ public class Message : MonoBehaviour
     public Sprite[] icons;
     public bool hasLink = false;
     public string link;
+    Message linkFrom;
     public string linkText;
     public icon myicon;
     public Text title;
@@ -34,7 +35,7 @@ public class Message : MonoBehaviour
 
     /// <summary>
     /// Needs a prefab at Resources "Prefabs/UI/Message" and an object named "Canvas" in the scene;
-    /// hasLink, link and icons are read from the instance doing the calling.
+    /// hasLink and link are read from the object this returns, and icons from the spawned copy.
     /// </summary>
     public Message(string title, string message, type type, string yes = "yes", string no = "no", icon icon = icon.none, Delegate yesVoid = null, Delegate noVoid = null, string cancel = "cancel", Delegate cancelVoid = null)
     {
@@ -86,16 +87,9 @@ public class Message : MonoBehaviour
                 break;
         }
 
-        // This reads the calling instance's own fields, not the spawned one, so the link only
-        // shows when the caller has hasLink set.
-        if (hasLink)
-        {
-            msg.transform.Find("Bg/Link").gameObject.SetActive(true);
-            msg.transform.Find("Bg/Link").GetComponentInChildren<Text>().text = link;
-            // Copied into a local so the click handler keeps the URL as it was at build time.
-            string linkLocal = link;
-            msg.transform.Find("Bg/Link").GetComponent<Button>().onClick.AddListener(delegate { clickLink(linkLocal); });
-        }
+        // The caller sets hasLink and link on the object this constructor returns, after it has
+        // returned, so the spawned dialog reads them from here once it has faded in.
+        msgMono.linkFrom = this;
 
         // Started on the spawned dialog so the fade runs on its GameObject.
         msg.GetComponent<Message>().StartCoroutine(msg.GetComponent<Message>().fadeIn());
@@ -138,6 +132,15 @@ public class Message : MonoBehaviour
         {
             cr.alpha = ((float)i) / 10;
             yield return new WaitForSeconds(0.01f);
+        }
+
+        if (linkFrom != null && linkFrom.hasLink)
+        {
+            transform.Find("Bg/Link").gameObject.SetActive(true);
+            transform.Find("Bg/Link").GetComponentInChildren<Text>().text = linkFrom.link;
+            // Copied into a local so the click handler keeps the URL as it was at build time.
+            string linkLocal = linkFrom.link;
+            transform.Find("Bg/Link").GetComponent<Button>().onClick.AddListener(delegate { clickLink(linkLocal); });
         }
     }
 

@@ -33,13 +33,16 @@ public class MySlider : MonoBehaviour {
         });
 
         InputField.onEndEdit.AddListener((a) => {
-            // Throws on text that is not a number; in range input is clamped to min and max.
-            float f = Mathf.Clamp(float.Parse(InputField.text),min,max);
+            // Text that is not a number keeps the current value; input is clamped to min and max.
+            float f;
+            if (!float.TryParse(InputField.text, out f))
+                f = value;
+            f = Mathf.Clamp(f,min,max);
             InputField.text = f.ToString();
             value = f;
-            Slider.value = value;
-            // Unlike the slider listener, this call has no null check. Setting Slider.value also
-            // fires its listener, so Onchange can run twice.
+            // Set without the slider's listener, so Onchange runs once. Unlike the slider
+            // listener, this call has no null check.
+            Slider.SetValueWithoutNotify(value);
             Onchange.Invoke(value);
         });
     }

@@ -110,9 +110,10 @@ public class Preferences : MonoBehaviour {
 
 	// Update is called once per frame
 	void LateUpdate () {
-		// Escape discards unsaved edits by reloading the stored values, but not while the file
-		// manager is open, so closing the file manager does not also close the settings.
-		if (Input.GetKeyDown (KeyCode.Escape) && !FileManager.isON) {
+		// Escape discards unsaved edits by reloading the stored values while the menu is open, but
+		// not while the file manager is open, so closing the file manager does not also close the
+		// settings.
+		if (Input.GetKeyDown (KeyCode.Escape) && !FileManager.isON && PrefsMenu.activeSelf) {
 			cancel ();
 		}
 	}

@@ -26,6 +26,7 @@ public class events : MonoBehaviour {
         // same click that closed it from reopening it.
         if (Mathf.Abs(Time.realtimeSinceStartup - disableTime) < 0.2f) {
             gameObject.SetActive(false);
+            return;
         }
         if (disableWithMe) {
             if (disableWithMe.activeInHierarchy == false) {

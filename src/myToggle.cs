@@ -8,16 +8,15 @@ using System;
 public class myToggle : MonoBehaviour
 {
     /// <summary>
-    /// Only the constructor reads this, before any serialized value is applied, so it only sees the
-    /// initializer, which is false.
+    /// Read at Awake, once the serialized values are applied.
     /// </summary>
     public bool executeATstart = false;//add mytoggle to Inputs instance mytoggles list
     [System.Serializable] public class Event : UnityEvent<bool> { }//generate public Event Onchange public var
     [SerializeField] public Event Onchange;
 
-    public myToggle()
+    void Awake()
     {
-        // Fails if Inputs.instance is null when Unity constructs the component.
+        // Fails if Inputs.instance is null when the component wakes.
         if (executeATstart == true && !Inputs.instance.mytoggles.Contains(this))
         {
             Inputs.instance.mytoggles.Add(this);
@@ -92,16 +91,16 @@ public class myToggle : MonoBehaviour
         float xPos = isOn ? -size : size;
         handle.anchoredPosition = new Vector2(xPos, handle.anchoredPosition.y);
        
-        // Six steps cover 0 to 5/6 of the track; the last step ends short of the far end, and the
-        // colours only change once it is done.
+        // Seven steps cover 0 to 6/6 of the track, ending at the far end, and the colours only
+        // change once it is done.
         if (isOn)
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i <= 6; i++)
             {
                 handle.anchoredPosition = new Vector2((xPos + ((size * 2) * ((float)i / 6))), handle.anchoredPosition.y);
                 yield return new WaitForSecondsRealtime(0.01f);
             }
         else
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i <= 6; i++)
             {
                 handle.anchoredPosition = new Vector2((xPos - ((size * 2) * ((float)i / 6))), handle.anchoredPosition.y);
                 yield return new WaitForSecondsRealtime(0.01f);

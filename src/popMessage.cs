@@ -36,9 +36,9 @@ public class popMessage : MonoBehaviour {
 		for (int i = 0; i < pms.Count; i++) {
 			//avoid error if destroyed
 			if (pms [i] == null) {
-				// After RemoveAt the next item moves into index i and the loop then increments, so
-				// the item right after a removed one is not checked on this pass.
+				// After RemoveAt the next item moves into index i, so i steps back to check it.
 				pms.RemoveAt (i);
+				i--;
 				continue;
 			}
 			popMessageInstance other = pms [i].GetComponent<popMessageInstance> ();
@@ -47,6 +47,7 @@ public class popMessage : MonoBehaviour {
 				// the bottom.
 				Destroy (pms [i].gameObject);
 				pms.RemoveAt (i);
+				i--;
 			}
 		}
 

@@ -102,6 +102,8 @@ public class OnlineTests : IDisposable
         play.Run("call MainCamera Cam.UploadRender");
         play.Until(() => !User.waitingscrren.activeSelf);
         Assert.Equal("Upload sccess", play.Print("Message(Clone)/Bg/Title Text.text"));
+        // Its link opens the user's uploads.
+        Assert.Contains("gallery/?search=bob", play.Run("frames 20", "click Message(Clone)/Bg/Link"));
         Assert.Single(Directory.GetFiles(Path.Combine(serverData, "renders")));
 
         play.Run("call RenderImagesManager RenderImagesManager.showMyUploads");
