@@ -119,13 +119,15 @@ public class AssetsLoader : MonoBehaviour
                     {
                         // LoadImage resizes this 2x2 texture to the image's size; files that fail
                         // to decode or read are skipped without stopping the loop.
-                        Texture2D tex = new Texture2D(2, 2);
                         byte[] imageBytes = File.ReadAllBytes(files[i]);
+                        Texture2D tex = new Texture2D(2, 2);
                         if (tex.LoadImage(imageBytes))
                         {
                             matcapsLoaded.Add(tex);
                             setProgress("Matcaps " + (i + 1) + "/" + files.Count);
                         }
+                        else
+                            Destroy(tex);
                     }
                     catch { }
 
@@ -166,13 +168,15 @@ public class AssetsLoader : MonoBehaviour
                 {
                     try
                     {
-                        Texture2D tex = new Texture2D(2, 2);
                         byte[] imageBytes = File.ReadAllBytes(files[i]);
+                        Texture2D tex = new Texture2D(2, 2);
                         if (tex.LoadImage(imageBytes))
                         {
                             alphasLoaded.Add(tex);
                             setProgress("Alphas " + (i + 1) + "/" + files.Count);
                         }
+                        else
+                            Destroy(tex);
                     }
                     catch { }
                     yield return null;

@@ -53,9 +53,9 @@ public class FileManager : MonoBehaviour {
         warningText.SetActive(false);
         string warningMsg = Save_Load.checkName(savingFileInput.text);
         selectBtn.GetComponent<Button>().interactable = warningMsg == "";
-        // The existence check runs only for non-empty names that checkName accepted. An empty name
-        // can leave the button enabled, and selectFile rejects it there.
-        if (selectBtn.GetComponent<Button>().interactable && savingFileInput.text != "") {
+        // The checks run only for non-empty names. An empty name can leave the button enabled, and
+        // selectFile rejects it there.
+        if (savingFileInput.text != "") {
             if (File.Exists(currentPath + savingFileInput.text + savingFileExt)) {
                 warningText.transform.GetChild(0).GetComponent<Text>().text = "File with the same name exist.";
                 selectBtn.GetComponent<Button>().interactable = false;
@@ -287,7 +287,7 @@ public class FileManager : MonoBehaviour {
             // Paths are joined by plain concatenation, so any path passed in must end with the
             // separator.
             if (path == "" || !Directory.Exists(path)) {
-                path = getDefaultPath();
+                path = GetDP();
             }
             savingFilePanel.SetActive(savingFile);
             savingAFile = savingFile;
@@ -399,7 +399,9 @@ public class FileManager : MonoBehaviour {
         if (fileParts.Length > 1 && imageExt.Contains(fileParts[fileParts.Length - 1].ToLower()) && File.Exists(currentPath + selectedFile)) {
             var bytes = File.ReadAllBytes(currentPath + selectedFile);
             // The 2x2 size is only a placeholder, because LoadImage resizes the texture to the
-            // decoded image.
+            // decoded image. The previous preview is released first.
+            if (imageTex != null)
+                Destroy(imageTex);
             imageTex = new Texture2D(2, 2);
             if (imageTex.LoadImage(bytes)) {
                 imageDisplay.transform.GetChild(0).GetComponent<RawImage>().texture = imageTex;

@@ -90,6 +90,9 @@ public class References : MonoBehaviour
 		tex.LoadImage(fileData);
 
 		// Only the texture array is written here; setUp copies it into the Ref and its materials.
+		// A texture already in the slot is released first.
+		if (references[currentRefIndex * 2 + index_])
+			Destroy(references[currentRefIndex * 2 + index_]);
 		references[currentRefIndex * 2 + index_] = tex;
 		if (index_ == 0)
 		{
@@ -120,12 +123,13 @@ public class References : MonoBehaviour
 		{
 			rfs.path = "";
 			rfs.path2 = "";
-			if (rfs.image != null)
+			// An empty slot's image is the shared noRef, which stays.
+			if (rfs.image != null && rfs.image != noRef)
 			{
 				Destroy(rfs.image);
 			}
 
-			if (rfs.image2 != null)
+			if (rfs.image2 != null && rfs.image2 != noRef)
 			{
 				Destroy(rfs.image2);
 			}
@@ -338,14 +342,14 @@ public class References : MonoBehaviour
 	public void setRef(int index)
 	{
 		currentRefIndex = index;
-		// After setUp, image holds noRef whenever a slot is empty.
+		// After setUp, image holds noRef whenever a slot is empty, and remove leaves it null.
 		refDisplay.GetComponent<RawImage>().texture = refs[index].image;
 		refDisplay2.GetComponent<RawImage>().texture = refs[index].image2;
 		// Dark grey marks an empty slot and white shows the image untinted.
-		refDisplay.GetComponent<RawImage>().color = refs[index].image == null
+		refDisplay.GetComponent<RawImage>().color = refs[index].image == null || refs[index].image == noRef
 			? new Color32(24, 24, 25, 255)
 			: new Color32(255, 255, 255, 255);
-		refDisplay2.GetComponent<RawImage>().color = refs[index].image2 == null
+		refDisplay2.GetComponent<RawImage>().color = refs[index].image2 == null || refs[index].image2 == noRef
 			? new Color32(24, 24, 25, 255)
 			: new Color32(255, 255, 255, 255);
 		widthField.text = refs[index].width.ToString();
@@ -357,8 +361,8 @@ public class References : MonoBehaviour
 		enableTog2.set(refs[index].active2);
 
 		// This reads the same image field as the tint above.
-		removeBtn.interactable = refs[index].image != null;
-		removeBtn2.interactable = refs[index].image2 != null;
+		removeBtn.interactable = refs[index].image != null && refs[index].image != noRef;
+		removeBtn2.interactable = refs[index].image2 != null && refs[index].image2 != noRef;
 	}
 
 	/// <summary>

@@ -9,6 +9,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Security;
+using System.Globalization;
 
 public class Save_Load : MonoBehaviour
 {
@@ -253,6 +254,8 @@ public class Save_Load : MonoBehaviour
 
         GameObject projectTemp = holder.transform.GetChild(0).gameObject;
         projectTemp.SetActive(false);
+        // The selection pointed into the old rows, which are gone.
+        selectedProject = -1;
         projectButtons = new List<Button>();
         if (all == true)
         {
@@ -572,6 +575,8 @@ public class Save_Load : MonoBehaviour
     {
         if (ObjectsManager.objects.Count == 0)
         {
+            // The caller opened the panel; with nothing to save it closes again.
+            showSLPpanel();
             yield break;
         }
 
@@ -609,17 +614,18 @@ public class Save_Load : MonoBehaviour
 
                 // tCount is the length of the index array, so it is three times the number of
                 // triangles. Spaces in the name become %20 because fields are separated by spaces.
+                // Numbers are written with '.' whatever the device's locale, as commas join fields.
                 data.Append(wholeObj.go.name.Replace(" ", "%20") + " " + vCount.ToString() + " " + tCount.ToString() + " ");
                 Vector3 pos = wholeObj.go.transform.position;
                 Vector3 rot = wholeObj.go.transform.eulerAngles;
                 Vector3 scale = wholeObj.go.transform.localScale;
 
-                data.Append(string.Format("{0},{1},{2} ", pos.x, pos.y, pos.z));
-                data.Append(string.Format("{0},{1},{2} ", rot.x, rot.y, rot.z));
-                data.Append(string.Format("{0},{1},{2} ", scale.x, scale.y, scale.z));
+                data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", pos.x, pos.y, pos.z));
+                data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", rot.x, rot.y, rot.z));
+                data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", scale.x, scale.y, scale.z));
                 data.Append(wholeObj.matIndex + " ");
                 Color col = wholeObj.color;
-                data.Append(string.Format("{0},{1},{2},{3}", col.r, col.g, col.b, col.a) + " ");
+                data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", col.r, col.g, col.b, col.a) + " ");
                 data.Append(wholeObj.active == true ? 1 : 0);
                 data.Append("\n");
 
@@ -628,8 +634,8 @@ public class Save_Load : MonoBehaviour
 
                 for (int i = 0; i < vCount; i++)
                 {
-                    data.Append(string.Format("v {0} {1} {2} {3} {4} {5}\n", v_[i].x, v_[i].y, v_[i].z, c_[i].r, c_[i].g, c_[i].b));
-                    data.Append(string.Format("n {0} {1} {2}\n", n_[i].x, n_[i].y, n_[i].z));
+                    data.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2} {3} {4} {5}\n", v_[i].x, v_[i].y, v_[i].z, c_[i].r, c_[i].g, c_[i].b));
+                    data.Append(string.Format(CultureInfo.InvariantCulture, "n {0} {1} {2}\n", n_[i].x, n_[i].y, n_[i].z));
                 }
                 for (int i = 0; i < tCount; i = i + 3)
                 {
@@ -648,8 +654,9 @@ public class Save_Load : MonoBehaviour
         for (int i = 0; i < References.refs.Length; i++)
         {
             // Each path is quoted and the pair is joined by '|' into a single space-separated
-            // field. The loader splits on spaces, so this field's position matters.
-            string refStr = string.Format("Ref" + i + " {0}|{1}", "\"" + References.refs[i].path + "\"", "\"" + References.refs[i].path2 + "\"");
+            // field, with spaces as %20. The loader splits on spaces, so this field's position
+            // matters.
+            string refStr = string.Format("Ref" + i + " {0}|{1}", ("\"" + References.refs[i].path + "\"").Replace(" ", "%20"), ("\"" + References.refs[i].path2 + "\"").Replace(" ", "%20"));
             string refActive = (References.refs[i].active == true) ? "1" : "0";
             string refActive2 = (References.refs[i].active2 == true) ? "1" : "0";
             data.Append(refStr + " " + References.refs[i].offset.x + " " + References.refs[i].offset.y + " " + References.refs[i].width + " " + References.refs[i].height + " " + refActive + " " + refActive2 + "\n");
@@ -727,6 +734,7 @@ public class Save_Load : MonoBehaviour
     {
         bool done = false;
         int addedObject = 0;
+        StreamReader reader = null;
         try
         {
             showLoadProjectMenu(false);
@@ -741,7 +749,7 @@ public class Save_Load : MonoBehaviour
                 savePath_ = path;
             if (clearExisting == true)
                 currentProject = savePath_;
-            StreamReader reader = new StreamReader(savePath_);
+            reader = new StreamReader(savePath_);
             string nextLine = reader.ReadLine();
             string[] headerSplit = nextLine.Split(' ');
             int objectCount = int.Parse(headerSplit[0]);
@@ -827,11 +835,11 @@ public class Save_Load : MonoBehaviour
                             {
                                 vertices[vIndex] = (vsplits[0] + " " + vsplits[1] + " " + vsplits[2]).StringToVector3(' ');
                                 float r;
-                                float.TryParse(vsplits[3], out r);
+                                float.TryParse(vsplits[3], NumberStyles.Float, CultureInfo.InvariantCulture, out r);
                                 float g;
-                                float.TryParse(vsplits[4], out g);
+                                float.TryParse(vsplits[4], NumberStyles.Float, CultureInfo.InvariantCulture, out g);
                                 float b;
-                                float.TryParse(vsplits[5], out b);
+                                float.TryParse(vsplits[5], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
                                 colors[vIndex] = new Color(r, g, b);
                             }
                             vIndex += 1;
@@ -888,9 +896,9 @@ public class Save_Load : MonoBehaviour
                         {
                             References.index_ = i;
 
-                            // Each path is written wrapped in double quotes. This strips the first
-                            // and last character.
-                            refPaths[i] = refPaths[i].Substring(1, refPaths[i].Length - 2);
+                            // Each path is written wrapped in double quotes, with spaces as %20.
+                            // This strips the first and last character.
+                            refPaths[i] = refPaths[i].Substring(1, refPaths[i].Length - 2).Replace("%20", " ");
                             if (File.Exists(refPaths[i]))
                                 References.setRefImage(refPaths[i]);
                         }
@@ -952,6 +960,8 @@ public class Save_Load : MonoBehaviour
             // exception keeps propagating, so the lines after this block do not run.
             if (done == false)
             {
+                if (reader != null)
+                    reader.Dispose();
                 new Message("failed to load project", "the selected project file may be corrupted.", Message.type.ok, "ok", "", Message.icon.error);
                 if (clearExisting || addedObject > 0)
                     ObjectsManager.clearALl(false, addedObject);

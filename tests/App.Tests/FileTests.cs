@@ -20,9 +20,11 @@ public class FileTests
     public void ASavedProjectOpensAsItWas()
     {
         Play play = Play.Working();
+        // On a device whose locale writes decimals with a comma (the next start sets it back).
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         play.Run("call ObjectsManager ObjectsManager.CreateNewObject 2");
         GameObject cube = Play.Objects.currentSculpter;
-        cube.transform.position = new Vector3(1, 2, 3);
+        cube.transform.position = new Vector3(1.5f, 2, 3);
         cube.transform.localScale = new Vector3(2, 2, 2);
         Mesh mesh = cube.GetComponent<MeshFilter>().mesh;
         mesh.colors = mesh.colors.Select((c, i) => new Color(0.5f, 0.25f, 0, i % 2)).ToArray();
@@ -42,7 +44,7 @@ public class FileTests
         Assert.Equal(vertices, loaded.mesh.vertices);
         Assert.Equal(36, loaded.mesh.triangles.Length);
         Assert.Equal(colors.Select(c => new Color(c.r, c.g, c.b, 1)), loaded.mesh.colors);
-        Play.Near(new Vector3(1, 2, 3), loaded.go.transform.position);
+        Play.Near(new Vector3(1.5f, 2, 3), loaded.go.transform.position);
         Play.Near(new Vector3(2, 2, 2), loaded.go.transform.localScale);
         Assert.Equal(1, loaded.mirrorAxes);
         Assert.Equal(2, loaded.matIndex);
@@ -63,6 +65,11 @@ public class FileTests
         Save_Load.dis.currentProject = "";
         SaveAs(play, "taken");
         Assert.Equal("a project with this name already exist!", LastNotice);
+
+        // An empty scene saves nothing and leaves no progress panel up.
+        play.Run("call ObjectsManager ObjectsManager.clearALl false");
+        SaveAs(play, "empty");
+        Assert.False(Save_Load.dis.slp_panel.activeSelf);
     }
 
     [Fact]
@@ -102,17 +109,19 @@ public class FileTests
         play.Run("call Save_Load Save_Load.projectPopUp 0", "click Message(Clone)/Buttons/No");
         Assert.False(File.Exists(Path.Combine(Projects(play), "one.sculpt+")));
 
-        // After a delete each row still deletes its own project.
+        // After a delete each row still deletes its own project, and a row selected before it is let go.
         foreach (string n in new[] { "a", "b", "c" })
             File.WriteAllText(Path.Combine(Projects(play), n + ".sculpt+"), "");
         Save_Load.dis.orderDrop.value = 1;
-        play.Run("call Save_Load Save_Load.showLoadProjectMenu true", "click ProjectTemplate(Clone)#0/More", "click Message(Clone)/Buttons/No",
-            "click ProjectTemplate(Clone)#1/More", "click Message(Clone)/Buttons/No");
+        play.Run("call Save_Load Save_Load.showLoadProjectMenu true", "click ProjectTemplate(Clone)#2", "click ProjectTemplate(Clone)#0/More", "click Message(Clone)/Buttons/No");
+        Assert.False(Save_Load.dis.openProjectBtn.activeSelf);
+        play.Run("click ProjectTemplate(Clone)#1/More", "click Message(Clone)/Buttons/No");
         Assert.Equal(new[] { "b.sculpt+" }, Directory.GetFiles(Projects(play)).Select(Path.GetFileName));
 
         // A broken file imports nothing and leaves the scene as it was.
         File.WriteAllText(Path.Combine(Projects(play), "broken.sculpt+"), "x\n");
-        play.Run("call Save_Load Save_Load.importMesh 0", "click Projects", "click broken.sculpt+", "click SelectButton", "frames 10");
+        // The file view opens in the folder it was last in.
+        play.Run("call Save_Load Save_Load.importMesh 0", "click broken.sculpt+", "click SelectButton", "frames 10");
         Assert.Equal(3, Play.Objects.objects.Count(o => !o.deleted));
     }
 
@@ -161,6 +170,10 @@ public class FileManagerTests
         play.Run("click pic.png");
         Assert.True(FileManager.instance.imageDisplay.activeSelf);
         Assert.Equal(8, FileManager.instance.imageDisplay.GetComponentInChildren<UnityEngine.UI.RawImage>().texture.width);
+        // Picked again, the earlier preview is released.
+        Texture first = FileManager.instance.imageDisplay.GetComponentInChildren<UnityEngine.UI.RawImage>().texture;
+        play.Run("click pic.png", "frames 1");
+        Assert.True(first == null);
         play.Run("call FileManager FileManager.addToFavs", "call FileManager FileManager.Back");
         Assert.Equal(root, play.Print("FileManager FileManager.currentPath"));
         play.Run("call FileManager FileManager.showFavsMenu", "click FavTemplate(Clone)");
@@ -205,5 +218,8 @@ public class FileManagerTests
         play.Run("frames 1");
         Assert.True(references.refs[0].mat2.mainTexture == null);
         Assert.Equal(0, references.refs[0].mat2.GetFloat("_hasRef"));
+        // The empty slots' shared placeholder stays.
+        Assert.True(references.noRef != null);
+        Assert.Same(references.noRef, references.refs[1].image);
     }
 }
