@@ -77,7 +77,7 @@ public class Cam : MonoBehaviour {
 		int renderId = PlayerPrefs.GetInt("renderId", 1);
 		string path = "";
 		if (temp_)
-			path = Application.persistentDataPath;
+			path = Application.persistentDataPath + FileManager.splitChar;
 		else
 			path = Preferences.rendersPath;
 		if (!Directory.Exists(path))
@@ -128,7 +128,8 @@ public class Cam : MonoBehaviour {
 			sharing = false;
 		}
 		yield return 0;
-		popMessage.show("Render has been saved", popMessage.type.normal);
+		if (!temp_)
+			popMessage.show("Render has been saved", popMessage.type.normal);
 	}
 
 	public void AddLogo(Texture2D render, bool useratio = true) {
@@ -369,7 +370,13 @@ public class Cam : MonoBehaviour {
 			rh = rt.height;
 		}
 		int h = Mathf.FloorToInt((int)res.x / res.x * res.y);
-		if (rt == null || (res.x != rw && res.y != rh)) {
+		if (rt == null || (res.x != rw || res.y != rh)) {
+			// The textures of the old size are released first.
+			if (rt != null) {
+				rt.Release();
+				Destroy(rt);
+				Destroy(tex_render);
+			}
 			rt = new RenderTexture((int)res.x, (int)res.y, 24, RenderTextureFormat.ARGB32);
 			tex_render = new Texture2D((int)res.x, (int)res.y, TextureFormat.ARGB32, false);
 		}

@@ -43,7 +43,9 @@ public class LoadWork : MonoBehaviour
     {
         gameObject.SetActive(!gameObject.activeInHierarchy);
 
-        loadWork();
+        // A closed gallery loads nothing.
+        if (gameObject.activeInHierarchy)
+            loadWork();
 
     }
 
@@ -185,11 +187,14 @@ public class LoadWork : MonoBehaviour
 
 
         www.SendWebRequest();
-        // Waits on downloadHandler.isDone; on error the body is still parsed below.
+        // Waits on downloadHandler.isDone; on error nothing is parsed and the next load may start.
         while (!www.downloadHandler.isDone) { yield return 0; }
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            spinner.SetActive(false);
+            loading = false;
+            yield break;
         }
         if (www.downloadHandler.isDone)
         {
@@ -299,28 +304,30 @@ public class LoadWork : MonoBehaviour
                     {
                         yield return null;
                     }
-                    if (wwwT.texture != null)
+                    // Each read of texture makes a new one, so it is read once.
+                    Texture2D texT = wwwT.texture;
+                    if (texT != null)
                     {
-                        panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = wwwT.texture;
-                        Textures.Add(wwwT.texture);
+                        panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = texT;
+                        Textures.Add(texT);
                         float height, width;
                         // Sizes the image so the shorter side is 350; for a 700x1400 texture it
                         // becomes 350x700.
-                        if (wwwT.texture.height == wwwT.texture.width)
+                        if (texT.height == texT.width)
                         {
 
                             width = 350;
                             height = 350;
                         }
-                        if (wwwT.texture.height > wwwT.texture.width)
+                        if (texT.height > texT.width)
                         {
                             width = 350;
-                            height = 350 * (((float)wwwT.texture.height) / wwwT.texture.width);
+                            height = 350 * (((float)texT.height) / texT.width);
                         }
                         else
                         {
                             height = 350;
-                            width = 350 * (((float)wwwT.texture.width) / wwwT.texture.height);
+                            width = 350 * (((float)texT.width) / texT.height);
                         }
                         panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
                     }
@@ -340,20 +347,22 @@ public class LoadWork : MonoBehaviour
                     {
                         yield return null;
                     }
-                    if (wwwT.texture != null)
+                    // Each read of texture makes a new one, so it is read once.
+                    Texture2D texT = wwwT.texture;
+                    if (texT != null)
                     {
-                        panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = wwwT.texture;
-                        Textures.Add(wwwT.texture);
+                        panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = texT;
+                        Textures.Add(texT);
                         float height, width;
-                        if (wwwT.texture.height > wwwT.texture.width)
+                        if (texT.height > texT.width)
                         {
                             width = 350;
-                            height = 350 * (((float)wwwT.texture.height) / wwwT.texture.width);
+                            height = 350 * (((float)texT.height) / texT.width);
                         }
                         else
                         {
                             height = 350;
-                            width = 350 * (((float)wwwT.texture.width) / wwwT.texture.height);
+                            width = 350 * (((float)texT.width) / texT.height);
                         }
 
                         panels[y].transform.GetChild(0).transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);

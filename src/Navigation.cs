@@ -107,10 +107,12 @@ public class Navigation : MonoBehaviour
 
         }
 
-        // Updated every frame, so the comparison above only sees change in the frame the button is
-        // released.
-        oldPos = transform.parent.transform.position;
-        oldRot = transform.parent.transform.eulerAngles;
+        // Updated only while the button is up, so the comparison above sees the whole press.
+        if (!Input.GetMouseButton(0))
+        {
+            oldPos = transform.parent.transform.position;
+            oldRot = transform.parent.transform.eulerAngles;
+        }
 
         if (isPhone && Input.touchCount == 0)//reset isRotating since mobile doesnt lift up left mouse
             isRotating = false;
@@ -134,8 +136,8 @@ public class Navigation : MonoBehaviour
         // Updated after the pan so the next frame's delta covers only one frame.
         oldMousePos_ = Input.mousePosition;//switching mouse position               
 
-        // Only touch input is checked against UI, so mouse clicks over UI do not block rotation.
-        bool hitned = (Input.touchCount > 0 && (EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)));//cant rotate camera if ui is hitten
+        // The first touch, or the mouse when there is none, is checked against UI.
+        bool hitned = (Input.touchCount > 0 ? EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId) : EventSystem.current.IsPointerOverGameObject());//cant rotate camera if ui is hitten
         if (Input.GetMouseButtonDown(0))//if left mouse is clicked it defines if we can rotate with panning or not
             wasOverUi = hitned;
         else

@@ -63,8 +63,7 @@ public class RenderImagesManager : MonoBehaviour
     }
     #endregion
     /// <summary>
-    /// Shows the waiting screen until the end. An early exit after the connection check leaves the
-    /// waiting screen as it is.
+    /// Shows the waiting screen until the end, or until the connection check fails.
     /// </summary>
     IEnumerator getRenderImages()
     {
@@ -78,6 +77,7 @@ public class RenderImagesManager : MonoBehaviour
         }
         if (!webData.conn)
         {
+            user.waitingScreen(false);
             yield break;
         }
         user.info uinfo = user.currentUser;
@@ -176,9 +176,10 @@ public class RenderImagesManager : MonoBehaviour
                     RawImage shown = img.transform.GetChild(0).transform.GetChild(0).gameObject.GetComponent<RawImage>();
                     shown.GetComponent<Button>().onClick.AddListener(() => { ImageViewer.showImage(shown); });
                     renderImagesList[index].panel = img;
-                    index++;
                     yield return 0;
                 }
+                // Each download belongs to the next new entry, whether it gave a texture or not.
+                index++;
             }
             ObjectsMethodes.refrech(rendersContainerUploads.transform.parent.gameObject);
         }

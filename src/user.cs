@@ -195,7 +195,7 @@ public class user : MonoBehaviour {
 			popMessage.show ("Please enter a different password than your current one.", popMessage.type.error);
 		}else{
 			waitingScreen (true, true);
-			string u = webData.website + "/actions.php?action=changepassword&username=" + currentUser.username + "&password=" + currentUser.password + "&newpassword=" + newPw;
+			string u = webData.website + "/actions.php?action=changepassword&username=" + currentUser.username + "&password=" + WWW.EscapeURL(currentUser.password) + "&newpassword=" + WWW.EscapeURL(newPw);
 			sendData (u, 5);
 		}
 	}
@@ -231,13 +231,13 @@ public class user : MonoBehaviour {
 
 	//login user to server or check if already logged in
 	public void Login_(string username, string password, bool showPopup){
-		string u = webData.website + "/actions.php?action=login&username="+username+"&password="+password;
+		string u = webData.website + "/actions.php?action=login&username="+username+"&password="+WWW.EscapeURL(password);
 		sendData (u, 2, true, showPopup);
 	}
 
 	//rename user on server
 	public void changeUserName(string newUserName,string username,string password){
-		string u = webData.website + "/actions.php?action=renameuser&username="+username+"&password="+password+"&newusername="+newUserName;
+		string u = webData.website + "/actions.php?action=renameuser&username="+username+"&password="+WWW.EscapeURL(password)+"&newusername="+newUserName;
 		sendData (u,3);
 	}
 
@@ -301,7 +301,7 @@ public class user : MonoBehaviour {
 				currentUser.userId = webData.GET (www.text, "userId");
 				currentUser.username = webData.GET (www.text, "username");
 				if (stayLoggedIn.isOn) {
-					PlayerPrefs.SetString ("user", currentUser.username + "\n" + currentUser.password + "\n" + "true");
+					PlayerPrefs.SetString ("user", currentUser.username + "\n" + "" + "\n" + "true");
 				}
 				if (webData.GET (www.text, "activated") == "true") {
 					popMessage.show ("Your account has been activated.", popMessage.type.normal);
@@ -355,7 +355,7 @@ public class user : MonoBehaviour {
 				popMessage.show ("Your password has been succesfully changed.", popMessage.type.normal);
 				currentUser.password = newpassword_ep.text;
 				if (stayLoggedIn.isOn) {
-					PlayerPrefs.SetString ("user", currentUser.username + "\n" + currentUser.password + "\n" + "true");
+					PlayerPrefs.SetString ("user", currentUser.username + "\n" + "" + "\n" + "true");
 				}
 				editPassword (false);
 			} else {

@@ -15,6 +15,9 @@ public class CameraTests
         Assert.Equal(0, Object.FindObjectOfType<ObjectsManager>().objects[0].dataTrack.Count - 1);
 
         Pivot.rotation = Quaternion.identity;
+        // On a desktop, a mouse drag that starts on the UI turns nothing.
+        play.Run("set MainCamera Navigation.isPhone false", "overui on", "drag 60 200 60 320 4", "overui off", "set MainCamera Navigation.isPhone true");
+        Assert.Equal(Quaternion.identity, Pivot.rotation);
         play.Run("call MainCamera Cam.zoomInOut 1", "frames 10", "call MainCamera Cam.zoomInOut 0");
         float z = Camera.main.transform.localPosition.z;
         Assert.True(z > -10);

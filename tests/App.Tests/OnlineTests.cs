@@ -56,21 +56,28 @@ public class OnlineTests : IDisposable
         LogIn(play, "anna", "wrong");
         Assert.False(User.currentUser.connected);
         Assert.Equal("Username or Password is wrong.", LastNotice);
+        User.stayLoggedIn.isOn = true;
         LogIn(play, "anna", password);
         Assert.True(User.currentUser.connected);
+        Assert.DoesNotContain(password, PlayerPrefs.GetString("user"));
         Assert.Equal("You are logged in", LastNotice);
 
         play.Run("call user user.editPassword true", "type password_ep " + password, "type newpassword_ep aaaaaaaa", "type repassword_ep aaaaaaaa", "call user user.saveAccountPassword");
         Assert.Equal("A-Z a-z 0-9 and special characters like ~!@#$%^&*_-+= ...", popMessage.pms[popMessage.pms.Count - 2].GetComponent<popMessageInstance>().message);
         play.Run("type newpassword_ep abc12345", "type repassword_ep abc12346", "call user user.saveAccountPassword");
         Assert.Equal("The passwords you entered do not Match.", LastNotice);
-        play.Run("type repassword_ep abc12345", "call user user.saveAccountPassword");
+        // Characters that mean something in a query reach the site as typed.
+        play.Run("type newpassword_ep abc&1+2#3=", "type repassword_ep abc&1+2#3=", "call user user.saveAccountPassword");
         play.Until(() => !User.waitingscrren.activeSelf);
         Assert.Equal("Your password has been succesfully changed.", LastNotice);
-        Assert.Equal("abc12345", User.currentUser.password);
+        Assert.Equal("abc&1+2#3=", User.currentUser.password);
+        Assert.DoesNotContain("abc&1+2#3=", PlayerPrefs.GetString("user"));
 
         play.Run("call user user.logout");
         Assert.False(User.currentUser.connected);
+        LogIn(play, "anna", "abc&1+2#3=");
+        Assert.True(User.currentUser.connected);
+        play.Run("call user user.logout");
         play.Run("type email_signupfield nobody@example.com", "call user user.resendEmail");
         play.Until(() => !User.waitingscrren.activeSelf);
         Assert.Equal("There is no account with this email.", LastNotice);
@@ -114,17 +121,30 @@ public class OnlineTests : IDisposable
         play.Run("click UploadTemplate(Clone)/Buttons/Delete", "click Message(Clone)/Buttons/No");
         play.Until(() => GameObject.Find("UploadTemplate(Clone)") == null);
         Assert.Empty(Directory.GetFiles(Path.Combine(serverData, "renders")));
+
+        // With the site out of reach the waiting screen goes away again.
+        server.Stop();
+        play.Run("call RenderImagesManager RenderImagesManager.showMyUploads");
+        play.Until(() => !User.waitingscrren.activeSelf);
+        Assert.False(User.waitingscrren.activeSelf);
     }
 
     [Fact]
     public void TheFeedListsRenderPostsWithScoresAndPages()
     {
+        // A feed that answers with an error lists nothing and lets the next load start.
         string feed = Path.Combine(serverData, "feed");
+        Directory.Delete(feed);
+        Play play = Play.Working(server.address);
+        play.Run("call LoadWork LoadWork.show");
+        play.Until(() => play.Print("LoadWork LoadWork.loading") == "False");
+        Assert.Equal("False", play.Print("LoadWork LoadWork.loading"));
+
+        Directory.CreateDirectory(feed);
         for (int i = 0; i < 18; i++)
             File.WriteAllBytes(Path.Combine(feed, "artist" + i.ToString("00") + "_" + (i * 1234) + ".png"), new Texture2D(4, 2).EncodeToPNG());
         File.WriteAllText(Path.Combine(feed, "aardvark_5.txt"), "Question");
-        Play play = Play.Working(server.address);
-        play.Run("call LoadWork LoadWork.show");
+        play.Run("call LoadWork LoadWork.show", "call LoadWork LoadWork.show");
         play.Until(() => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.text == "artist14"));
         string[] authors = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.name == "Author").Select(t => t.text).ToArray();
         Assert.Equal(15, authors.Length);
@@ -134,6 +154,9 @@ public class OnlineTests : IDisposable
 
         // Scrolled to the end and let go once the page has loaded, the list asks for the next page.
         play.Until(() => play.Print("LoadWork LoadWork.loading") == "False");
+        // The image shown is the one kept to be released.
+        object kept = typeof(LoadWork).GetField("Textures", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(play.Of<LoadWork>("LoadWork"));
+        Assert.Contains(play.Of<UnityEngine.UI.RawImage>("PostTemplate(Clone)#1/Frame/Image").texture, (System.Collections.Generic.List<Texture>)kept);
         // A tap on a post's image opens it in the viewer.
         play.Run("click PostTemplate(Clone)#1/Frame/Image");
         Assert.Same(play.Of<UnityEngine.UI.RawImage>("PostTemplate(Clone)#1/Frame/Image").texture, ImageViewer.dis.imageDisplay.texture);

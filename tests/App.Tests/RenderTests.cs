@@ -57,7 +57,21 @@ public class RenderTests
         Assert.True(File.Exists(Path.Combine(renders, "untitled_Render_00003.png")));
 
         play.Run("click transparentTog", "frames 10");
-        Assert.Contains("Android sendRenderToDev", play.Run("call Native Native.sendRenderToDev", "frames 30"));
+        // The temporary render is written inside the app's own folder.
+        Assert.Contains("Android sendRenderToDev " + Application.persistentDataPath + "/untitled_temp_Render_.jpg", play.Run("call Native Native.sendRenderToDev", "frames 30"));
+
+        // A window that grows in one direction only renders at its new size.
+        Screen.width = 800;
+        try
+        {
+            play.Run("call MainCamera Cam.render", "call MainCamera Cam.render", "call MainCamera Cam.saveRenderNow", "frames 30");
+        }
+        finally
+        {
+            Screen.width = 720;
+        }
+        image.LoadImage(File.ReadAllBytes(Path.Combine(renders, "untitled_Render_00004.jpg")));
+        Assert.Equal(800, image.width);
         play.Run("call MainCamera Cam.render");
         Assert.Equal(0, Play.Objects.objects[0].mat.GetFloat("_render"));
     }
