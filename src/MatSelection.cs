@@ -75,7 +75,8 @@ public class MatSelection : MonoBehaviour
         // 2 spacers are added.
         if (customMats.Count > 0)
         {
-            for (int i = 0; i < (4 - nr1 % 4) % 4; i++)
+            int pad = (4 - nr1 % 4) % 4;
+            for (int i = 0; i < pad; i++)
             {
                 GameObject g = new GameObject("sap", typeof(RectTransform));
                 g.transform.SetParent(container.transform, false);
@@ -86,7 +87,7 @@ public class MatSelection : MonoBehaviour
             {
                 GameObject g = new GameObject("sap", typeof(RectTransform));
                 g.transform.SetParent(container.transform, false);
-                g.transform.SetSiblingIndex(nr1 + 2 + (4 - nr1 % 4) % 4);
+                g.transform.SetSiblingIndex(nr1 + 2 + pad);
             }
         }
 
