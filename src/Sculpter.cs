@@ -70,13 +70,13 @@ public class Sculpter : MonoBehaviour
 
 	private RaycastHit[] Hits = new RaycastHit[2];
 
-	private Sculpter.BrushWorldCords[] brushWorldCords;
+	private BrushWorldCords[] brushWorldCords;
 
-	private List<Sculpter.stroke> strokes;
+	private List<stroke> strokes;
 
-	private List<Sculpter.stroke> lastStroke;
+	private List<stroke> lastStroke;
 
-	public Sculpter.FH[] firstHit;
+	public FH[] firstHit;
 
 	public Button paintColorBtn;
 
@@ -138,9 +138,9 @@ public class Sculpter : MonoBehaviour
 
 	private float avrageEdgeLength = 0.4f;
 
-	public Sculpter.Vect2array[] ap__;
+	public Vect2array[] ap__;
 
-	public Sculpter.Vect2array[] strengths;
+	public Vect2array[] strengths;
 
 	private Dictionary<int, int> ex = new Dictionary<int, int>();
 
@@ -309,15 +309,15 @@ public class Sculpter : MonoBehaviour
 		}
 		else
 		{
-			float num = Mathf.Clamp01((Input.mousePosition.x - dMousePos.x) / 500f + value);
+			float newValue = Mathf.Clamp01((Input.mousePosition.x - dMousePos.x) / 500f + value);
 			if (stg_size == 0)
 			{
-				stg.value = num;
+				stg.value = newValue;
 				setStrength();
 			}
 			else
 			{
-				rad.value = num;
+				rad.value = newValue;
 				setRadius(false);
 			}
 		}
@@ -390,39 +390,39 @@ public class Sculpter : MonoBehaviour
 	{
 		brushRadius = rad.value;
 		sizeFill.fillAmount = brushRadius;
-		int num = 0;
-		foreach (GameObject gameObject in brushTracks)
+		int i = 0;
+		foreach (GameObject track in brushTracks)
 		{
-			if (num == 0)
+			if (i == 0)
 			{
-				gameObject.GetComponent<Shape>().size = brushRadius * 720f;
+				track.GetComponent<Shape>().size = brushRadius * 720f;
 			}
 			else
 			{
-				gameObject.GetComponent<Shape>().size = 8f;
+				track.GetComponent<Shape>().size = 8f;
 			}
-			gameObject.GetComponent<Shape>().Update_();
-			num++;
+			track.GetComponent<Shape>().Update_();
+			i++;
 		}
 		PreviewBrushTrack();
 	}
 
 	private void PreviewBrushTrack()
 	{
-		Shape component = brushTracks[0].GetComponent<Shape>();
-		Shape component2 = previewBrushTrack.GetComponent<Shape>();
+		Shape brushShape = brushTracks[0].GetComponent<Shape>();
+		Shape previewShape = previewBrushTrack.GetComponent<Shape>();
 		previewBrushTrack.GetComponentInChildren<RawImage>().color = Color.white * strength;
-		component2.size = component.size;
-		((Transform)((RectTransform)previewBrushTrack.transform)).position = new Vector2((float)Screen.width / 2f, (float)Screen.height / 2f);
+		previewShape.size = brushShape.size;
+		previewBrushTrack.transform.position = new Vector2(Screen.width / 2f, Screen.height / 2f);
 		previewBrushTrack.SetActive(true);
 		previewBrushTrack.transform.eulerAngles = Vector3.zero;
-		component2.Update_();
+		previewShape.Update_();
 	}
 
 	private void Start()
 	{
-		strokes = new List<Sculpter.stroke>();
-		lastStroke = new List<Sculpter.stroke>();
+		strokes = new List<stroke>();
+		lastStroke = new List<stroke>();
 		endInput();
 		instance = GetComponent<Sculpter>();
 		previewBrushTrack.SetActive(false);
@@ -439,13 +439,13 @@ public class Sculpter : MonoBehaviour
 	public void setSymmetry(int index)
 	{
 		selectedSymmetry = index - 1;
-		string[] array = new string[]
+		string[] axisNames = new string[]
 		{
 			"x",
 			"y",
 			"z"
 		};
-		currentSymmetryText.text = ((selectedSymmetry > -1) ? array[selectedSymmetry] : "");
+		currentSymmetryText.text = ((selectedSymmetry > -1) ? axisNames[selectedSymmetry] : "");
 	}
 
 	public void showSymmetry()
@@ -462,9 +462,9 @@ public class Sculpter : MonoBehaviour
 		// Subdivision roughly quadruples the vertex count, so that estimate is checked against the
 		// 16-bit or 32-bit index limit before any work starts. For example 20000 vertices become
 		// an estimated 80000, which passes only on 32-bit index buffers.
-		if (object_.GetComponent<MeshFilter>().mesh.vertexCount * 4 > Sculpter.subLimits[UnityEngine.SystemInfo.supports32bitsIndexBuffer ? 1 : 0])
+		if (object_.GetComponent<MeshFilter>().mesh.vertexCount * 4 > subLimits[SystemInfo.supports32bitsIndexBuffer ? 1 : 0])
 		{
-			popMessage.show("Subdivision limit reached", default(popMessage.type?));
+			popMessage.show("Subdivision limit reached");
 		}
 		else
 		{
@@ -477,28 +477,28 @@ public class Sculpter : MonoBehaviour
 	{
 		// Yields one frame so the waiting screen is drawn before the work begins.
 		yield return 0;
-		SubJob SubJob = new SubJob();
+		SubJob job = new SubJob();
 		Mesh mesh = object_.GetComponent<MeshFilter>().sharedMesh;
-		MeshHelper.data a = new MeshHelper.data();
-		a.vertices_ = mesh.vertices;
+		MeshHelper.data dataIn = new MeshHelper.data();
+		dataIn.vertices_ = mesh.vertices;
 		Vector3[] verts = mesh.vertices;
-		a.normals_ = mesh.normals;
-		a.triangles_ = mesh.triangles;
-		a.colors_ = mesh.colors;
-		a.uv_ = mesh.uv;
-		a.uv1_ = mesh.uv2;
+		dataIn.normals_ = mesh.normals;
+		dataIn.triangles_ = mesh.triangles;
+		dataIn.colors_ = mesh.colors;
+		dataIn.uv_ = mesh.uv;
+		dataIn.uv1_ = mesh.uv2;
 		// uv2_ is filled from uv2 as well as uv1_; the base uv channel is passed in but never
 		// written back below.
-		a.uv2_ = mesh.uv2;
-		SubJob.datain = a;
-		SubJob.join = false;
-		SubJob.Start();
+		dataIn.uv2_ = mesh.uv2;
+		job.datain = dataIn;
+		job.join = false;
+		job.Start();
 		// Polls the background SubJob once per frame rather than blocking the main thread.
-		while (!SubJob.isDone)
+		while (!job.isDone)
 		{
 			yield return 0;
 		}
-		MeshHelper.data meshData = SubJob.dataout;
+		MeshHelper.data meshData = job.dataout;
 		// Clear before assigning, so the larger vertex array and the new triangles do not clash
 		// with the old index count.
 		mesh.Clear();
@@ -521,31 +521,30 @@ public class Sculpter : MonoBehaviour
 			// weigh more.
 			for (int i = 0; i < verts.Length; i++)
 			{
-				Vector3 vector = verts[i];
+				Vector3 sum = verts[i];
 				// Starts at 1 because the vertex itself is already in the sum.
-				int num = 1;
+				int count = 1;
 				for (int j = 0; j < nears_.count[i]; j++)
 				{
 					for (int k = 0; k < 3; k++)
 					{
-						int num2 = tris[nears_.indexs[i, j] + k];
-						if (num2 != i)
+						int corner = tris[nears_.indexs[i, j] + k];
+						if (corner != i)
 						{
-							vector += verts[num2];
-							num++;
+							sum += verts[corner];
+							count++;
 						}
 					}
 				}
-				// num is never below 1, so an isolated vertex stays where it is.
-				vector /= (float)num;
-				newVerts[i] = vector;
+				// count is never below 1, so an isolated vertex stays where it is.
+				sum /= count;
+				newVerts[i] = sum;
 			}
 			// Results go into a separate array, so every vertex averages the original positions,
 			// not ones already moved in this pass.
 			mesh.vertices = newVerts;
 		}
-		MeshCollider meshCollider = null;
-		updateMesh(mesh, meshCollider, mesh.vertices, true);
+		updateMesh(mesh, null, mesh.vertices, true);
 		// After the mesh has changed, it is saved as a new undo state and then the current object
 		// references are refreshed.
 		objectsManager.objects[objectsManager.currentSculpterIndex].newMeshData(0, false);
@@ -561,119 +560,115 @@ public class Sculpter : MonoBehaviour
 		Vector3[] vertices = mesh.vertices;
 		Vector3[] normals = mesh.normals;
 		int[] triangles = mesh.triangles;
-		int num = 0;
-		int num2 = triangles.Length;
-		int num3 = vertices.Length;
-		bool[] array = new bool[num3];
-		int num4 = 4;
-		int[] array2 = new int[num2 * num4];
-		List<Vector3> list = new List<Vector3>();
-		List<Vector3> list2 = new List<Vector3>();
-		int num6 = 0;
-		for (int i = 0; i < num2; i += 3)
+		int added = 0;
+		int indexCount = triangles.Length;
+		int vertexCount = vertices.Length;
+		bool[] used = new bool[vertexCount];
+		int[] newTriangles = new int[indexCount * 4];
+		List<Vector3> midpoints = new List<Vector3>();
+		List<Vector3> midpointNormals = new List<Vector3>();
+		int t = 0;
+		for (int i = 0; i < indexCount; i += 3)
 		{
-			int num7 = triangles[i];
-			int num8 = triangles[i + 1];
-			int num9 = triangles[i + 2];
-			Vector3 vector = vertices[num7];
-			Vector3 vector2 = vertices[num8];
-			Vector3 vector3 = vertices[num9];
-			Vector3 vector4 = normals[num7];
+			int i0 = triangles[i];
+			int i1 = triangles[i + 1];
+			int i2 = triangles[i + 2];
+			Vector3 v0 = vertices[i0];
+			Vector3 v1 = vertices[i1];
+			Vector3 v2 = vertices[i2];
+			Vector3 normal = normals[i0];
 			// Midpoint of edge v0-v1; the other two new points are the midpoints of edges v1-v2
 			// and v2-v0.
-			Vector3 item = (vector + vector2) / 2f;
-			Vector3 item2 = (vector2 + vector3) / 2f;
-			Vector3 item3 = (vector3 + vector) / 2f;
-			int num10;
+			Vector3 m01 = (v0 + v1) / 2f;
+			Vector3 m12 = (v1 + v2) / 2f;
+			Vector3 m20 = (v2 + v0) / 2f;
+			int i01;
 			// Reuse is decided per vertex, not per edge: both ends marked as seen only means some
-			// earlier triangle touched them, so IndexOf can return -1 and give index num3-1 if
+			// earlier triangle touched them, so IndexOf can return -1 and give index vertexCount-1 if
 			// this exact edge midpoint was never added.
-			if (array[num7] && array[num8])
+			if (used[i0] && used[i1])
 			{
 				// List.IndexOf matches Vector3 with Unity's approximate equality and scans
 				// linearly, so this step is O(n) per shared edge.
-				int num11 = list.IndexOf(item);
-				num10 = num3 + num11;
+				i01 = vertexCount + midpoints.IndexOf(m01);
 			}
 			else
 			{
-				num10 = num3 + num;
-				num++;
-				list.Add(item);
+				i01 = vertexCount + added;
+				added++;
+				midpoints.Add(m01);
 				// Each new midpoint takes the normal of the triangle's first corner, not an
 				// average of the edge ends.
-				list2.Add(vector4);
+				midpointNormals.Add(normal);
 			}
-			int num12;
-			if (array[num8] && array[num9])
+			int i12;
+			if (used[i1] && used[i2])
 			{
-				int num13 = list.IndexOf(item2);
-				num12 = num3 + num13;
+				i12 = vertexCount + midpoints.IndexOf(m12);
 			}
 			else
 			{
-				num12 = num3 + num;
-				num++;
-				list.Add(item2);
-				list2.Add(vector4);
+				i12 = vertexCount + added;
+				added++;
+				midpoints.Add(m12);
+				midpointNormals.Add(normal);
 			}
-			int num14;
-			if (array[num9] && array[num7])
+			int i20;
+			if (used[i2] && used[i0])
 			{
-				int num15 = list.IndexOf(item3);
-				num14 = num3 + num15;
+				i20 = vertexCount + midpoints.IndexOf(m20);
 			}
 			else
 			{
-				num14 = num3 + num;
-				num++;
-				list.Add(item3);
-				list2.Add(vector4);
+				i20 = vertexCount + added;
+				added++;
+				midpoints.Add(m20);
+				midpointNormals.Add(normal);
 			}
-			array[num7] = true;
-			array[num8] = true;
-			array[num9] = true;
+			used[i0] = true;
+			used[i1] = true;
+			used[i2] = true;
 			// One triangle becomes four: three corner triangles and the centre triangle made of
 			// the three midpoints, so the index array is exactly four times the input length.
-			array2[num6] = num7;
-			array2[num6 + 1] = num10;
-			array2[num6 + 2] = num14;
-			num6 += 3;
-			array2[num6] = num10;
-			array2[num6 + 1] = num8;
-			array2[num6 + 2] = num12;
-			num6 += 3;
-			array2[num6] = num12;
-			array2[num6 + 1] = num9;
-			array2[num6 + 2] = num14;
-			num6 += 3;
-			array2[num6] = num10;
-			array2[num6 + 1] = num12;
-			array2[num6 + 2] = num14;
-			num6 += 3;
+			newTriangles[t] = i0;
+			newTriangles[t + 1] = i01;
+			newTriangles[t + 2] = i20;
+			t += 3;
+			newTriangles[t] = i01;
+			newTriangles[t + 1] = i1;
+			newTriangles[t + 2] = i12;
+			t += 3;
+			newTriangles[t] = i12;
+			newTriangles[t + 1] = i2;
+			newTriangles[t + 2] = i20;
+			t += 3;
+			newTriangles[t] = i01;
+			newTriangles[t + 1] = i12;
+			newTriangles[t + 2] = i20;
+			t += 3;
 		}
-		int count = list.Count;
+		int count = midpoints.Count;
 		// New vertices are appended after the originals, so every original index stays valid; for
 		// example 100 vertices and 30 new midpoints give 130 entries, with midpoint k at index 100
 		// + k.
-		Vector3[] array3 = new Vector3[num3 + count];
-		Vector3[] array4 = new Vector3[num3 + count];
-		for (int j = 0; j < num3; j++)
+		Vector3[] newVertices = new Vector3[vertexCount + count];
+		Vector3[] newNormals = new Vector3[vertexCount + count];
+		for (int j = 0; j < vertexCount; j++)
 		{
-			array3[j] = vertices[j];
-			array4[j] = normals[j];
+			newVertices[j] = vertices[j];
+			newNormals[j] = normals[j];
 		}
 		for (int k = 0; k < count; k++)
 		{
-			array3[num3 + k] = list[k];
-			array4[num3 + k] = list2[k];
+			newVertices[vertexCount + k] = midpoints[k];
+			newNormals[vertexCount + k] = midpointNormals[k];
 		}
 		// Clear first, so the new triangle indices are never checked against the old, shorter
 		// vertex array.
 		mesh.Clear();
-		mesh.vertices = array3;
-		mesh.triangles = array2;
-		mesh.normals = array4;
+		mesh.vertices = newVertices;
+		mesh.triangles = newTriangles;
+		mesh.normals = newNormals;
 	}
 
 	private IEnumerator UpdateSculpting()
@@ -687,8 +682,8 @@ public class Sculpter : MonoBehaviour
 			int vertexCount = mesh.vertexCount;
 			foundVerts = new int[vertexCount];
 			hitIndexs = new string[vertexCount];
-			ap__ = new Sculpter.Vect2array[vertexCount];
-			strengths = new Sculpter.Vect2array[vertexCount];
+			ap__ = new Vect2array[vertexCount];
+			strengths = new Vect2array[vertexCount];
 			oldVerts = new Vector3[vertexCount];
 			cols = new Color32[vertexCount];
 			vcount = vertices.Length;
@@ -696,7 +691,7 @@ public class Sculpter : MonoBehaviour
 		UpdatingSculpting = true;
 		// Strokes are inserted at index 0 by Update, so the last element is the oldest one still
 		// waiting to be processed.
-		Sculpter.stroke strk = strokes[strokes.Count - 1];
+		stroke strk = strokes[strokes.Count - 1];
 		Vector3[] cnav = new Vector3[2];
 		// The vertex search runs for every stroke except while a move stroke is dragging; once
 		// moving, the vertices found by the first stroke are reused.
@@ -710,12 +705,12 @@ public class Sculpter : MonoBehaviour
 				jobOn = false;
 				yield break;
 			}
-			Quaternion[] array = new Quaternion[strk.hitsCount];
-			for (int i = 0; i < array.Length; i++)
+			Quaternion[] reversed = new Quaternion[strk.hitsCount];
+			for (int i = 0; i < reversed.Length; i++)
 			{
 				// Inverse brush rotations let the job bring vertices into each brush's local
 				// space.
-				array[i] = Quaternion.Inverse(strk.brushRotation[i]);
+				reversed[i] = Quaternion.Inverse(strk.brushRotation[i]);
 			}
 			// The original vertex positions are taken only at the first stroke of a displacing
 			// sculpt, because move and reset style strokes measure offsets from that snapshot.
@@ -756,7 +751,7 @@ public class Sculpter : MonoBehaviour
 			{
 				job.brushRadius = brushRadius / 360f * 100f * Vector3.Distance(strk.brushPosition[0], mainCam.transform.position);
 			}
-			job.reversed = array;
+			job.reversed = reversed;
 			job.hitTransformPos = hitTransform.position;
 			job.hitTransformRot = hitTransform.rotation;
 			job.hitTransformScale = hitTransform.localScale;
@@ -775,10 +770,10 @@ public class Sculpter : MonoBehaviour
 	{
 		// Colour channels are cast to bytes, so for colours in the 0-1 range the result is 0 or 1
 		// per channel.
-		byte num = (byte)((float)color.r * amount + (float)backColor.r * (1.0 - amount));
-		byte num2 = (byte)((float)color.g * amount + (float)backColor.g * (1.0 - amount));
-		byte num3 = (byte)((float)color.b * amount + (float)backColor.b * (1.0 - amount));
-		return new Color((float)num, (float)num2, (float)num3);
+		byte r = (byte)(color.r * amount + backColor.r * (1.0 - amount));
+		byte g = (byte)(color.g * amount + backColor.g * (1.0 - amount));
+		byte b = (byte)(color.b * amount + backColor.b * (1.0 - amount));
+		return new Color(r, g, b);
 	}
 
 	public void UsingAlphaFalloff()
@@ -793,17 +788,17 @@ public class Sculpter : MonoBehaviour
 		}
 	}
 
-	private IEnumerator Sculpt(int[] verticesIndexs, Sculpter.Vect2array[] ap_, Sculpter.Vect2array[] strengths, int foundVertsCount, Vector3[] normalsAvg)
+	private IEnumerator Sculpt(int[] verticesIndexs, Vect2array[] ap_, Vect2array[] strengths, int foundVertsCount, Vector3[] normalsAvg)
 	{
 		jobOn = true;
-		Sculpter.stroke stroke = strokes[strokes.Count - 1];
+		stroke strk = strokes[strokes.Count - 1];
 		SetVerticesJob job = new SetVerticesJob();
 		job.resetVertices = (strokeType.selctedIndex > 1);
 		// The job gets the mesh colours and mesh buffers directly; results are copied back only
 		// after Join.
 		job.meshColors = mesh.colors;
 		job.paintColor = paintColor.Color;
-		job.painting = ((Mode.CurrentMode == Mode.modes.vertexpaint) ? true : false);
+		job.painting = Mode.CurrentMode == Mode.modes.vertexpaint;
 		job.masking = isMasking;
 		job.ap_ = ap_;
 		job.strengths = strengths;
@@ -830,7 +825,7 @@ public class Sculpter : MonoBehaviour
 		job.smoothing = smoothing;
 		if (!sculptToolsSelection.currentTool.firstVerts)
 		{
-			job.strength = strength * stroke.pressure;
+			job.strength = strength * strk.pressure;
 		}
 		else
 		{
@@ -888,7 +883,7 @@ public class Sculpter : MonoBehaviour
 
 	public void showMaskOps()
 	{
-		maskOpsPanel.SetActive(value: true);
+		maskOpsPanel.SetActive(true);
 	}
 
 	public void maskingClick()
@@ -905,7 +900,7 @@ public class Sculpter : MonoBehaviour
 
 	public void setCurrentObject()
 	{
-		if ((UnityEngine.Object)objectsManager.currentSculpter != null)
+		if (objectsManager.currentSculpter != null)
 		{
 			mesh = objectsManager.objects[objectsManager.currentSculpterIndex].mesh;
 			vertices = mesh.vertices;
@@ -920,12 +915,12 @@ public class Sculpter : MonoBehaviour
 	private Vector3[] getPositions(Vector3 first, Vector3 sec)
 	{
 		// Splits a screen-space segment into points about 50 units apart. For example, a distance
-		// of 120 gives num3 = 2 and returns one interior point at 60; the endpoints themselves are
+		// of 120 gives count = 2 and returns one interior point at 60; the endpoints themselves are
 		// not included.
 		Vector3 normalized = (sec - first).normalized;
-		float num = 50f;
-		float num2 = Vector3.Distance(first, sec);
-		if (num2 < num)
+		float step = 50f;
+		float distance = Vector3.Distance(first, sec);
+		if (distance < step)
 		{
 			return new Vector3[]
 			{
@@ -933,8 +928,8 @@ public class Sculpter : MonoBehaviour
 				sec
 			};
 		}
-		int num3 = Mathf.FloorToInt(num2 / num);
-		if (num3 <= 0)
+		int count = Mathf.FloorToInt(distance / step);
+		if (count <= 0)
 		{
 			return new Vector3[]
 			{
@@ -942,13 +937,13 @@ public class Sculpter : MonoBehaviour
 				sec
 			};
 		}
-		Vector3[] array = new Vector3[num3 - 1];
-		for (int i = 0; i < array.Length; i++)
+		Vector3[] points = new Vector3[count - 1];
+		for (int i = 0; i < points.Length; i++)
 		{
-			first += normalized * (num2 / (float)num3);
-			array[i] = first;
+			first += normalized * (distance / count);
+			points[i] = first;
 		}
-		return array;
+		return points;
 	}
 
 	private void tap()
@@ -991,18 +986,18 @@ public class Sculpter : MonoBehaviour
 
 	private void dynameshIt()
 	{
-		int num = 0;
+		int shift = 0;
 		Mesh mesh = objectsManager.currentSculpter.GetComponent<MeshFilter>().mesh;
 		vertices = mesh.vertices;
 		normals = mesh.normals;
 		triangles = mesh.triangles;
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		Dictionary<int, int> nearTriangles = new Dictionary<int, int>();
 		// Collects the triangle start indices near the brush, so only those triangles are checked
 		// for long edges.
-		dictionary.Add(strokes[strokes.Count - 1].hits[0].triangleIndex, 0);
-		if (strokes[0].hitsCount > 1 && !dictionary.ContainsKey(strokes[strokes.Count - 1].hits[1].triangleIndex))
+		nearTriangles.Add(strokes[strokes.Count - 1].hits[0].triangleIndex, 0);
+		if (strokes[0].hitsCount > 1 && !nearTriangles.ContainsKey(strokes[strokes.Count - 1].hits[1].triangleIndex))
 		{
-			dictionary.Add(strokes[strokes.Count - 1].hits[1].triangleIndex, 0);
+			nearTriangles.Add(strokes[strokes.Count - 1].hits[1].triangleIndex, 0);
 		}
 		for (int i = 0; i < foundVertsCount; i++)
 		{
@@ -1010,172 +1005,172 @@ public class Sculpter : MonoBehaviour
 			{
 				if (triangles[j] == foundVerts[i] || triangles[j] == foundVerts[i + 1] || triangles[j] == foundVerts[i + 2])
 				{
-					if (!dictionary.ContainsKey(j))
+					if (!nearTriangles.ContainsKey(j))
 					{
-						dictionary.Add(j, 0);
+						nearTriangles.Add(j, 0);
 					}
 					break;
 				}
 			}
 		}
-		List<Vector3> list = new List<Vector3>(vertices);
-		List<int> list2 = new List<int>(triangles);
+		List<Vector3> newVertices = new List<Vector3>(vertices);
+		List<int> newTriangles = new List<int>(triangles);
 		int count = vertices.Length;
-		bool flag = true;
+		bool changed = true;
 		// Keeps DynStartIndex within range of a mesh that may have shrunk.
 		if (DynStartIndex >= triangles.Length)
 		{
 			DynStartIndex = 0;
 		}
-		flag = false;
+		changed = false;
 		for (int k = 0; k < triangles.Length; k += 3)
 		{
-			if (!dictionary.ContainsKey(k))
+			if (!nearTriangles.ContainsKey(k))
 			{
 				continue;
 			}
-			Vector3 vector = vertices[triangles[k]];
-			Vector3 vector2 = vertices[triangles[k + 1]];
-			Vector3 vector3 = vertices[triangles[k + 2]];
-			bool flag2 = false;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
-			float num5 = Vector3.Distance(vector, vector2);
-			float num6 = Vector3.Distance(vector2, vector3);
-			float num7 = Vector3.Distance(vector3, vector);
-			Vector3 vector4 = Vector3.zero;
+			Vector3 v0 = vertices[triangles[k]];
+			Vector3 v1 = vertices[triangles[k + 1]];
+			Vector3 v2 = vertices[triangles[k + 2]];
+			bool split = false;
+			int edgeStart = 0;
+			int edgeEnd = 0;
+			int opposite = 0;
+			float d01 = Vector3.Distance(v0, v1);
+			float d12 = Vector3.Distance(v1, v2);
+			float d20 = Vector3.Distance(v2, v0);
+			Vector3 midpoint = Vector3.zero;
 			// An edge is split only if it is at least twice avrageEdgeLength and is the longest of
 			// the three sides.
-			if (num5 >= avrageEdgeLength * 2f && num5 > num6 && num5 > num7)
+			if (d01 >= avrageEdgeLength * 2f && d01 > d12 && d01 > d20)
 			{
-				num2 = k;
-				num3 = k + 1;
-				num4 = k + 2;
-				flag2 = true;
-				vector4 = Vector3.Lerp(vector, vector2, 0.5f);
+				edgeStart = k;
+				edgeEnd = k + 1;
+				opposite = k + 2;
+				split = true;
+				midpoint = Vector3.Lerp(v0, v1, 0.5f);
 			}
-			else if (num6 >= avrageEdgeLength * 2f && num6 > num5 && num6 > num7)
+			else if (d12 >= avrageEdgeLength * 2f && d12 > d01 && d12 > d20)
 			{
-				num2 = k + 1;
-				num3 = k + 2;
-				num4 = k;
-				flag2 = true;
-				vector4 = Vector3.Lerp(vector2, vector3, 0.5f);
+				edgeStart = k + 1;
+				edgeEnd = k + 2;
+				opposite = k;
+				split = true;
+				midpoint = Vector3.Lerp(v1, v2, 0.5f);
 			}
-			else if (num7 >= avrageEdgeLength * 2f)
+			else if (d20 >= avrageEdgeLength * 2f)
 			{
-				num2 = k + 2;
-				num3 = k;
-				num4 = k + 1;
-				flag2 = true;
-				vector4 = Vector3.Lerp(vector3, vector, 0.5f);
+				edgeStart = k + 2;
+				edgeEnd = k;
+				opposite = k + 1;
+				split = true;
+				midpoint = Vector3.Lerp(v2, v0, 0.5f);
 			}
-			if (!flag2)
+			if (!split)
 			{
 				continue;
 			}
-			int num8 = k;
-			int num9 = -1;
+			int triangle = k;
+			int neighbour = -1;
 			// Looks for the neighbouring triangle that shares the long edge in either winding.
 			// Both triangles are then replaced by four that meet at the new midpoint vertex.
 			for (int l = 0; l < triangles.Length; l += 3)
 			{
-				if (l == num2)
+				if (l == edgeStart)
 				{
 					continue;
 				}
-				if (triangles[num2] == triangles[l] && triangles[num3] == triangles[l + 1])
+				if (triangles[edgeStart] == triangles[l] && triangles[edgeEnd] == triangles[l + 1])
 				{
-					num9 = l;
-					list2.Add(triangles[num2]);
-					list2.Add(count);
-					list2.Add(triangles[num4]);
-					list2.Add(count);
-					list2.Add(triangles[num3]);
-					list2.Add(triangles[num4]);
-					list2.Add(triangles[l + 2]);
-					list2.Add(count);
-					list2.Add(triangles[l]);
-					list2.Add(count);
-					list2.Add(triangles[l + 2]);
-					list2.Add(triangles[l + 1]);
+					neighbour = l;
+					newTriangles.Add(triangles[edgeStart]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[edgeEnd]);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(triangles[l + 2]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l + 2]);
+					newTriangles.Add(triangles[l + 1]);
 				}
-				else if (triangles[num2] == triangles[l + 1] && triangles[num3] == triangles[l])
+				else if (triangles[edgeStart] == triangles[l + 1] && triangles[edgeEnd] == triangles[l])
 				{
-					num9 = l;
-					list2.Add(triangles[num2]);
-					list2.Add(count);
-					list2.Add(triangles[num4]);
-					list2.Add(count);
-					list2.Add(triangles[num3]);
-					list2.Add(triangles[num4]);
-					list2.Add(triangles[l + 2]);
-					list2.Add(count);
-					list2.Add(triangles[l + 1]);
-					list2.Add(count);
-					list2.Add(triangles[l + 2]);
-					list2.Add(triangles[l]);
+					neighbour = l;
+					newTriangles.Add(triangles[edgeStart]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[edgeEnd]);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(triangles[l + 2]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l + 1]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l + 2]);
+					newTriangles.Add(triangles[l]);
 				}
-				else if (triangles[num2] == triangles[l] && triangles[num3] == triangles[l + 2])
+				else if (triangles[edgeStart] == triangles[l] && triangles[edgeEnd] == triangles[l + 2])
 				{
-					num9 = l;
-					list2.Add(triangles[num2]);
-					list2.Add(count);
-					list2.Add(triangles[num4]);
-					list2.Add(count);
-					list2.Add(triangles[num3]);
-					list2.Add(triangles[num4]);
-					list2.Add(triangles[l + 1]);
-					list2.Add(count);
-					list2.Add(triangles[l]);
-					list2.Add(count);
-					list2.Add(triangles[l + 1]);
-					list2.Add(triangles[l + 2]);
+					neighbour = l;
+					newTriangles.Add(triangles[edgeStart]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[edgeEnd]);
+					newTriangles.Add(triangles[opposite]);
+					newTriangles.Add(triangles[l + 1]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l]);
+					newTriangles.Add(count);
+					newTriangles.Add(triangles[l + 1]);
+					newTriangles.Add(triangles[l + 2]);
 				}
-				if (num9 > -1)
+				if (neighbour > -1)
 				{
 					break;
 				}
 			}
-			if (num9 > -1)
+			if (neighbour > -1)
 			{
-				if (!ex.ContainsKey(num8))
+				if (!ex.ContainsKey(triangle))
 				{
-					ex.Add(num8, 0);
+					ex.Add(triangle, 0);
 				}
-				if (!ex.ContainsKey(num9))
+				if (!ex.ContainsKey(neighbour))
 				{
-					ex.Add(num9, 0);
+					ex.Add(neighbour, 0);
 				}
 				// The higher triangle range is removed first, so the lower index stays correct;
-				// num shifts the positions by earlier edits.
-				if (num8 < num9)
+				// shift moves the positions by earlier edits.
+				if (triangle < neighbour)
 				{
-					list2.RemoveRange(num + num9, 3);
-					list2.RemoveRange(num + num8, 3);
+					newTriangles.RemoveRange(shift + neighbour, 3);
+					newTriangles.RemoveRange(shift + triangle, 3);
 				}
 				else
 				{
-					list2.RemoveRange(num + num8, 3);
-					list2.RemoveRange(num + num9, 3);
+					newTriangles.RemoveRange(shift + triangle, 3);
+					newTriangles.RemoveRange(shift + neighbour, 3);
 				}
-				num++;
+				shift++;
 				count++;
-				list.Add(vector4);
-				flag = true;
+				newVertices.Add(midpoint);
+				changed = true;
 				DynStartIndex = k;
 				// Only one edge is split on each call, so the mesh grows slowly over frames.
 				break;
 			}
-			flag = false;
+			changed = false;
 		}
-		if (flag)
+		if (changed)
 		{
 			Mesh mesh2 = objectsManager.currentSculpter.GetComponent<MeshFilter>().mesh;
 			mesh2.Clear(keepVertexLayout: false);
-			mesh2.SetVertices(list);
-			mesh2.SetTriangles(list2.ToArray(), 0);
+			mesh2.SetVertices(newVertices);
+			mesh2.SetTriangles(newTriangles.ToArray(), 0);
 			mesh2.RecalculateNormals();
 			setCurrentObject();
 		}
@@ -1241,7 +1236,7 @@ public class Sculpter : MonoBehaviour
 		}
 		// Commits the stroke only after every queued stroke has been applied and the pointer has
 		// been released; this recalculates the collider and saves an undo step.
-		if (strokes.Count == 0 && wasSculpting && !jobOn && (UnityEngine.Object)mesh != null && !Input.GetMouseButton(0))
+		if (strokes.Count == 0 && wasSculpting && !jobOn && mesh != null && !Input.GetMouseButton(0))
 		{
 			Debug.Log("update mesh");
 			updateMesh(mesh, meshCollider, null, true);
@@ -1275,10 +1270,9 @@ public class Sculpter : MonoBehaviour
 			{
 				if (!brushsOff)
 				{
-					GameObject[] array = brushTracks;
-					foreach (GameObject gameObject in array)
+					foreach (GameObject track in brushTracks)
 					{
-						gameObject.SetActive(false);
+						track.SetActive(false);
 					}
 				}
 				brushsOff = true;
@@ -1326,10 +1320,10 @@ public class Sculpter : MonoBehaviour
 				clickedPos = oldSculptPos;
 			}
 			currentSculpter = objectsManager.currentSculpter;
-			bool flag = false;
+			bool fingerBlocked = false;
 			if (Preferences.stylusOnlyMode && Input.touchCount > 0)
 			{
-				flag = ((Inputs.Touches[0].type == Inputs.Touch.Type.finger) ? true : false);
+				fingerBlocked = Inputs.Touches[0].type == Inputs.Touch.Type.finger;
 			}
 			if (selectedSymmetry > -1)
 			{
@@ -1339,21 +1333,21 @@ public class Sculpter : MonoBehaviour
 			{
 				Hits = new RaycastHit[1];
 			}
-			bool isOn = radialTog.isOn;
-			int num = radialList.selctedIndex + 2;
-			if (isOn)
+			bool radial = radialTog.isOn;
+			int radialCount = radialList.selctedIndex + 2;
+			if (radial)
 			{
-				Hits = new RaycastHit[num];
+				Hits = new RaycastHit[radialCount];
 			}
 			Ray ray = mainCam.ScreenPointToRay(sculptPosition);
 			// Sculpting is blocked while navigating, with several touches, when the press started
 			// over UI, or when the ray misses and no drag is in progress.
-			bool flag4 = Navigation.isRotating || Navigation.isNav || Navigation.dis.NavMode || Input.touchCount > 1 || Navigation.isMoving || wasOverUI || !Input.GetMouseButton(0) || (!Physics.Raycast(ray, out Hits[0], 1000f, sculptMask) && !moving);
-			if (!flag4 && flag)
+			bool blocked = Navigation.isRotating || Navigation.isNav || Navigation.dis.NavMode || Input.touchCount > 1 || Navigation.isMoving || wasOverUI || !Input.GetMouseButton(0) || (!Physics.Raycast(ray, out Hits[0], 1000f, sculptMask) && !moving);
+			if (!blocked && fingerBlocked)
 			{
-				flag4 = true;
+				blocked = true;
 			}
-			if (!flag4 && lazyTouch && (!sculptToolsSelection.currentTool.firstVerts || Mode.CurrentMode == Mode.modes.vertexpaint))
+			if (!blocked && lazyTouch && (!sculptToolsSelection.currentTool.firstVerts || Mode.CurrentMode == Mode.modes.vertexpaint))
 			{
 				if (Input.GetMouseButtonDown(0))
 				{
@@ -1361,27 +1355,27 @@ public class Sculpter : MonoBehaviour
 				}
 				// The lazy step is parsed from the input field text; text that is not a number
 				// throws here.
-				float num2 = float.Parse(lazySteps.value);
-				if (Vector3.Distance(oldSculptPoint, Hits[0].point) >= num2)
+				float lazyStep = float.Parse(lazySteps.value);
+				if (Vector3.Distance(oldSculptPoint, Hits[0].point) >= lazyStep)
 				{
 					// The hit point is clamped to lazySteps from the last point and then ray-cast
 					// again so that it sits on the surface. Moves shorter than that step do not
 					// sculpt at all.
-					Hits[0].point = oldSculptPoint + Vector3.ClampMagnitude(Hits[0].point - oldSculptPoint, num2);
+					Hits[0].point = oldSculptPoint + Vector3.ClampMagnitude(Hits[0].point - oldSculptPoint, lazyStep);
 					if (!Physics.Raycast(mainCam.transform.position, Hits[0].point - mainCam.transform.position, out Hits[0], 1000f, sculptMask))
 					{
-						flag4 = true;
+						blocked = true;
 					}
-					if (!flag4)
+					if (!blocked)
 					{
-						Vector3 vector = mainCam.WorldToScreenPoint(oldSculptPoint) / uiCanvas.dis.scaleFactor;
-						Vector3 vector2 = mainCam.WorldToScreenPoint(Hits[0].point) / uiCanvas.dis.scaleFactor;
-						Vector3 vector3 = Inputs.positon / uiCanvas.dis.scaleFactor;
+						Vector3 lineStart = mainCam.WorldToScreenPoint(oldSculptPoint) / uiCanvas.dis.scaleFactor;
+						Vector3 lineEnd = mainCam.WorldToScreenPoint(Hits[0].point) / uiCanvas.dis.scaleFactor;
+						Vector3 pointer = Inputs.positon / uiCanvas.dis.scaleFactor;
 						Vector2[] points = new Vector2[3]
 						{
-							vector,
-							vector2,
-							vector3
+							lineStart,
+							lineEnd,
+							pointer
 						};
 						lazyTouchLine.Points = points;
 						lazyTouchLine.SetVerticesDirty();
@@ -1393,14 +1387,14 @@ public class Sculpter : MonoBehaviour
 				}
 				else
 				{
-					flag4 = true;
+					blocked = true;
 				}
 			}
 			if (Hits[0].collider != null)
 			{
 				hitsCount++;
 			}
-			if (flag4)
+			if (blocked)
 			{
 				Sculpting = false;
 				if (Preferences.showBrush)
@@ -1409,7 +1403,7 @@ public class Sculpter : MonoBehaviour
 					{
 						if (brushTracks[i].activeInHierarchy)
 						{
-							brushTracks[i].SetActive(value: false);
+							brushTracks[i].SetActive(false);
 						}
 					}
 				}
@@ -1428,7 +1422,7 @@ public class Sculpter : MonoBehaviour
 			}
 			hitTransform = objectsManager.currentSculpter.transform;
 			lastSculptPosition = Hits[0].point;
-			Vector3[] array2 = new Vector3[3]
+			Vector3[] axes = new Vector3[3]
 			{
 				Vector3.right,
 				Vector3.up,
@@ -1436,37 +1430,35 @@ public class Sculpter : MonoBehaviour
 			};
 			if (selectedSymmetry > -1)
 			{
-				if (!isOn)
+				if (!radial)
 				{
-					Vector3 vector4 = hitTransform.rotation * array2[selectedSymmetry];
-					Vector3 vector5 = Hits[0].point - hitTransform.position;
-					// isOn is always false inside this branch, so the mirror path uses Reflect
+					Vector3 mirrorNormal = hitTransform.rotation * axes[selectedSymmetry];
+					Vector3 mirrorOrigin = Hits[0].point - hitTransform.position;
+					// radial is always false inside this branch, so the mirror path uses Reflect
 					// every time.
-					vector5 = ((!isOn) ? Vector3.Reflect(vector5, vector4) : (Quaternion.Euler(array2[selectedSymmetry] * 180f) * vector5));
-					vector5 += hitTransform.position;
-					Vector3 direction = ((!isOn) ? Vector3.Reflect(ray.direction, vector4) : (Quaternion.Euler(array2[selectedSymmetry] * 180f) * ray.direction));
+					mirrorOrigin = ((!radial) ? Vector3.Reflect(mirrorOrigin, mirrorNormal) : (Quaternion.Euler(axes[selectedSymmetry] * 180f) * mirrorOrigin));
+					mirrorOrigin += hitTransform.position;
+					Vector3 direction = ((!radial) ? Vector3.Reflect(ray.direction, mirrorNormal) : (Quaternion.Euler(axes[selectedSymmetry] * 180f) * ray.direction));
 					// The mirrored ray starts 50 units back so that it hits the surface from
 					// outside.
-					vector5 += -direction.normalized * 50f;
-					if (Physics.Raycast(vector5, direction, out Hits[1], 1000f, sculptMask))
-					{
-					}
+					mirrorOrigin += -direction.normalized * 50f;
+					Physics.Raycast(mirrorOrigin, direction, out Hits[1], 1000f, sculptMask);
 				}
 				else
 				{
-					int num3 = 1;
-					for (int j = 1; j < num; j++)
+					int hitIndex = 1;
+					for (int j = 1; j < radialCount; j++)
 					{
-						Vector3 vector6 = Hits[0].point - hitTransform.position;
+						Vector3 origin = Hits[0].point - hitTransform.position;
 						// The copies are spread evenly: 7 copies give 51.43° steps.
-						float angle = 360f / (float)num * (float)j;
-						vector6 = Quaternion.Euler(array2[selectedSymmetry] * angle) * vector6;
-						vector6 += hitTransform.position;
-						Vector3 vector7 = Quaternion.Euler(array2[selectedSymmetry] * angle) * ray.direction;
-						vector6 += -vector7.normalized * 50f;
-						if (Physics.Raycast(vector6, vector7, out Hits[num3], 1000f, sculptMask))
+						float angle = 360f / radialCount * j;
+						origin = Quaternion.Euler(axes[selectedSymmetry] * angle) * origin;
+						origin += hitTransform.position;
+						Vector3 direction = Quaternion.Euler(axes[selectedSymmetry] * angle) * ray.direction;
+						origin += -direction.normalized * 50f;
+						if (Physics.Raycast(origin, direction, out Hits[hitIndex], 1000f, sculptMask))
 						{
-							num3++;
+							hitIndex++;
 						}
 					}
 				}
@@ -1476,15 +1468,15 @@ public class Sculpter : MonoBehaviour
 			if (!Input.GetMouseButton(0) || !moving)
 			{
 				HitsCount = 0;
-				brushWorldCords = new Sculpter.BrushWorldCords[Hits.Length];
+				brushWorldCords = new BrushWorldCords[Hits.Length];
 				if (dirs == null || dirs.Length < Hits.Length)
 				{
 					dirs = new Vector3[Hits.Length];
 				}
 				for (int k = 0; k < Hits.Length; k++)
 				{
-					brushWorldCords[k] = new Sculpter.BrushWorldCords();
-					if (!(Hits[k].collider != null))
+					brushWorldCords[k] = new BrushWorldCords();
+					if (Hits[k].collider == null)
 					{
 						continue;
 					}
@@ -1494,12 +1486,12 @@ public class Sculpter : MonoBehaviour
 					{
 						brushTracks[k].transform.position = mainCam.WorldToScreenPoint(Hits[k].point);
 						brushTracks[k].transform.forward = Quaternion.Inverse(mainCam.transform.rotation) * -dirs[k];
-						if (!isOn || k == 0)
+						if (!radial || k == 0)
 						{
 							brushTracks[k].SetActive(Hits[k].collider != null);
 						}
 					}
-					brushWorldCords[k] = new Sculpter.BrushWorldCords();
+					brushWorldCords[k] = new BrushWorldCords();
 					brushWorldCords[k].pos = Hits[k].point;
 					brushWorldCords[k].forward = -dirs[k];
 					brushWorldCords[k].rot = Quaternion.LookRotation(-dirs[k]);
@@ -1509,21 +1501,21 @@ public class Sculpter : MonoBehaviour
 			{
 				brushTracks[0].transform.forward = cam.transform.InverseTransformDirection(firstHit[0].normal);
 			}
-			bool flag5 = false;
+			bool firstSample = false;
 			// The first hits are recorded once per stroke. The snake hook style tool (index 5)
 			// moves its anchor into the surface by the strength value.
 			if (!firstHitOn && hitsCount > 0)
 			{
 				Debug.Log("firsthit");
 				lastStroke.Clear();
-				flag5 = true;
+				firstSample = true;
 				firstHitOn = true;
-				firstHit = new Sculpter.FH[HitsCount];
+				firstHit = new FH[HitsCount];
 				for (int l = 0; l < HitsCount; l++)
 				{
-					if (!(Hits[l].collider == null))
+					if (Hits[l].collider != null)
 					{
-						firstHit[l] = new Sculpter.FH(Hits[l].point, hitTransform.InverseTransformPoint(Hits[l].point), Hits[l].normal, Hits[l].triangleIndex, brushWorldCords[l].rot);
+						firstHit[l] = new FH(Hits[l].point, hitTransform.InverseTransformPoint(Hits[l].point), Hits[l].normal, Hits[l].triangleIndex, brushWorldCords[l].rot);
 						if (sculptToolsSelection.selectedToolIndex == 5)
 						{
 							firstHit[l].point -= dirs[l].normalized * Mathf.Abs(strength);
@@ -1539,16 +1531,16 @@ public class Sculpter : MonoBehaviour
 				{
 					pressure = Inputs.Touches[0].Pressure;
 				}
-				Vector3[] array3 = new Vector3[brushWorldCords.Length];
+				Vector3[] brushPositions = new Vector3[brushWorldCords.Length];
 				for (int m = 0; m < brushWorldCords.Length; m++)
 				{
-					array3[m] = brushWorldCords[m].pos;
+					brushPositions[m] = brushWorldCords[m].pos;
 				}
 				// Each stroke takes the previous sample's positions as its last position, and its
 				// own positions when it is the first sample.
-				strokes.Insert(0, new Sculpter.stroke(Hits, firstHit, HitsCount, brushWorldCords, flag5, pressure, (lastStroke.Count <= 0) ? array3 : lastStroke[0].brushPosition));
-				lastStroke.Insert(0, new Sculpter.stroke(Hits, firstHit, HitsCount, brushWorldCords, flag5, pressure, new Vector3[0]));
-				flag5 = false;
+				strokes.Insert(0, new stroke(Hits, firstHit, HitsCount, brushWorldCords, firstSample, pressure, (lastStroke.Count <= 0) ? brushPositions : lastStroke[0].brushPosition));
+				lastStroke.Insert(0, new stroke(Hits, firstHit, HitsCount, brushWorldCords, firstSample, pressure, new Vector3[0]));
+				firstSample = false;
 				oldSculptPOs = Inputs.positon;
 				frameCount = 0;
 			}
@@ -1572,7 +1564,7 @@ public class Sculpter : MonoBehaviour
 	{
 		// The saved samples are queued again so that Update plays them through the normal sculpt
 		// pipeline.
-		strokes = new List<Sculpter.stroke>(lastStroke);
+		strokes = new List<stroke>(lastStroke);
 		UpdatingSculpting = false;
 		StartCoroutine(lastStrokeCore());
 	}
@@ -1602,7 +1594,7 @@ public class Sculpter : MonoBehaviour
 		{
 			return;
 		}
-		if ((UnityEngine.Object)mesh == null)
+		if (mesh == null)
 		{
 			mesh = currentSculpter.GetComponent<MeshFilter>().sharedMesh;
 		}
@@ -1636,7 +1628,7 @@ public class Sculpter : MonoBehaviour
 	{
 		public RaycastHit[] hits;
 
-		public Sculpter.FH[] firstHits;
+		public FH[] firstHits;
 
 		public int hitsCount;
 
@@ -1652,10 +1644,10 @@ public class Sculpter : MonoBehaviour
 
 		public float pressure;
 
-		public stroke(RaycastHit[] h, Sculpter.FH[] fh, int hc, Sculpter.BrushWorldCords[] brushWorldCords, bool first_, float pressure_, Vector3[] lastbrushPosition_)
+		public stroke(RaycastHit[] h, FH[] fh, int hc, BrushWorldCords[] brushWorldCords, bool first_, float pressure_, Vector3[] lastbrushPosition_)
 		{
 			hits = (RaycastHit[])h.Clone();
-			firstHits = (Sculpter.FH[])fh.Clone();
+			firstHits = (FH[])fh.Clone();
 			// The count is hc, the entries whose raycast hit.
 			hitsCount = hc;
 			brushPosition = new Vector3[hitsCount];
