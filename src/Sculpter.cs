@@ -30,7 +30,7 @@ public class Sculpter : MonoBehaviour
 
 	public Cam cam;
 
-	private float value;
+	private float dragStartValue;
 
 	private int stg_size;
 
@@ -142,7 +142,7 @@ public class Sculpter : MonoBehaviour
 
 	public Vect2array[] strengths;
 
-	private Dictionary<int, int> ex = new Dictionary<int, int>();
+	private Dictionary<int, int> splitTriangles = new Dictionary<int, int>();
 
 	private Color32[] cols;
 
@@ -304,12 +304,12 @@ public class Sculpter : MonoBehaviour
 	{
 		if (start)
 		{
-			value = ((stg_size == 0) ? stg.value : rad.value);
+			dragStartValue = ((stg_size == 0) ? stg.value : rad.value);
 			dMousePos = Input.mousePosition;
 		}
 		else
 		{
-			float newValue = Mathf.Clamp01((Input.mousePosition.x - dMousePos.x) / 500f + value);
+			float newValue = Mathf.Clamp01((Input.mousePosition.x - dMousePos.x) / 500f + dragStartValue);
 			if (stg_size == 0)
 			{
 				stg.value = newValue;
@@ -1135,13 +1135,13 @@ public class Sculpter : MonoBehaviour
 			}
 			if (neighbour > -1)
 			{
-				if (!ex.ContainsKey(triangle))
+				if (!splitTriangles.ContainsKey(triangle))
 				{
-					ex.Add(triangle, 0);
+					splitTriangles.Add(triangle, 0);
 				}
-				if (!ex.ContainsKey(neighbour))
+				if (!splitTriangles.ContainsKey(neighbour))
 				{
-					ex.Add(neighbour, 0);
+					splitTriangles.Add(neighbour, 0);
 				}
 				// The higher triangle range is removed first, so the lower index stays correct;
 				// shift moves the positions by earlier edits.

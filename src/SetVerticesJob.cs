@@ -112,18 +112,17 @@ public class SetVerticesJob : ThreadedJob
         // vertex's index in the mesh.
         for (int j = 0; j < foundVertsCount; j++)
         {
-            int j_ = j;
-            int z = verticesIndexs[j_];
+            int z = verticesIndexs[j];
 
             if (resetVertices)
                 vertices[z] = verts_[z];
             // hitIndexs holds two-digit decimal pairs, one per brush hit touching the vertex:
             // "0312" means hits 3 and 12. This limits hits to 0..99, and an odd trailing character
             // is ignored.
-            int c = hitIndexs[j_].Length / 2;
+            int c = hitIndexs[j].Length / 2;
             for (int k = 0; k < c; k++)
             {
-                int a = (hitIndexs[j_][k * 2] - 48) * 10 + (hitIndexs[j_][k * 2 + 1] - 48);
+                int a = (hitIndexs[j][k * 2] - 48) * 10 + (hitIndexs[j][k * 2 + 1] - 48);
                 float alpha__ = 1f;
 
                 if (selectedToolIndex == 8)
@@ -131,17 +130,17 @@ public class SetVerticesJob : ThreadedJob
                     // The curve is read at 1 minus twice the distance from the brush centre in
                     // 0..1 brush space, so the centre reads ac(1) and a point 0.5 away reads
                     // ac(0).
-                    alpha__ = strengths[j_].Vect[a].x * -1f * ac.Evaluate(1f - (new Vector2(ap_[j_].Vect[a].x, ap_[j_].Vect[a].y) - Vector2.one / 2f).magnitude * 2f);
+                    alpha__ = strengths[j].Vect[a].x * -1f * ac.Evaluate(1f - (new Vector2(ap_[j].Vect[a].x, ap_[j].Vect[a].y) - Vector2.one / 2f).magnitude * 2f);
                 }
                 else
                 {
                     if (usingAlpha)
                     {
-                        alpha__ *= BrushesAlphas.getValue(ap_[j_].Vect[a].x, ap_[j_].Vect[a].y) * strengths[j_].Vect[a].x;
+                        alpha__ *= BrushesAlphas.getValue(ap_[j].Vect[a].x, ap_[j].Vect[a].y) * strengths[j].Vect[a].x;
                     }
                     if (usingFalloff)
                     {
-                        alpha__ *= Falloffs.getFalloff(strengths[j_].Vect[a].x);
+                        alpha__ *= Falloffs.getFalloff(strengths[j].Vect[a].x);
                     }
                 }
 

@@ -64,26 +64,26 @@ public class myToggle : MonoBehaviour
         // final state.
         if (now || !gameObject.activeInHierarchy)
         {
-            if (u != null) StopCoroutine(u);
+            if (slide != null) StopCoroutine(slide);
             // The handle rests a quarter of the width from the centre: for width 80 it is at +20
             // when on and -20 when off.
-            float size = isOn ? (thisRect.sizeDelta.x / 4) : -(thisRect.sizeDelta.x / 4);
-            handle.anchoredPosition = new Vector2(size, handle.anchoredPosition.y);
+            float xPos = isOn ? (thisRect.sizeDelta.x / 4) : -(thisRect.sizeDelta.x / 4);
+            handle.anchoredPosition = new Vector2(xPos, handle.anchoredPosition.y);
             GetComponent<Image>().color = isOn ? new Color32(24, 150, 24, 255) : new Color32(105, 105, 105, 255);
             handle.GetComponent<Image>().color = isOn ? new Color32(255, 255, 255, 255) : new Color32( 180, 180, 180, 255);
             switching = false;
         }
         else
         {
-            u = StartCoroutine(updateV());
+            slide = StartCoroutine(slideHandle());
 
         }
        
     }
 
-    private Coroutine u;
+    private Coroutine slide;
 
-    IEnumerator updateV()
+    IEnumerator slideHandle()
     {
         switching = true;
         float size = thisRect.sizeDelta.x / 4;
