@@ -37,7 +37,7 @@ public static class TGALoader
 					Texture2D tex = new Texture2D (width, height);
 					Color32[] pulledColors = new Color32[width * height];
 					
-					int numPixles = width*height;
+					int numPixels = width*height;
 				
 					if (bitDepth == 32)
 					{
@@ -47,16 +47,15 @@ public static class TGALoader
 						{			
 							for (int j = 0; j < width; j++) 
 							{
-									byte red = r.ReadByte ();
-									byte green = r.ReadByte ();
 									byte blue = r.ReadByte ();
+									byte green = r.ReadByte ();
+									byte red = r.ReadByte ();
 									byte alpha = r.ReadByte ();
 									
-									int pulledVert = (numPixles - (i*width)) + j;
+									int pixelIndex = (numPixels - (i*width)) + j;
 									
-									// TGA stores bytes as B, G, R, A, so the first byte read goes
-									// into the red slot.
-									pulledColors[pulledVert] =  new Color32(blue, green, red, alpha); 
+									// TGA stores bytes as B, G, R, A.
+									pulledColors[pixelIndex] =  new Color32(red, green, blue, alpha); 
 							
 							}
 							
@@ -71,12 +70,12 @@ public static class TGALoader
 						{			
 							for (int j = 0; j < width; j++) 
 							{
-									byte red = r.ReadByte ();
-									byte green = r.ReadByte ();
 									byte blue = r.ReadByte ();
+									byte green = r.ReadByte ();
+									byte red = r.ReadByte ();
 									
-									int pulledVert = (numPixles - (i*width)) + j;
-									pulledColors[pulledVert] =  new Color32(blue, green, red, 255); 
+									int pixelIndex = (numPixels - (i*width)) + j;
+									pulledColors[pixelIndex] =  new Color32(red, green, blue, 255); 
 								
 							}	
 					
