@@ -214,7 +214,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out RaycastHit h, maxDistance, layerMask);
-        /// <summary>Uses its ray, as DESIGN.md allows.</summary>
+        /// <summary>Casts only its ray; the radius is not used.</summary>
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(ray, out hit, maxDistance, layerMask);
 
